@@ -1,0 +1,6 @@
+internal class BackupException : System.Exception
+{
+	public BackupException(string message) : base(message)
+	{
+	}
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Runtime.Serialization;
+using System.Security.Permissions;
+
+[Serializable]
+[StrongNameIdentityPermission(SecurityAction.LinkDemand, PublicKey = "0x00240000048000009400000006020000002400005253413100040000010001008FC10F454406BF85568F958675567383EB344EF516BEC3937AAD9239B15EDF1EB663E2501CE211AB47FB6C26554697B487E8CDA6B2D662B42146417D62AA9C74C4719BC5910DB2659584ADC4F07F0687744B038085B76CC6336A7108738CCFD0AABE44760EC94C8DFD29009FC2DEF78455CE1920A2A5696D108734386CE04AD9")]
+internal class CommandLineException2 : Exception {
+
+    public CommandLineException2() {
+    }
+
+    public CommandLineException2(string message)
+        : base(message) {
+    }
+
+    public CommandLineException2(string message, Exception innerException)
+        : base(message, innerException) {
+    }
+
+    /// <summary>
+    /// Needed so the exception can be deserialized, matching the Serializable attribute.
+    /// </summary>
+    protected CommandLineException2(SerializationInfo info, StreamingContext context)
+        : base(info, context) {
+    }
+}

@@ -1,0 +1,54 @@
+using System.Diagnostics;
+
+internal class ModuleInfo
+{
+    private readonly string m_ModuleName;
+    private readonly string m_DirectoryName;
+    private readonly string m_ProductVersion;
+    private readonly bool m_IsNative;
+    private readonly string m_RuntimeVersion;
+
+    /// <summary>
+    /// RuntimeVersion stays "NA" for native modules and for files that cannot be read as .NET
+    /// images.
+    /// </summary>
+    public ModuleInfo(ProcessModule processModule)
+    {
+        m_RuntimeVersion = "NA";
+        m_ModuleName = processModule.ModuleName;
+        m_DirectoryName = System.IO.Path.GetDirectoryName(processModule.FileName);
+        m_ProductVersion = processModule.FileVersionInfo.ProductVersion;
+
+        // The whole file is parsed here, so building one ModuleInfo for each loaded module costs
+        // one file read each.
+        PeImageReader reader = new PeImageReader(processModule.FileName);
+        m_IsNative = !reader.IsDotNet;
+        if (reader.IsDotNet)
+            m_RuntimeVersion = reader.RuntimeVersion.ToString();
+    }
+
+    public string ModuleName
+    {
+        get { return m_ModuleName; }
+    }
+
+    public string DirectoryName
+    {
+        get { return m_DirectoryName; }
+    }
+
+    public string ProductVersion
+    {
+        get { return m_ProductVersion; }
+    }
+
+    public bool IsNative
+    {
+        get { return m_IsNative; }
+    }
+
+    public string RuntimeVersion
+    {
+        get { return m_RuntimeVersion; }
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Security.Permissions;
+
+[StrongNameIdentityPermission(SecurityAction.LinkDemand, PublicKey="0x00240000048000009400000006020000002400005253413100040000010001008FC10F454406BF85568F958675567383EB344EF516BEC3937AAD9239B15EDF1EB663E2501CE211AB47FB6C26554697B487E8CDA6B2D662B42146417D62AA9C74C4719BC5910DB2659584ADC4F07F0687744B038085B76CC6336A7108738CCFD0AABE44760EC94C8DFD29009FC2DEF78455CE1920A2A5696D108734386CE04AD9")]
+internal partial class RuleSet : ICloneable {
+    private IExtensionHost ruleFactory;
+    private IExtensionLoader matcherFactory;
+    private IDictionary<string, TargetRules> rulesByType;
+
+    public RuleSet( RuleSet original ) {
+        ruleFactory = original.ruleFactory;
+        matcherFactory = original.matcherFactory;
+        rulesByType = new Dictionary<string, TargetRules>();
+        foreach ( var keyValuePair in original.rulesByType ) {
+            rulesByType[keyValuePair.Key] = (TargetRules)keyValuePair.Value.Clone();
+        }
+    }
+
+    public RuleSet( IExtensionHost ruleFactory, IExtensionLoader matcherFactory ) {
+        this.ruleFactory = ruleFactory;
+        this.matcherFactory = matcherFactory;
+        rulesByType = new Dictionary<string, TargetRules>( StringComparer.InvariantCultureIgnoreCase );
+    }
+
+    internal RuleSet( ArgumentParser parms, IExtensionHost ruleFactory, IExtensionLoader matcherFactory )
+        : this( ruleFactory, matcherFactory ) {
+        this.a( parms, 0 );
+        this.a( parms, 1 );
+    }
+
+    public void AddRule( TargetRule rule ) {
+        TargetRules rules;
+        if ( !rulesByType.TryGetValue( rule.TargetType, out rules ) ) {
+            rules = new TargetRules( rule.TargetType );
+            rulesByType[rule.TargetType] = rules;
+        }
+
+        rules.a( rule );
+    }
+
+    public IExtensionHost RuleFactory {
+        get { return ruleFactory; }
+    }
+
+    public TargetRules GetTargetRules( string targetType ) {
+        TargetRules rules;
+        rulesByType.TryGetValue( targetType, out rules );
+        return rules;
+    }
+
+    public bool Resolve( bool defaultValue, string targetType, string target, params object[] args ) {
+        TargetRules rules = this.GetTargetRules( targetType );
+        if ( rules != null ) {
+            return rules.Satisfies( defaultValue, target, args );
+        }
+
+        return defaultValue;
+    }
+
+    public bool Permits( string targetType, string target, params object[] args ) {
+        TargetRules rules = this.GetTargetRules( targetType );
+        return rules == null || rules.Matches( target, args );
+    }
+
+    public bool Allows( bool defaultValue, string targetType, string target, params object[] args ) {
+        TargetRules rules = this.GetTargetRules( targetType );
+        return rules == null || rules.b( defaultValue, target, args );
+    }
+
+    public bool Enables( bool defaultValue, string targetType, string target, params object[] args ) {
+        TargetRules rules = this.GetTargetRules( targetType );
+        if ( rules != null ) {
+            return rules.b( defaultValue, target, args );
+        }
+
+        return defaultValue;
+    }
+
+    public bool Requires( bool defaultValue, string targetType, string target, params object[] args ) {
+        TargetRules rules = this.GetTargetRules( targetType );
+        return rules != null && rules.c( defaultValue, target, args );
+    }
+
+    public bool Excludes( bool defaultValue, string targetType, string target, params object[] args ) {
+        TargetRules rules = this.GetTargetRules( targetType );
+        if ( rules != null ) {
+            return rules.c( !defaultValue, target, args );
+        }
+
+        return !defaultValue;
+    }
+
+    public object Clone() {
+        return new RuleSet( this );
+    }
+}

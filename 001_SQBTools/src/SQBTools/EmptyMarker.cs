@@ -1,0 +1,9 @@
+namespace SQBTools
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal class EmptyMarker
+    {
+    }
+}

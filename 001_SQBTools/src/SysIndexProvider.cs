@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using System.Data;
+
+internal class SysIndexProvider : IndexReaderBase {
+    private DefaultTypeInfo[] defaultTypeInfos;
+
+    private readonly IIndexSqlProvider2008 sqlProvider2008;
+
+    /// <summary>
+    /// Both SQL providers are built over the same catalogue store.
+    /// </summary>
+    public SysIndexProvider(IPageProvider pageProvider, ISchemaProvider schemaProvider, ISysTableStore sysTableStore) : this(new SystemCatalogReader(sysTableStore), new Sql2008IndexSqlProvider(sysTableStore), pageProvider, schemaProvider) {
+        context = pageProvider;
+        doc = schemaProvider;
+    }
+
+    public SysIndexProvider(IIndexSqlProvider indexSQLProvider, IIndexSqlProvider2008 indexSQLProvider2008, IPageProvider pageProvider, ISchemaProvider schemaProvider) : base(indexSQLProvider) {
+        sqlProvider2008 = indexSQLProvider2008;
+        context = pageProvider;
+        doc = schemaProvider;
+    }
+
+    protected override BiDictionary<int, int> GetRowsetColumnsMap(ulong rowsetID) {
+        BiDictionary<int, int> map = new BiDictionary<int, int>();
+        using (System.Data.IDataReader dataReader = sqlProvider2008.GetRowsetColumnsReader(rowsetID))
+        {
+            while (dataReader.Read())
+            {
+                map.Add(dataReader.GetInt32(0), dataReader.GetInt32(1));
+            }
+        }
+        return map;
+    }
+
+    /// <summary>
+    /// Only positive ordkeys are added to the map. Returns the largest ordkey seen, or 0 when there
+    /// is none.
+    /// </summary>
+    protected override int GetBaseMaxOrdKey(BiDictionary<int, int> baseOrdKeyToHobtColID, ulong baseRowsetID) {
+        int num = 0;
+        using (System.Data.IDataReader dataReader = sqlProvider2008.GetBaseMaxOrdKeyReader(baseRowsetID))
+        {
+            while (dataReader.Read())
+            {
+                int num2 = dataReader.GetInt32(0);
+                if (num2 > 0)
+                {
+                    baseOrdKeyToHobtColID.Add(num2, dataReader.GetInt32(1));
+                }
+                if (num2 > num)
+                {
+                    num = num2;
+                }
+            }
+        }
+        return num;
+    }
+
+    /// <summary>
+    /// Built once. The 256 slots are indexed by the type byte, and types absent from the table stay
+    /// null.
+    /// </summary>
+    internal DefaultTypeInfo[] DefaultTypeInfos {
+        get {
+            if (defaultTypeInfos == null)
+            {
+                defaultTypeInfos = new DefaultTypeInfo[256];
+                using (System.Data.IDataReader dataReader = sqlProvider2008.DefaultTypeInformationReader())
+                {
+                    while (dataReader.Read())
+                    {
+                        byte b = dataReader.GetByte(0);
+                        defaultTypeInfos[(int)b] = new DefaultTypeInfo();
+                        defaultTypeInfos[(int)b].Length = dataReader.GetInt16(1);
+                        defaultTypeInfos[(int)b].Precision = dataReader.GetByte(2);
+                        defaultTypeInfos[(int)b].Scale = dataReader.GetByte(3);
+                    }
+                }
+            }
+            return defaultTypeInfos;
+        }
+    }
+
+    protected override IndexRecord[] GetColumnsForIndex(ulong rowsetID, bool clusteredIndex) {
+        List<IndexRecord> list = new List<IndexRecord>(10);
+        DefaultTypeInfo[] array = DefaultTypeInfos;
+        using (System.Data.IDataReader dataReader = sqlProvider2008.GetColumnsForIndexReader(rowsetID))
+        {
+            while (dataReader.Read())
+            {
+                IndexRecord hobtColumn = sqlProvider2008.GetHobtColumn(dataReader, array);
+                // For a clustered index, records with a zero rootPage are dropped. Every record is
+                // kept otherwise.
+                if (hobtColumn.rootPage != 0 || !clusteredIndex)
+                {
+                    list.Add(hobtColumn);
+                }
+            }
+        }
+        return list.ToArray();
+    }
+}

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+
+[System.Security.Permissions.StrongNameIdentityPermission(
+     System.Security.Permissions.SecurityAction.LinkDemand,
+     PublicKey="0x00240000048000009400000006020000002400005253413100040000010001008FC10F454406BF85568F958675567383EB344EF516BEC3937AAD9239B15EDF1EB663E2501CE211AB47FB6C26554697B487E8CDA6B2D662B42146417D62AA9C74C4719BC5910DB2659584ADC4F07F0687744B038085B76CC6336A7108738CCFD0AABE44760EC94C8DFD29009FC2DEF78455CE1920A2A5696D108734386CE04AD9"
+     )]
+internal partial class TargetRules : System.ICloneable {
+    private readonly string targetType;
+    private readonly IList<TargetRule> rules;
+    private readonly IList<TargetRule> globalRules;
+    private readonly IDictionary<string, IList<TargetRule>> rulesByTarget;
+    private readonly IDictionary<string, IList<TargetRule>> globalRulesByTarget;
+
+    internal TargetRules( TargetRules original ) {
+        targetType = original.targetType;
+        rules = new List<TargetRule>( original.rules );
+        globalRules = new List<TargetRule>( original.globalRules );
+        rulesByTarget = new Dictionary<string, IList<TargetRule>>( original.rulesByTarget );
+        globalRulesByTarget = new Dictionary<string, IList<TargetRule>>( original.globalRulesByTarget );
+    }
+
+    internal TargetRules( string targetType ) {
+        this.targetType = targetType;
+        rules = new List<TargetRule>();
+        globalRules = new List<TargetRule>();
+        rulesByTarget = new Dictionary<string, IList<TargetRule>>( System.StringComparer.InvariantCultureIgnoreCase );
+        globalRulesByTarget = new Dictionary<string, IList<TargetRule>>( System.StringComparer.InvariantCultureIgnoreCase );
+    }
+
+    public int Count {
+        get { return globalRules.Count + rules.Count + rulesByTarget.Count + globalRulesByTarget.Count; }
+    }
+
+    public bool Satisfies( bool defaultValue,
+                           string target,
+                           params object[] args ) {
+        if ( !defaultValue ) {
+            return this.b( false, target, args ) && !this.c( false, target, args );
+        }
+
+        return !this.c( false, target, args );
+    }
+
+    public bool Matches( string target,
+                         params object[] args ) {
+        return this.b( true, target, args ) && !this.c( false, target, args );
+    }
+
+    public object Clone() {
+        return new TargetRules( this );
+    }
+}
