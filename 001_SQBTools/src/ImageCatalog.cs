@@ -26,9 +26,9 @@ static partial class ImageCatalog
 			_imagelist.Images.Add(Resources.ErrorOpeningFile);/* 2*/
 			_imagelist.Images.Add(Resources.NativeOlr); /* 3*/
 
-			_imagelist.Images.Add(Resources.MainFormNObjectsSelected);/* 4*/
+			_imagelist.Images.Add(Resources.MainFormNObjectsSelectedImage);/* 4*/
 			_imagelist.Images.Add(Resources.Emergency);/* 5*/
-			_imagelist.Images.Add(Resources.LocalServers);/* 6*/
+			_imagelist.Images.Add(Resources.LocalServersImage);/* 6*/
 
 			_imagelist.Images.Add(Resources.ChooseBackupFormOkCol);/* 7*/
 			_imagelist.Images.Add(Resources.FileNotABackup);/* 8*/

@@ -403,7 +403,7 @@ internal class InteractiveHelpAnchor : UserControl
     public static void ShowHelpWindow(HelpRequest request)
     {
         HelpViewerForm viewerForm = new HelpViewerForm();
-        viewerForm.SetRequest(request);
+        viewerForm.LoadRequest(request);
         // The form is shown modeless and owned by the anchor, so this method returns right away
         // and the window stays above its owner.
         viewerForm.Show((IWin32Window) request.GetOwner());

@@ -9,11 +9,7 @@ using ZalriLio.ObjectLevelRecovery.Properties;
 /// </summary>
 internal class Log
 {
-  /// <summary>
-  /// Readonly and assigned nowhere in this class, so the calls below depend on it being set before
-  /// first use.
-  /// </summary>
-  private static readonly Logger _tracer;
+  private static readonly Logger _tracer = new Logger( "Log" );
 
   public static void Trace( LogCategory type, string message )
   {

@@ -65,7 +65,7 @@ internal class LogConfiguration
 			{
 				// Written as a DWord; LoadLogLevel casts it back through int and then byte, so
 				// only the low byte survives a round trip.
-				config.SetValue("LogLevel", Log2.a(), RegistryValueKind.DWord);
+				config.SetValue("LogLevel", (int)Log2.Level, RegistryValueKind.DWord);
 				config.Close();
 			}
 		}

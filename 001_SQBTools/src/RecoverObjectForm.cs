@@ -202,7 +202,7 @@ internal class RecoverObjectForm : System.Windows.Forms.Form {
         m_linkLimits.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(LinkLimitsClicked);
         // m_iconBox
         m_iconBox.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
-        m_iconBox.Image = ZalriLio.ObjectLevelRecovery.Properties.Resources.NetworkServers;
+        m_iconBox.Image = ZalriLio.ObjectLevelRecovery.Properties.Resources.NetworkServersImage;
         m_iconBox.Location = new System.Drawing.Point(3, 7);
         m_iconBox.Name = "m_iconBox";
         m_iconBox.Size = new System.Drawing.Size(23, 27);

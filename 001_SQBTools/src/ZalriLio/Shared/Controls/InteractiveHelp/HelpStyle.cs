@@ -1,0 +1,7 @@
+namespace ZalriLio.Shared.Controls.InteractiveHelp
+{
+	internal enum HelpStyle
+	{
+		Default
+	}
+}
