@@ -1,6 +1,7 @@
     internal partial class DatabaseInfo
     {
         private string databaseName;
+        private DatabaseStatus status;
 
         /// <summary>
         /// Name and status are set through the setters, so any logic added there also applies on

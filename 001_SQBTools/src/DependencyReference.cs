@@ -5,6 +5,39 @@ internal partial class DependencyReference
 	private readonly bool hasDependencies;
 	private readonly string owner;
 	private readonly string name;
+	private readonly ObjectGroupKey groupKey;
+
+	public DependencyReference(int objectId, string owner, string name, ObjectGroupKey groupKey, bool recoverable, bool hasDependencies)
+	{
+		this.objectId = objectId;
+		this.owner = owner;
+		this.name = name;
+		this.groupKey = groupKey;
+		this.recoverable = recoverable;
+		this.hasDependencies = hasDependencies;
+	}
+
+	/// <summary>
+	/// The object's kind; objects are grouped into folders and ordered by it.
+	/// </summary>
+	public ObjectGroupKey TypeInDatabase
+	{
+		get
+		{
+			return groupKey;
+		}
+	}
+
+	/// <summary>
+	/// A recoverable object is one the restorer can script, so its schema can be previewed.
+	/// </summary>
+	public bool IsSchemaAvailable
+	{
+		get
+		{
+			return recoverable;
+		}
+	}
 
 	public ObjectGroupKey GroupKey
 	{

@@ -45,4 +45,37 @@ static partial class ImageCatalog
 	{
 		return _imagelist.Images[ObjectGroupKeyToInt(type)];
 	}
+
+	/// <summary>
+	/// The image list position of an object kind: the type codes 1 to 11 take positions 0 to 10.
+	/// </summary>
+	public static int ObjectGroupKeyToInt(ObjectGroupKey type)
+	{
+		return (int)type - 1;
+	}
+
+	public static int GetImageIndex(ObjectGroupKey type)
+	{
+		return ObjectGroupKeyToInt(type);
+	}
+
+	/// <summary>
+	/// The name of the tree folder that holds objects of this kind.
+	/// </summary>
+	public static string GetFolderName(ObjectGroupKey type)
+	{
+		switch (type)
+		{
+			case ObjectGroupKey.StoredProcedure: return "Stored Procedures";
+			case ObjectGroupKey.View: return "Views";
+			case ObjectGroupKey.UserDefinedType: return "User-Defined Types";
+			case ObjectGroupKey.Rule: return "Rules";
+			case ObjectGroupKey.Function: return "Functions";
+			case ObjectGroupKey.Default: return "Defaults";
+			case ObjectGroupKey.Table: return "Tables";
+			case ObjectGroupKey.XmlSchemaCollection: return "XML Schema Collections";
+			case ObjectGroupKey.Schema: return "Schemas";
+		}
+		return type.ToString();
+	}
 }

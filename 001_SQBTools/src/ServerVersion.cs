@@ -6,7 +6,7 @@ internal class ServerVersion : SqlVersion
   private Guid familyGuid;
 
   public ServerVersion(SqlVersion src)
-    : this(src.Major(), src.Minor(), src.Build())
+    : this(src.Major, src.Minor, src.Build)
   {
   }
 

@@ -1,0 +1,9 @@
+/// <summary>
+/// Whether a server and database choice can be used (SelectDatabaseControlBase.Validate).
+/// </summary>
+internal enum ValidationResult
+{
+	Valid,
+	MissingServerOrDatabase,
+	MissingUserName
+}
