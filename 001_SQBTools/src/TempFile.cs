@@ -115,8 +115,13 @@ internal class TempFile : IDisposable {
 
         var longPathName = new StringBuilder(1024);
         var pathSize = (uint) longPathName.Capacity;
-        if (GetShortPathName(retVal, longPathName, pathSize) > 0) {
-          retVal = longPathName.ToString();
+        try {
+          if (GetShortPathName(retVal, longPathName, pathSize) > 0) {
+            retVal = longPathName.ToString();
+          }
+        } catch (DllNotFoundException) {
+          // No kernel32 (Mono): the long name is kept.
+        } catch (EntryPointNotFoundException) {
         }
       } catch {
         retVal = null;

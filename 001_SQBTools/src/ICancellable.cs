@@ -1,0 +1,9 @@
+using System;
+
+internal interface ICancellable
+{
+    /// <summary>
+    /// Asks the object to stop; returns whether the request was taken.
+    /// </summary>
+    bool CancelOperation();
+}

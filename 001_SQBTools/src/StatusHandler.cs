@@ -1,0 +1,3 @@
+using System;
+
+internal delegate void StatusHandler(object sender, ProgressEventArgs e);
