@@ -1,0 +1,9 @@
+using System;
+
+internal static class PlatformInfo
+{
+    public static bool Is64BitOperatingSystem()
+    {
+        return Environment.Is64BitOperatingSystem;
+    }
+}
