@@ -1804,6 +1804,22 @@ internal static partial class SqlKeywords
 	/// Returns the live dictionary, not a copy; adding or removing entries through it changes
 	/// GetCategory results and any category list that has not yet been cached.
 	/// </summary>
+	/// <summary>
+	/// Every word of the map in the given category, in the map's order.
+	/// </summary>
+	private static List<string> GetKeywordsByCategory(KeywordCategory category)
+	{
+		List<string> words = new List<string>();
+		foreach (KeyValuePair<string, KeywordCategory> entry in SqlKeywords.keywordMap)
+		{
+			if (entry.Value == category)
+			{
+				words.Add(entry.Key);
+			}
+		}
+		return words;
+	}
+
 	public static IDictionary<string, KeywordCategory> GetKeywordMap()
 	{
 		return SqlKeywords.keywordMap;

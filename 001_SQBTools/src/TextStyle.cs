@@ -17,6 +17,10 @@ internal partial class TextStyle
 
 	private int borderWidth;
 
+	private TextAlignment alignment;
+
+	private TextDecoration decoration;
+
 	private EventHandler changed;
 
 	[MethodImpl(MethodImplOptions.Synchronized)]
@@ -117,7 +121,7 @@ internal partial class TextStyle
 		}
 	}
 
-	public StyleAlignment Alignment
+	public TextAlignment Alignment
 	{
 		get
 		{
@@ -130,7 +134,7 @@ internal partial class TextStyle
 		}
 	}
 
-	public StyleDecoration Decoration
+	public TextDecoration Decoration
 	{
 		get
 		{
@@ -149,6 +153,39 @@ internal partial class TextStyle
 	}
 
 	/// <summary>
+	/// Fills the bounds with the back colour and draws the edge the decoration names.
+	/// </summary>
+	private void DrawCore(PaintEventArgs e, Rectangle bounds)
+	{
+		if (!visible)
+		{
+			return;
+		}
+		using (Brush brush = new SolidBrush(backColor))
+		{
+			e.Graphics.FillRectangle(brush, bounds);
+		}
+		switch (decoration)
+		{
+		case TextDecoration.Raised:
+			ControlPaint.DrawBorder3D(e.Graphics, bounds, Border3DStyle.Raised);
+			break;
+		case TextDecoration.Sunken:
+			ControlPaint.DrawBorder3D(e.Graphics, bounds, Border3DStyle.Sunken);
+			break;
+		case TextDecoration.Etched:
+			ControlPaint.DrawBorder3D(e.Graphics, bounds, Border3DStyle.Etched);
+			break;
+		case TextDecoration.Grayed:
+			ControlPaint.DrawBorder(e.Graphics, bounds, SystemColors.GrayText, ButtonBorderStyle.Solid);
+			break;
+		default:
+			ControlPaint.DrawBorder(e.Graphics, bounds, borderColor, borderWidth, ButtonBorderStyle.Solid, borderColor, borderWidth, ButtonBorderStyle.Solid, borderColor, borderWidth, ButtonBorderStyle.Solid, borderColor, borderWidth, ButtonBorderStyle.Solid);
+			break;
+		}
+	}
+
+	/// <summary>
 	/// Each instance creates its own Font, so styles never share a font object by default.
 	/// </summary>
 	public TextStyle()
@@ -159,7 +196,7 @@ internal partial class TextStyle
 		font = new Font("Tahoma", 8.25f);
 		borderColor = SystemColors.ControlText;
 		borderWidth = 1;
-		alignment = StyleAlignment.Center;
-		decoration = StyleDecoration.Flat;
+		alignment = TextAlignment.Center;
+		decoration = TextDecoration.Flat;
 	}
 }

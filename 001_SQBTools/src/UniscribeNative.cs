@@ -226,3 +226,89 @@ internal sealed partial class UniscribeNative
 	[DllImport("usp10.dll")]
 	internal static extern int ScriptLayout(int runCount, byte[] levels, IntPtr visualToLogical, [Out] int[] logicalToVisual);
 }
+
+internal sealed partial class UniscribeNative
+{
+	/// <summary>
+	/// ETO_OPAQUE and ETO_CLIPPED.
+	/// </summary>
+	[Flags]
+	internal enum TextOutOptions
+	{
+		Opaque = 2,
+		Clipped = 4
+	}
+
+	/// <summary>
+	/// The HRESULT of a Uniscribe call; S_OK is success.
+	/// </summary>
+	internal enum ScriptResult
+	{
+		Ok = 0
+	}
+
+	internal enum BackgroundMode
+	{
+		Transparent = 1,
+		Opaque = 2
+	}
+
+	/// <summary>
+	/// SIC_COMPLEX for ScriptIsComplex.
+	/// </summary>
+	[Flags]
+	internal enum ComplexFlags
+	{
+		Complex = 1
+	}
+
+	/// <summary>
+	/// SSA_TAB, SSA_FALLBACK, SSA_GLYPHS and SSA_LINK for ScriptStringAnalyse.
+	/// </summary>
+	[Flags]
+	internal enum StringAnalyseFlags
+	{
+		Tab = 0x2,
+		Fallback = 0x20,
+		Glyphs = 0x80,
+		Link = 0x1000
+	}
+
+	/// <summary>
+	/// SCRIPT_ANALYSIS: the eScript/fRTL/... bit fields in one WORD, then the SCRIPT_STATE.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	internal struct ScriptAnalysis
+	{
+		public ushort Flags;
+
+		public ScriptState State;
+	}
+
+	/// <summary>
+	/// SCRIPT_STATE: uBidiLevel and the override flags in one WORD.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	internal struct ScriptState
+	{
+		public ushort Flags;
+	}
+
+	/// <summary>
+	/// SCRIPT_CONTROL: uDefaultLanguage and the flags in one DWORD.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	internal struct ScriptControl
+	{
+		public uint Flags;
+	}
+
+	/// <summary>
+	/// SCRIPT_LOGATTR: the break flags in one BYTE.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	internal struct ScriptLogAttr
+	{
+		public byte Flags;
+	}
+}

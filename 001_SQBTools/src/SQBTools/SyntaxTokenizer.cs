@@ -393,7 +393,46 @@ namespace SQBTools
 
         public System.Collections.Generic.IEnumerator<ColoredToken> GetEnumerator()
         {
-            return this.NextToken();
+            return this.ReadTokens();
+        }
+
+        /// <summary>
+        /// Yields every token up to the end, whitespace and comments included, so the texts join
+        /// back into the source; each token takes the colour of its kind.
+        /// </summary>
+        private System.Collections.Generic.IEnumerator<ColoredToken> ReadTokens()
+        {
+            bufferedSource.BufferingEnabled = true;
+            bufferedSource.ClearWord();
+            KeywordCategory category;
+            while ((category = NextToken()) != KeywordCategory.End)
+            {
+                yield return new ColoredToken(bufferedSource.CurrentWord, GetColor(category));
+                bufferedSource.ClearWord();
+            }
+        }
+
+        private static System.Drawing.Color GetColor(KeywordCategory category)
+        {
+            switch (category)
+            {
+            case KeywordCategory.Keyword:
+                return System.Drawing.Color.Blue;
+            case KeywordCategory.Function:
+                return System.Drawing.Color.Magenta;
+            case KeywordCategory.SystemProcedure:
+                return System.Drawing.Color.DarkRed;
+            case KeywordCategory.SystemTable:
+                return System.Drawing.Color.Green;
+            case KeywordCategory.Operator:
+                return System.Drawing.Color.Gray;
+            case KeywordCategory.Comment:
+                return System.Drawing.Color.DarkGreen;
+            case KeywordCategory.Quote:
+                return System.Drawing.Color.Red;
+            default:
+                return System.Drawing.Color.Black;
+            }
         }
     }
 }

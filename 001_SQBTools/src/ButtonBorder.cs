@@ -1,0 +1,6 @@
+using System;
+
+internal enum ButtonBorder
+{
+	None
+}

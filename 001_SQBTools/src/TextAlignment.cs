@@ -1,0 +1,8 @@
+using System;
+
+internal enum TextAlignment
+{
+    Left,
+    Center,
+    Right
+}
