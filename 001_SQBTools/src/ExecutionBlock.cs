@@ -304,7 +304,7 @@ class ExecutionBlock : ConnectionBase, IExecutionBlock
     /// <param name="extraCRLF"></param>
     private void AddBatch(string batch, bool repeating, bool marker, bool extraCRLF)
     {
-        AssertOpen();
+        AssertObjectNotDisposed();
 
         if (!m_ScriptOpen)
         {
@@ -398,7 +398,7 @@ class ExecutionBlock : ConnectionBase, IExecutionBlock
     /// <param name="extraCRLF"></param>
     public void WriteBatchMarker(bool extraCRLF)
     {
-        AssertOpen();
+        AssertObjectNotDisposed();
 
         // A marker is written only if a batch was added since the last one, so repeated calls
         // never produce two "GO" markers in a row.
@@ -418,7 +418,7 @@ class ExecutionBlock : ConnectionBase, IExecutionBlock
 	/// <returns>The line, or null if the index is out of range</returns>
 	public LineEntry GetLine(long index)
 	{
-        AssertOpen();
+        AssertObjectNotDisposed();
 
 		// Reading closes the write side for good. After the first GetLine or GetStatement, any
 		// later AddBatch throws InvalidOperationException.
@@ -454,7 +454,7 @@ class ExecutionBlock : ConnectionBase, IExecutionBlock
 	/// <returns>The SQL batch</returns>
 	public SqlBatch GetStatement(long index)
 	{
-        AssertOpen();
+        AssertObjectNotDisposed();
 
 		CompleteWrite();
 
@@ -489,7 +489,7 @@ class ExecutionBlock : ConnectionBase, IExecutionBlock
 
 	public Stream GetTextStream()
 	{
-        AssertOpen();
+        AssertObjectNotDisposed();
 		CompleteWrite();
         // FileShare.ReadWrite is needed here because the block's own read stream on the same file
         // is still open with FileShare.Read.
@@ -508,7 +508,7 @@ class ExecutionBlock : ConnectionBase, IExecutionBlock
 	/// <returns>A <see cref="String"/> with the entire contents of the <see cref="ExecutionBlock"/>, or null while still writing</returns>
 	public string ReadAllText()
 	{
-        AssertOpen();
+        AssertObjectNotDisposed();
 
 		// While the block is still being written this returns null rather than completing the
 		// write. Call CompleteWrite first to get text.
@@ -531,7 +531,7 @@ class ExecutionBlock : ConnectionBase, IExecutionBlock
 	/// </summary>
 	public void CompleteWrite()
 	{
-        AssertOpen();
+        AssertObjectNotDisposed();
 
         if (!m_ScriptOpen)
             return;

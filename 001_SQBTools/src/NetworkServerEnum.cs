@@ -53,7 +53,18 @@ internal static class NetworkServerEnum
     return servers;
   }
 
-  internal static List<string> GetNetworkServers() => NetworkServerEnum.GetServers(NetworkServerEnum.ServerTypeFlags.SqlServer);
+  internal static List<string> GetNetworkServers()
+  {
+    try
+    {
+      return NetworkServerEnum.GetServers(NetworkServerEnum.ServerTypeFlags.SqlServer);
+    }
+    catch (DllNotFoundException)
+    {
+      // netapi32 exists only on Windows; elsewhere this source lists no servers.
+      return new List<string>();
+    }
+  }
 
   internal enum ServerTypeFlags : uint
   {

@@ -147,7 +147,9 @@ internal static class ServerBrowser
     ServerBrowser.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
     IPEndPoint localEP = new IPEndPoint(IPAddress.Any, 0);
     ServerBrowser.socket.Bind((EndPoint) localEP);
-    IPEndPoint remoteEP = new IPEndPoint(IPAddress.Parse("255.255.255.255"), 1434);
+    // The setting ServerBrowserAddress can point the query at one machine instead of the whole
+    // network.
+    IPEndPoint remoteEP = new IPEndPoint(IPAddress.Parse(System.Configuration.ConfigurationManager.AppSettings["ServerBrowserAddress"] ?? "255.255.255.255"), 1434);
     // Receive is posted before the send so that early replies are not lost.
     ServerBrowser.socket.BeginReceiveFrom(ServerBrowser.receiveBuffer, 0, ServerBrowser.receiveBuffer.Length, SocketFlags.None, ref ServerBrowser.receiveEndPoint, new AsyncCallback(ServerBrowser.OnReceive), (object) null);
     try
