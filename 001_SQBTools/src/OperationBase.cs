@@ -6,7 +6,7 @@ using System;
 /// </summary>
 internal interface OperationBase
 {
-    StatusHandler Status { get; }
+    StatusHandler Status { get; set; }
 
     void CancelOperation();
 }

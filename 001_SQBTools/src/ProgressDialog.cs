@@ -159,8 +159,8 @@ internal partial class ProgressDialog : Form, IDialogOptions, ICancellable
     /// </summary>
     private void OnWorkerProgress(object sender, ProgressEventArgs args)
     {
-        int newPercentage = args.Percentage();
-        string newMessage = args.Message();
+        int newPercentage = args.Percentage;
+        string newMessage = args.Message;
         bool changed = false;
 
         if (newPercentage != -1 && newPercentage != pendingPercentage)
@@ -215,8 +215,8 @@ internal partial class ProgressDialog : Form, IDialogOptions, ICancellable
     /// </summary>
     private void UpdateProgress(object sender, ProgressEventArgs args)
     {
-        string message = args.Message();
-        int percent = args.Percentage();
+        string message = args.Message;
+        int percent = args.Percentage;
 
         if (message != null)
         {
@@ -946,10 +946,18 @@ internal partial class ProgressDialog : Form, IDialogOptions, ICancellable
         NativeMessage msg = new NativeMessage();
         // Removes and dispatches only message 0x0f (WM_PAINT); 0x0001 is PM_REMOVE. Other input
         // stays queued.
-        while (PeekMessage(ref msg, 0, 0x0f, 0x0f, 0x0001))
+        try
         {
-            TranslateMessage(ref msg);
-            DispatchMessage(ref msg);
+            while (PeekMessage(ref msg, 0, 0x0f, 0x0f, 0x0001))
+            {
+                TranslateMessage(ref msg);
+                DispatchMessage(ref msg);
+            }
+        }
+        catch (TypeLoadException)
+        {
+            // No user32 (Mono off Windows): paint the pending regions through WinForms.
+            Update();
         }
     }
 
@@ -1121,4 +1129,192 @@ internal partial class ProgressDialog : Form, IDialogOptions, ICancellable
         dlgProgress.SetAbortedMessage(title);
         dlgProgress.SetAbortedDetails(details);
     }
+
+    #region Worker thread and dialog state
+
+    private delegate void StringUpdateHandler(int taskIndex, TaskStatusInfo status);
+    private delegate void StateChangeHandler(TaskState state);
+
+    /// <summary>
+    /// The state of the run; written under the worker thread's lock once the worker exists.
+    /// </summary>
+    private TaskState hrState = TaskState.Ready;
+
+    /// <summary>
+    /// Set when the user cancels or closes while the tasks run, so the dialog closes once the
+    /// worker has stopped.
+    /// </summary>
+    private bool exitRequested;
+
+    /// <summary>
+    /// Runs the tasks in order on the worker thread. A task that throws ends the run as E_FAIL and
+    /// a cancelled one as E_ABORT; the tasks after it do not run.
+    /// </summary>
+    private void RunWorkerThread()
+    {
+        TaskState result = TaskState.S_OK;
+        for (int i = 0; i < tasks.Length; i++)
+        {
+            lock (threadReference)
+            {
+                if (hrState == TaskState.Cancelling)
+                {
+                    result = TaskState.E_ABORT;
+                    break;
+                }
+                startedTask = i;
+            }
+            try
+            {
+                // The row shows Running from the moment the task starts.
+                TaskProcessStarting();
+                tasks[i].Run(new StatusHandler(OnWorkerProgress));
+            }
+            catch (Exception ex)
+            {
+                OnWorkerThreadException(this, new WorkerThreadExceptionArgs(ex));
+                result = TaskState.E_FAIL;
+                break;
+            }
+            if (tasks[i].GetStatus() == TaskStatusInfo.Cancelled)
+            {
+                result = TaskState.E_ABORT;
+                break;
+            }
+            TaskProcessFinished();
+        }
+        RechangeoverDialog(result);
+        OnWorkerThreadFinishedEvent(this, new WorkerThreadFinishedArgs(result));
+    }
+
+    private void TaskProcessStarting()
+    {
+        if (dialogState == DialogState.Shown)
+        {
+            BeginInvoke(new StringUpdateHandler(OnTaskProcessStarted), new object[] {startedTask, TaskStatusInfo.Running});
+        }
+    }
+
+    /// <summary>
+    /// Runs on the UI thread: records the state and sets the buttons, header and bar to match.
+    /// </summary>
+    private void DialogStateChanging(TaskState state)
+    {
+        if (threadReference != null)
+        {
+            lock (threadReference)
+            {
+                hrState = state;
+            }
+        }
+        else
+        {
+            hrState = state;
+        }
+
+        switch (state)
+        {
+            case TaskState.Ready:
+            case TaskState.S_FALSE:
+                m_uiAutoCloseExplanation.Text = subtitle;
+                SetProgressBarState(true, false);
+                break;
+            case TaskState.Cancelling:
+                SetProgressBarState(false, false);
+                break;
+            case TaskState.S_OK:
+                m_uiAutoCloseExplanation.Text = finishedMessage;
+                SetPercentage(100);
+                dlgProgress.Percentage = 100;
+                dlgProgress.SetToolTip(null);
+                SetProgressBarState(false, true);
+                if (autoFinish)
+                {
+                    StartAutoCloseTimer();
+                }
+                break;
+            case TaskState.E_FAIL:
+            case TaskState.E_ABORT:
+                m_uiAutoCloseExplanation.Text = abortMessage;
+                dlgProgress.SetAbortedDetails(abortDetails);
+                SetProgressBarState(false, true);
+                if (state == TaskState.E_ABORT && exitRequested)
+                {
+                    DialogResult = DialogResult.Cancel;
+                    Close();
+                }
+                break;
+        }
+    }
+
+    private void SetPercentage(int value)
+    {
+        percentage = value;
+        Text = string.Format("{0}% - {1}", value, title);
+    }
+
+    /// <summary>
+    /// Asks the running task to stop; does nothing once the tasks have ended.
+    /// </summary>
+    private void OnExit()
+    {
+        if (threadReference == null)
+        {
+            return;
+        }
+        ITask task;
+        lock (threadReference)
+        {
+            if (hrState != TaskState.S_FALSE)
+            {
+                return;
+            }
+            hrState = TaskState.Cancelling;
+            exitRequested = true;
+            task = startedTask >= 0 ? tasks[startedTask] : null;
+        }
+        if (!InvokeRequired)
+        {
+            SetProgressBarState(false, false);
+        }
+        if (task != null)
+        {
+            ((ICancellable)task).CancelOperation();
+        }
+    }
+
+    /// <summary>
+    /// The dialog stays open while the tasks run or are being cancelled.
+    /// </summary>
+    private bool CheckCanExit()
+    {
+        TaskState state = StateOfTasks;
+        return state != TaskState.S_FALSE && state != TaskState.Cancelling;
+    }
+
+    /// <summary>
+    /// Shows the dialog modally (the tasks start when it loads) and gives the result the tasks
+    /// ended with: OK when all succeeded, Abort when one failed, Cancel otherwise.
+    /// </summary>
+    public DialogResult RunDialog(IWin32Window owner)
+    {
+        if (owner == null)
+        {
+            ShowDialog();
+        }
+        else
+        {
+            ShowDialog(owner);
+        }
+        switch (StateOfTasks)
+        {
+            case TaskState.S_OK:
+                return DialogResult.OK;
+            case TaskState.E_FAIL:
+                return DialogResult.Abort;
+        }
+        return DialogResult.Cancel;
+    }
+
+    #endregion Worker thread and dialog state
 }

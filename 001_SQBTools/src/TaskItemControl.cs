@@ -157,4 +157,39 @@ internal partial class TaskItemControl : UserControl
         }
         base.Dispose (disposing);
     }
+
+    /// <summary>
+    /// Shows the task's title in bold with the running image while it runs, and in the regular
+    /// font with its state's image otherwise.
+    /// </summary>
+    internal void SetStatus(TaskStatusInfo status)
+    {
+        if (task != null)
+        {
+            taskLabel.Text = task.Name;
+            if (status == TaskStatusInfo.Waiting && string.IsNullOrEmpty(progressText.Text))
+            {
+                SetDetailText(task.Description);
+            }
+        }
+        taskLabel.Font = status == TaskStatusInfo.Running ? SelectedFont : NormalFont;
+        switch (status)
+        {
+            case TaskStatusInfo.Running:
+                stateIcon.Image = GetImage(TaskImage.Running);
+                break;
+            case TaskStatusInfo.Succeeded:
+                stateIcon.Image = GetImage(TaskImage.Ok);
+                break;
+            case TaskStatusInfo.Failed:
+                stateIcon.Image = GetImage(TaskImage.Abort);
+                break;
+            case TaskStatusInfo.Cancelled:
+                stateIcon.Image = GetImage(TaskImage.Cancel);
+                break;
+            default:
+                stateIcon.Image = GetImage(TaskImage.Dot);
+                break;
+        }
+    }
 }

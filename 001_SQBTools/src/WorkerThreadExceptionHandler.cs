@@ -1,0 +1,1 @@
+internal delegate void WorkerThreadExceptionHandler(object sender, WorkerThreadExceptionArgs e);

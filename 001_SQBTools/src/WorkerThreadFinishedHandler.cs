@@ -1,0 +1,1 @@
+internal delegate void WorkerThreadFinishedHandler(object sender, WorkerThreadFinishedArgs e);
