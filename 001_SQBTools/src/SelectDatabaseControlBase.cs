@@ -32,6 +32,42 @@ using ZalriLio.ObjectLevelRecovery.Properties;
             public string user;
             public string pass;
 
+            /// <summary>
+            /// Runs on a pool thread: reads the server's databases and hands the list, headed by
+            /// the refresh entry, to the GUI thread; a failure hands over the refresh entry alone
+            /// with the error.
+            /// </summary>
+            public void ThreadClbck(object state)
+            {
+                List<object> databases = new List<object>();
+                databases.Add(refresh);
+                try
+                {
+                    List<string> names = new List<string>();
+                    foreach (DatabaseInfo database in ServerDiscovery.GetDatabases(serverName, useIntSec, user, pass, Request.forceRefresh))
+                    {
+                        databases.Add(new ImageListItem(database.GetDatabaseName(), database, 0));
+                        names.Add(database.GetDatabaseName());
+                    }
+                    DatabaseListUpdate update = new DatabaseListUpdate();
+                    update.Worker = this;
+                    update.Request = Request;
+                    update.Databases = databases;
+                    Request.Owner.SyncControlOnGuiThread(update.UpdateDatabaseList);
+                    Request.Owner.databasesDisplayed = names.ToArray();
+                }
+                catch (Exception e)
+                {
+                    Log.Info(e, "Exception listing databases");
+                    DatabaseListErrorUpdate update = new DatabaseListErrorUpdate();
+                    update.Worker = this;
+                    update.Request = Request;
+                    update.Error = e;
+                    update.Databases = databases;
+                    Request.Owner.SyncControlOnGuiThread(update.ReportDatabaseError);
+                }
+            }
+
             private void NotifyServersRefreshed()
             {
                 // Calls the owner's handler field without a null check, so it throws if no
@@ -496,6 +532,18 @@ using ZalriLio.ObjectLevelRecovery.Properties;
 		}
 
 		#region Database
+		/// <summary>
+		/// The chosen or typed database name; null while the refresh entry is chosen.
+		/// </summary>
+		public String GetDatabaseName()
+		{
+			if (DatabaseComboBox.SelectedItem is RefreshItem)
+			{
+				return null;
+			}
+			return DatabaseComboBox.Text.Trim();
+		}
+
 		public void SetDatabaseName(String value)
 		{
 			DatabaseComboBox.Text = value;

@@ -196,7 +196,7 @@ internal class ServerConnection : ConnectionBase
     }
     // Reads the family GUID only for level 8. DBCC output goes to the client only while trace flag
     // 3604 is on, so the order TRACEON, DBINFO, TRACEOFF matters.
-    if (((SqlVersion) this.compatibilityVersion).Major() == 8)
+    if (((SqlVersion) this.compatibilityVersion).Major == 8)
     {
       try
       {
