@@ -41,4 +41,31 @@ internal partial class ObjectGridModel : GridDataSource2 {
         FireDataChanged();
     }
     #endregion
+    //---------------------------------------------
+    /// <summary>
+    /// Column 0 is the object's qualified name, 1 its kind, 2 whether it depends on other objects.
+    /// </summary>
+    private static object GetColumnValue(DependencyReference obj, int colInx) {
+        switch (colInx) {
+            case 0:
+                return obj.QualifiedName;
+            case 1:
+                return ImageCatalog.GetFolderName(obj.TypeInDatabase);
+            case 2:
+                return obj.HasDependencies ? "Depends on other objects" : string.Empty;
+        }
+        return null;
+    }
+    //---------------------------------------------
+    public override string GetColumnName(int colInx) {
+        switch (colInx) {
+            case 0:
+                return "Object";
+            case 1:
+                return "Type";
+            case 2:
+                return "Dependencies";
+        }
+        return string.Empty;
+    }
 }
