@@ -302,7 +302,7 @@ internal partial class TaskRunner : ConnectionBase, IDialogOptions, ICancellable
     /// progress bar.</param>
     private void UpdateProgress(object sender, ProgressEventArgs e)
     {
-        int num = e.Progress;
+        int num = e.Percentage;
         string text = e.Message;
         bool flag = false;
         // A progress of -1 leaves the progress unchanged and a null message leaves the label
@@ -334,7 +334,7 @@ internal partial class TaskRunner : ConnectionBase, IDialogOptions, ICancellable
     protected virtual void TaskUpdateProgressBarPrivate(object sender, ProgressEventArgs e)
     {
         mCaptionDuringWork = e.Message;
-        mDisplayedProgress = e.Progress;
+        mDisplayedProgress = e.Percentage;
     }
 
     /// <summary>
@@ -345,7 +345,7 @@ internal partial class TaskRunner : ConnectionBase, IDialogOptions, ICancellable
     protected virtual void TaskUpdateTaskName(object sender, ProgressEventArgs e)
     {
         mCurrentTaskName = e.Message;
-        mDisplayedTaskId = e.Progress;
+        mDisplayedTaskId = e.Percentage;
     }
 
     /// <summary>
@@ -459,5 +459,83 @@ internal partial class TaskRunner : ConnectionBase, IDialogOptions, ICancellable
                 result = -1;
         }
         return result;
+    }
+
+    /// <summary>
+    /// The state of the run; read and written under the worker thread's lock once it exists.
+    /// </summary>
+    private TaskState mState = TaskState.Ready;
+
+    /// <summary>
+    /// True when no worker thread is running tasks.
+    /// </summary>
+    public bool IsIdle()
+    {
+        Thread worker = mThreadWorker;
+        return worker == null || !worker.IsAlive;
+    }
+
+    /// <summary>
+    /// Runs the tasks on a new worker thread; when BlockOnRun is set, returns once they have ended.
+    /// </summary>
+    public void Run()
+    {
+        mThreadWorker = new Thread(new ThreadStart(RunTasks));
+        mThreadWorker.Name = "TaskRunner";
+        mState = TaskState.S_FALSE;
+        mThreadWorker.Start();
+        if (BlockOnRun)
+        {
+            Block();
+        }
+    }
+
+    /// <summary>
+    /// Runs the tasks in order. A task that throws ends the run as E_FAIL (the exception goes to
+    /// OnWorkerThreadException) and a cancelled one as E_ABORT.
+    /// </summary>
+    private void RunTasks()
+    {
+        TaskState result = TaskState.S_OK;
+        try
+        {
+            for (int i = 0; i < mTasks.Length; i++)
+            {
+                lock (mThreadWorker)
+                {
+                    if (mState == TaskState.Cancelling)
+                    {
+                        result = TaskState.E_ABORT;
+                        break;
+                    }
+                }
+                StartTask(i);
+                OutputTaskName(mTasks[i].Name);
+                try
+                {
+                    mTasks[i].Run(new StatusHandler(UpdateProgress));
+                }
+                catch (Exception ex)
+                {
+                    result = TaskState.E_FAIL;
+                    OnWorkerThreadException(this, new WorkerThreadExceptionArgs(ex));
+                    break;
+                }
+                if (mTasks[i].GetStatus() == TaskStatusInfo.Cancelled)
+                {
+                    result = TaskState.E_ABORT;
+                    break;
+                }
+            }
+        }
+        finally
+        {
+            lock (mThreadWorker)
+            {
+                mCurrentTaskId = mTasks.Length;
+                mState = result;
+            }
+            OnWorkerThreadFinished(this, new WorkerThreadFinishedArgs(result));
+        }
     }
 }
