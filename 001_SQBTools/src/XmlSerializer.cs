@@ -95,8 +95,8 @@ internal class XmlSerializer : DataFormatter {
     var typeArgs = new TypeNameEventArgs(type);
     if (serializing != null) serializing(this, typeArgs);
 
-    if (!typeArgs.IsHandled) typeArgs.Value = binder.ResolveType(type);
-    return typeArgs.Value;
+    if (!typeArgs.IsHandled) typeArgs.Name = binder.ResolveType(type);
+    return typeArgs.Name;
   }
 
 
