@@ -251,18 +251,6 @@ namespace SQBConverterGUI
 
   enum FileStatus { Pending, Success, Invalid, Error };
 
-  interface ITableModel
-  {
-    int GetColumnCount();
-    string GetColumnDescription(int colInx,ref TableColumnDescription type);
-    int GetRowCount();
-    object GetValueForCell(int col, int row);
-    Image GetImageForCell(int col, int row);
-    void SetSortColumn(int col, bool ascending);
-
-    event RowCountChangedHandler RowCountChanged;
-  }
-
   delegate void RowCountChangedHandler();
 
   enum TableColumnType { Text, IconText, Image, CheckBox, Button, ComboBox, HyperLink, Custom}

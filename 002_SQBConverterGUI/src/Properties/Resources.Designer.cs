@@ -137,7 +137,7 @@ namespace SQBConverterGUI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Successfully converted {0} of {1} {2}.
+        ///   Looks up a localized string similar to Successfully converted {0} of {1} files.
         /// </summary>
         internal static string SuccessfullyConvertedNOfXFiles {
             get {
