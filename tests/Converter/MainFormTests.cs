@@ -80,7 +80,7 @@ namespace Tests.Converter
             string path = kind == "encrypted" ? m_files.Write("e.sqb", "SSBF", "SSBF", 0, 1)
                 : kind == "future" ? m_files.Write("f.sqb", "SSBF", "SSBF", 61)
                 : kind == "invalid" ? m_files.Write("i.sqb", "SSBF", "SSBF", 0, 0, 100)
-                : kind == "missing" ? m_files.Folder + "/m.sqb"
+                : kind == "missing" ? System.IO.Path.Combine(m_files.Folder, "m.sqb")
                 : Valid("v.sqb");
             using (kind == "locked" ? new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None) : null)
                 Add(path);
