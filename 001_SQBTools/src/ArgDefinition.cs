@@ -84,7 +84,26 @@ internal sealed class ArgDefinition : DefinitionBase {
 
     internal string Name {
         get {
+            return Message;
+        }
+    }
+
+    /// <summary>
+    /// The name of the spec file that defines this argument; two definitions from the same file
+    /// are duplicates, one from each file is an override.
+    /// </summary>
+    internal string IsDefinedInSpecFile {
+        get {
             return _cmdLineSpecName;
+        }
+    }
+
+    /// <summary>
+    /// False hides the argument from the help; "visible" is true when absent.
+    /// </summary>
+    public bool Visible {
+        get {
+            return GetBoolAttribute("visible", true);
         }
     }
 

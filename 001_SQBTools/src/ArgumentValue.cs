@@ -5,6 +5,7 @@ internal partial class ArgumentValue {
     private object subTarget;
     private string argumentValue;
     private int rank;
+    private ValueKind ctx;
 
     public ArgumentValue( ValueKind type, string val ) : this( null, type, val ) {
     }

@@ -57,16 +57,16 @@ internal static class CommandLineParser {
         bool inErrorHandler = false;
         try {
 
-            CommandLineSpec spec = new CommandLineSpec(specificationStream, emitErrorMessages, helpFollowsArguments);
+            CommandLineSpec spec = new CommandLineSpec(specificationStream);
 
             try {
                 // With no arguments, fail early only when the spec declares minimum requirements.
                 // Otherwise the parser still runs so that defaults and required checks apply.
                 if (null == args || args.Length == 0) {
-                    if (spec.CommandLineInterogatesMinimumRequirements) {
+                    if (spec.IsRequireOneOfDefined) {
                         spec.PrintProductTitleLineToConsole(false);
                         ProcessExitCode.SetExitCode(ExitCode.InvalidCommandLine);
-                        throw new CommandLineException2(string.Format(Strings.ERR_MISSINGREQUIRED, TextFormatter.Join<string>(spec.MinimumRequirements, ", ")));
+                        throw new CommandLineException2(string.Format(Strings.ERR_MISSINGREQUIRED, TextFormatter.Join<string>(spec.RequiredWithoutExclusionArgs, ", ")));
                     }
                 }
 
@@ -115,7 +115,7 @@ internal static class CommandLineParser {
                 if(!inErrorHandler) {
                     spec.PrintProductTitleLineToConsole(false);
                 }
-                Log3.Write(TextFormatter.GetWrappingText(e.Message, ConsoleModeSettings.Columns, 0) + System.Environment.NewLine + TextFormatter.GetWrappingText(string.Format(Strings.PROMPT_MOREINFO, spec.Command), ConsoleModeSettings.Columns, 0), e, 0);
+                Log3.Write(TextFormatter.Wrap(e.Message, ConsoleModeSettings.Columns, 0) + System.Environment.NewLine + TextFormatter.Wrap(string.Format(Strings.PROMPT_MOREINFO, spec.Command), ConsoleModeSettings.Columns, 0), e, 0);
                 ProcessExitCode.SetExitCode(ExitCode.InvalidCommandLine);
                 return null;
             }

@@ -322,7 +322,7 @@ internal class ConsoleKeyMonitor : ConnectionBase
     /// </summary>
     internal bool HasPendingCancelKey()
     {
-        CheckDisposed();
+        AssertObjectNotDisposed();
 
         InputRecord[] inputBuffer_ = new InputRecord[1000];
         uint nEvents;

@@ -38,6 +38,14 @@ using ZalriLio.Shared.Utils.CommandLine;
 			}
 		}
 		
+		/// <summary>
+		/// The help text of an exit code or an enumeration value: the element's trimmed text.
+		/// </summary>
+		internal string HelpText
+		{
+			get { return InnerText; }
+		}
+
 		internal string InnerText
 		{
 			get	

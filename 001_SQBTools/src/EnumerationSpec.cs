@@ -41,7 +41,7 @@ internal sealed class EnumerationSpec: DefinitionBase
                     // set yet, and then throws.
                     if (mValues.ContainsKey(enumVal.GetName()))
                     {
-                        ProcessExitCode.SetExitCode(ExitCodeValue.FatalV2ConfigProblem);
+                        ProcessExitCode.SetExitCode(ExitCode.FatalV2ConfigProblem);
                         throw new MetaDefinitionException(
                           string.Format(ArgDefinitionStrings.ERR_DUPLICATIONENUMVALUEALIAS,
                               enumVal.GetName(), this.GetName()));
@@ -55,7 +55,7 @@ internal sealed class EnumerationSpec: DefinitionBase
                     {
                         if (mValues.ContainsKey(enumVal.GetAlias()))
                         {
-                            ProcessExitCode.SetExitCode(ExitCodeValue.FatalV2ConfigProblem);
+                            ProcessExitCode.SetExitCode(ExitCode.FatalV2ConfigProblem);
                             throw new MetaDefinitionException(
                                 string.Format(ArgDefinitionStrings.ERR_DUPLICATIONENUMVALUEALIAS,
                                     enumVal.GetAlias(), this.GetName()));
@@ -68,7 +68,7 @@ internal sealed class EnumerationSpec: DefinitionBase
                     {
                         if (mValues.ContainsKey(extraUndocumentedValue))
                         {
-                            ProcessExitCode.SetExitCode(ExitCodeValue.FatalV2ConfigProblem);
+                            ProcessExitCode.SetExitCode(ExitCode.FatalV2ConfigProblem);
                             throw new MetaDefinitionException(
                                 string.Format(ArgDefinitionStrings.ERR_DUPLICATIONENUMVALUEALIAS,
                                     extraUndocumentedValue, this.GetName()));

@@ -31,7 +31,7 @@ internal class ExitCodeSpec: DefinitionBase, System.IComparable<ExitCodeSpec>
     {
         // For value 3 the line starts "    3 - " (padded to 5), and the help text is wrapped to
         // the console width with an indent of 8.
-        get { return Value.ToString().PadLeft(5, ' ') + " - " + TextFormatter.WrapText(HelpText, ConsoleModeSettings.Columns, 8).Trim(); }
+        get { return Value.ToString().PadLeft(5, ' ') + " - " + TextFormatter.Wrap(HelpText, ConsoleModeSettings.Columns, 8).Trim(); }
     }
 
     public override string ToString()

@@ -138,11 +138,11 @@ using System.IO;
 			
 			// Exit codes are listed only in the extended help mode, and only if the spec defines
 			// any.
-			if (CommandLineParser.IsModeTwo() && Spec.ExitCodes.Count > 0)
+			if (CommandLineParser.IsModeTwo && Spec.ExitCodeDefinitions.Count > 0)
 			{
 				PrintExitCodesHeading();
 				
-				foreach (ExitCodeSpec info in Spec.ExitCodes)
+				foreach (ExitCodeSpec info in Spec.ExitCodeDefinitions)
 					PrintExitCode(info);
 					
 				PrintExitCodesFooter();
@@ -155,7 +155,7 @@ using System.IO;
 			List<ArgDefinition> deprecateds = new List<ArgDefinition>();
 			// Hidden arguments are skipped entirely. Deprecated ones are collected so they are
 			// printed after all current options, under their own heading.
-			foreach(ArgDefinition arg in Spec.Arguments)
+			foreach(ArgDefinition arg in Spec.ArgDefinitionsInOrder)
 			{
 				if (!arg.Visible)
 					continue;
@@ -167,7 +167,7 @@ using System.IO;
 			}
 
 			// if we're supposed to show the deprecateds, do so
-			if (CommandLineParser.IsModeTwo() && deprecateds.Count > 0)
+			if (CommandLineParser.IsModeTwo && deprecateds.Count > 0)
 			{
 				PrintDeprecatedHeader();
 
@@ -187,30 +187,30 @@ using System.IO;
 			PrintArgumentDescription(arg);
 
 			// outside the extended help mode, ignore the definition of the possible values to choose from
-			if (!CommandLineParser.IsModeTwo())
+			if (!CommandLineParser.IsModeTwo)
 				return;
 
 			// Enumeration values are shown only for ENUM arguments and for the ENUM parts of a
 			// composite argument; other kinds print only the name and description.
-			switch(arg.SubType)
+			switch(arg.Type)
 			{
-				case ArgumentKind.ENUM:
+				case ArgumentKind.Enum:
 					// A plain enum argument passes a null SubTypeSpec, so
 					// PrintEnumerationValuesHeader must accept null.
-					PrintEnumerationValues(	arg.SubTypeName, null);
+					PrintEnumerationValues(	arg.RefName, null);
 					return;
 
-				case ArgumentKind.COMPOSITE:
+				case ArgumentKind.Compound:
 				{
-					CompoundArgumentDefinition compositeArg = arg.SubTypeCompositeArg;
+					CompoundArgumentDefinition compositeArg = arg.CompoundSpecification;
 					
 					// Each ENUM child of a composite gets its own header and footer block.
-					for(int i = 0, n = compositeArg.Count; i < n; i++)
+					for(int i = 0, n = compositeArg.SubTypeCount; i < n; i++)
 					{
 						SubTypeSpec child = compositeArg.GetSubType(i);
 		
-						if(child.SubType == ArgumentKind.ENUM)
-							PrintEnumerationValues(child.SubTypeName, child);
+						if(child.Kind == ArgumentKind.Enum)
+							PrintEnumerationValues(child.Ref, child);
 					}
 					break;
 				}
@@ -225,15 +225,15 @@ using System.IO;
 			EnumerationSpec enumType = m_spec.GetEnum(typeName);
 
 			List<EnumValueSpec> deprecateds = new List<EnumValueSpec>();
-			foreach (EnumValueSpec valDef in enumType.Values)
+			foreach (EnumValueSpec valDef in enumType.GetValues())
 			{
 				// Deprecated values are held back so they follow the current values, and they
 				// appear only in the extended mode.
-				if(valDef.Deprecated)				deprecateds.Add(valDef);
+				if(valDef.IsDeprecated())				deprecateds.Add(valDef);
 				else								PrintEnumValueDefinition(valDef);
 			}
 		
-			if(CommandLineParser.IsModeTwo() && deprecateds.Count > 0)
+			if(CommandLineParser.IsModeTwo && deprecateds.Count > 0)
 			{
 				// Print the heading for the deprecated enums
 				PrintDeprecatedEnumValHeader();

@@ -275,13 +275,13 @@ internal class HtmlHelpWriter: HelpPrinter2
         mWriter.Write("/");
         mWriter.Write(arg.Name);
 
-        if (arg.Kind != ArgumentKind.None)
+        if (arg.Values != ArgValues.None)
         {
             mWriter.Write(":");
-            if (arg.Kind == ArgumentKind.ValueList)
+            if (arg.Type == ArgumentKind.Compound)
             {
-                CompoundArgumentDefinition values = arg.CompoundDefinition;
-                for(int i=0, ii = values.Count; i<ii; ++i) 
+                CompoundArgumentDefinition values = arg.CompoundSpecification;
+                for(int i=0, ii = values.SubTypeCount; i<ii; ++i) 
                 {
                     // Angle brackets are written as entities so the placeholders show as text
                     // instead of being read as tags.
@@ -290,13 +290,13 @@ internal class HtmlHelpWriter: HelpPrinter2
                     mWriter.Write("&gt;");
                     if(i < ii - 1)
                     {
-                        mWriter.Write(arg.Separator);
+                        mWriter.Write(arg.ValueSeparator);
                     }
                 }
             }
             else
             {
-                string valueName = arg.ValueName;
+                string valueName = arg.ValueDisplayName;
                 if (valueName == null)
                 {
                     // When no value name is given, the argument name is used as the placeholder.
@@ -304,18 +304,18 @@ internal class HtmlHelpWriter: HelpPrinter2
                 }
                 mWriter.Write("&lt;");
                 mWriter.Write(valueName);
-                if(arg.ValuesAllowed == ArgValues.MultipleValues)
+                if(arg.Values == ArgValues.Multi)
                 {
                     // With value name "file" and separator ",", this produces
                     // "<file1>,<file2>,...,<fileN>".
                     mWriter.Write("1&gt;");
-                    mWriter.Write(arg.Separator);
+                    mWriter.Write(arg.ValueSeparator);
                     mWriter.Write("&lt;");
                     mWriter.Write(valueName);
                     mWriter.Write("2&gt;");
-                    mWriter.Write(arg.Separator);                        
+                    mWriter.Write(arg.ValueSeparator);                        
                     mWriter.Write("...");
-                    mWriter.Write(arg.Separator);
+                    mWriter.Write(arg.ValueSeparator);
                     mWriter.Write("&lt;");
                     mWriter.Write(valueName);
                     mWriter.Write("N");
@@ -349,7 +349,7 @@ internal class HtmlHelpWriter: HelpPrinter2
             mWriter.Write("Default: ");
             this.EndEmphasis();
             this.BeginCode();
-            mWriter.Write(arg.DefaultValue);
+            mWriter.Write(arg.DefaultValueAsDerivedType);
             this.EndCode();
         }
         this.EndParagraph();
@@ -362,7 +362,7 @@ internal class HtmlHelpWriter: HelpPrinter2
         this.EndParagraph();
 
         // The additional text is printed only in mode two, and only when it is non-empty.
-        if (CommandLineParser.IsModeTwo())
+        if (CommandLineParser.IsModeTwo)
         {
             string additionalText = arg.GetChildText("additionalText");
             if (!String.IsNullOrEmpty(additionalText))

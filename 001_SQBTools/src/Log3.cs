@@ -11,7 +11,7 @@ internal static class Log3
     /// </summary>
     private static bool ShouldLog(int level)
     {
-        switch (CommandLineParser.IsNormalMode())
+        switch (CommandLineParser.Mode)
         {
             case Verbosity.Quiet:
                 return (1 >= level);
@@ -57,23 +57,23 @@ internal static class Log3
                 case -1:
                     // Wraps to the console width with zero indent; the format string adds the
                     // severity prefix before wrapping so the prefix counts toward the width.
-                    message = TextFormatter.Wrap(string.Format(Strings.FORMAT_UNHANDLEDEXCEPTION, message), ConsoleModeSettings.Columns(), 0);
+                    message = TextFormatter.Wrap(string.Format(Strings.FORMAT_UNHANDLEDEXCEPTION, message), ConsoleModeSettings.Columns, 0);
                     break;
 
                 case 0:
-                    message = TextFormatter.Wrap(string.Format(Strings.FORMAT_FATALERROR, message), ConsoleModeSettings.Columns(), 0);
+                    message = TextFormatter.Wrap(string.Format(Strings.FORMAT_FATALERROR, message), ConsoleModeSettings.Columns, 0);
                     break;
 
                 case 1:
-                    message = TextFormatter.Wrap(string.Format(Strings.FORMAT_ERROR, message), ConsoleModeSettings.Columns(), 0);
+                    message = TextFormatter.Wrap(string.Format(Strings.FORMAT_ERROR, message), ConsoleModeSettings.Columns, 0);
                     break;
 
                 case 2:
-                    message = TextFormatter.Wrap(string.Format(Strings.FORMAT_WARNING, message), ConsoleModeSettings.Columns(), 0);
+                    message = TextFormatter.Wrap(string.Format(Strings.FORMAT_WARNING, message), ConsoleModeSettings.Columns, 0);
                     break;
 
                 case 5:
-                    message = TextFormatter.Wrap(string.Format(Strings.FORMAT_DEBUG, message), ConsoleModeSettings.Columns(), 0);
+                    message = TextFormatter.Wrap(string.Format(Strings.FORMAT_DEBUG, message), ConsoleModeSettings.Columns, 0);
                     break;
             }
             Console.WriteLine(message);

@@ -134,24 +134,24 @@ internal sealed class CommandLineSpec : DefinitionBase
             }
 
             // the enum referenced by this argument does not exist in the spec
-            if(null == definition.EnumDefinition)
+            if(null == definition.ReferencedArgList)
             {
                 ProcessExitCode.SetExitCode(ExitCode.InvalidEnumReference);
                 throw new MetaDefinitionException(
                     String.Format(
                         Strings.ERR_INVALIDENUMREF,                 // message
-                        definition.Name, definition.EnumRef));      // {0}, {1}
+                        definition.Name, definition.RefName));      // {0}, {1}
             }
 
             // The default value is cast to string, so an enum default is expected to be held as
             // text.
-            if (definition.HasDefaultValue && !definition.EnumDefinition.HasValue((string)definition.DefaultValue))
+            if (definition.HasDefault && !definition.ReferencedArgList.HasValue((string)definition.DefaultValueAsDerivedType))
             {
                 ProcessExitCode.SetExitCode(ExitCode.InvalidEnumDefault);
                 throw new MetaDefinitionException(
                     String.Format(
                         Strings.ERR_INVALIDENUMDEFAULT,             // message
-                        definition.DefaultValue, definition.EnumDefinition.Name, definition.Name)); // {0}, {1}, {2}
+                        definition.DefaultValueAsDerivedType, definition.ReferencedArgList.GetName(), definition.Name)); // {0}, {1}, {2}
             }
         }        
     }
@@ -162,7 +162,7 @@ internal sealed class CommandLineSpec : DefinitionBase
     /// </summary>
     private void CheckCompoundArgReferences(ArgDefinition argDefinition)
     {
-        CompoundArgumentDefinition cDef = argDefinition.CompoundMetaDef;
+        CompoundArgumentDefinition cDef = argDefinition.CompoundSpecification;
 
         // compound argument must have a compound type
         if (cDef == null)
@@ -186,17 +186,17 @@ internal sealed class CommandLineSpec : DefinitionBase
         for (int i = 0, size = cDef.SubTypeCount; i < size; i++)
         {
             SubTypeSpec subDef = cDef.GetSubType(i);
-            if (ArgumentKind.Enum == subDef.Type)
+            if (ArgumentKind.Enum == subDef.Kind)
             {
                 // The enum is looked up by name at this point, so every enum must already be
                 // loaded. That is why Finalise runs only after all spec files have been read.
-                if (GetEnum(subDef.EnumRef) == null)
+                if (GetEnum(subDef.Ref) == null)
                 {
                     ProcessExitCode.SetExitCode(ExitCode.InvalidEnumReference);
                     throw new MetaDefinitionException(
                         String.Format(
                             Strings.ERR_INVALIDCOMPOUNDENUMREF,     // message
-                            argDefinition.Name, argDefinition.EnumRef, subDef.Display)); // {0} {1} {2}
+                            argDefinition.Name, subDef.Ref, subDef.Display)); // {0} {1} {2}
                 }
             }
         }
@@ -222,7 +222,7 @@ internal sealed class CommandLineSpec : DefinitionBase
         // For each name an argument requires: the target must exist, must not be the argument
         // itself, and must not exclude this argument. The argument must also not exclude the
         // target.
-        string[] requiresIDs = argDef.RequiresArgs;
+        string[] requiresIDs = argDef.Depends;
         if (requiresIDs == null)
         {
             return;
@@ -386,7 +386,7 @@ internal sealed class CommandLineSpec : DefinitionBase
             }
 
             // make sure that ! both a.excludes(b) and a.requires(b)
-            if (argDef.GetChildText(id))
+            if (argDef.DependsOn(id))
             {
                 throw new MetaDefinitionException(
                     String.Format(
@@ -609,7 +609,7 @@ internal sealed class CommandLineSpec : DefinitionBase
                         }
 
                         // we are overriding something
-                        if (!argDef.CanOverride)
+                        if (!argDef.ConfigurationOverride)
                         {
                             ProcessExitCode.SetExitCode(ExitCode.InvalidOverride);
                             throw new MetaDefinitionException(
@@ -620,21 +620,21 @@ internal sealed class CommandLineSpec : DefinitionBase
 
                         // to support overrides of nominal args, we have to remove 
                         // the nominal args before adding the new nominal arg
-                        if (_argumentDefinitions[argDef.Name].IsNominal)
+                        if (_argumentDefinitions[argDef.Name].HasAlias)
                         {
-                            _argumentDefinitions.Remove(_argumentDefinitions[argDef.Name].NominalName);
+                            _argumentDefinitions.Remove(_argumentDefinitions[argDef.Name].Alias);
                         }
                     }
 
                     // supports overriding
                     _argumentDefinitions[argDef.Name] = argDef;
 
-                    if (argDef.IsNominal)
+                    if (argDef.HasAlias)
                     {
                         // A nominal name or alias may reuse an existing key only when it belongs
                         // to an argument of the same name being overridden from the other kind of
                         // file. Any other clash is a duplicate. Keys are compared ignoring case.
-                        if (_argumentDefinitions.TryGetValue(argDef.NominalName, out ArgDefinition nominalOverride))
+                        if (_argumentDefinitions.TryGetValue(argDef.Alias, out ArgDefinition nominalOverride))
                         {
                             if (nominalOverride.IsDefinedInSpecFile == argDef.IsDefinedInSpecFile
                                 || nominalOverride.Name != argDef.Name)
@@ -643,17 +643,17 @@ internal sealed class CommandLineSpec : DefinitionBase
                                 throw new MetaDefinitionException(
                                     String.Format(
                                         Strings.ERR_DUPLICATEARGDEF,        // message
-                                        argDef.NominalName));               // {0}
+                                        argDef.Alias));               // {0}
                             }
                         }
-                        _argumentDefinitions[argDef.NominalName] = argDef;
+                        _argumentDefinitions[argDef.Alias] = argDef;
                     }
 
-                    if (argDef.Aliases.Length > 0)
+                    if (argDef.UndocumentedAliases.Length > 0)
                     {
-                        for (int i = 0; i < argDef.Aliases.Length; i++)
+                        for (int i = 0; i < argDef.UndocumentedAliases.Length; i++)
                         {
-                            var alias = argDef.Aliases[i];
+                            var alias = argDef.UndocumentedAliases[i];
                             if (_argumentDefinitions.TryGetValue(alias, out ArgDefinition aliasOverride))
                             {
                                 if (aliasOverride.IsDefinedInSpecFile == argDef.IsDefinedInSpecFile
@@ -679,27 +679,27 @@ internal sealed class CommandLineSpec : DefinitionBase
                     // An enum counts as a duplicate when both definitions have the same
                     // command-line name. Otherwise it is an override, which the new enum must
                     // allow.
-                    if(_enumDefinitions.ContainsKey(enumDef.Name))
+                    if(_enumDefinitions.ContainsKey(enumDef.GetName()))
                     {
-                        if (_enumDefinitions[enumDef.Name].GetCommandLineName() == enumDef.GetCommandLineName())
+                        if (_enumDefinitions[enumDef.GetName()].GetCommandLineName() == enumDef.GetCommandLineName())
                         {
                             ProcessExitCode.SetExitCode(ExitCode.InvalidOverride);
                             throw new MetaDefinitionException(
                                 String.Format(
                                     Strings.ERR_DUPLICATEENUMDEF,       // message
-                                    enumDef.Name));                     // {0}
+                                    enumDef.GetName()));                     // {0}
                         }
-                        if (!enumDef.CanOverride)
+                        if (!enumDef.IsOverride())
                         {
                             ProcessExitCode.SetExitCode(ExitCode.InvalidOverride);
                             throw new MetaDefinitionException(
                                 String.Format(
                                     Strings.ERR_INVALIDENUMOVERRIDE,    // message
-                                    enumDef.Name, specFileName));       // {0}, {1}
+                                    enumDef.GetName(), specFileName));       // {0}, {1}
                         }
                     }
 
-                    _enumDefinitions[enumDef.Name] = enumDef;
+                    _enumDefinitions[enumDef.GetName()] = enumDef;
 
                     break;
 

@@ -6,17 +6,17 @@ internal class PlainTextHelpPrinter : HelpPrinter2 {
     protected override void PrintHeader() {
     }
     protected override void PrintProduct() {
-        Writer.Write( TextFormatter.Wrap( Spec.ProductName, ConsoleModeSettings.Columns, 0 ) + Environment.NewLine.PadRight( ConsoleModeSettings.Columns, '=' ) +
+        Writer.Write( TextFormatter.Wrap( Spec.ProductTitleLine, ConsoleModeSettings.Columns, 0 ) + Environment.NewLine.PadRight( ConsoleModeSettings.Columns, '=' ) +
                       Environment.NewLine );
     }
     protected override void PrintCopyright() {
         Writer.Write( TextFormatter.Wrap( Spec.Copyright, ConsoleModeSettings.Columns, 0 ) + Environment.NewLine + Environment.NewLine );
-        if ( Spec.Trademark != string.Empty ) {
-            Writer.Write( TextFormatter.Wrap( Spec.Trademark, ConsoleModeSettings.Columns, 0 ) + Environment.NewLine + Environment.NewLine );
+        if ( Spec.AdditionalInfo != string.Empty ) {
+            Writer.Write( TextFormatter.Wrap( Spec.AdditionalInfo, ConsoleModeSettings.Columns, 0 ) + Environment.NewLine + Environment.NewLine );
         }
     }
     protected override void PrintCommand() {
-        Writer.Write( Spec.CommandName + " -" + Environment.NewLine );
+        Writer.Write( Spec.Command + " -" + Environment.NewLine );
     }
     protected override void PrintDescription() {
         Writer.Write( TextFormatter.Wrap( Spec.Description, ConsoleModeSettings.Columns, 4 ) );
@@ -26,7 +26,7 @@ internal class PlainTextHelpPrinter : HelpPrinter2 {
         Writer.Write( "Exit Codes" + Environment.NewLine + "==========" + Environment.NewLine );
     }
     protected override void PrintExitCode( ExitCodeSpec code ) {
-        Writer.Write( code.Value.ToString().PadLeft( 5, ' ' ) + " - " + TextFormatter.Wrap( ((DefinitionBase)code).Description, ConsoleModeSettings.Columns, 8 ).Trim() +
+        Writer.Write( code.Value.ToString().PadLeft( 5, ' ' ) + " - " + TextFormatter.Wrap( code.HelpText, ConsoleModeSettings.Columns, 8 ).Trim() +
                       Environment.NewLine );
     }
     protected override void PrintExitCodesFooter() {
@@ -38,35 +38,35 @@ internal class PlainTextHelpPrinter : HelpPrinter2 {
     protected override void PrintArgumentBasicInformation( ArgDefinition arg ) {
         var text = new StringBuilder( "/" );
         text.Append( arg.Name );
-        if ( arg.Kind != ArgumentKind.None ) {
+        if ( arg.Values != ArgValues.None ) {
             text.Append( ":" );
-            if ( arg.Kind == ArgumentKind.Compound ) {
-                var allowedValues = arg.Compound;
-                for ( int i = 0, count = allowedValues.Count; i < count; i++ ) {
+            if ( arg.Type == ArgumentKind.Compound ) {
+                var allowedValues = arg.CompoundSpecification;
+                for ( int i = 0, count = allowedValues.SubTypeCount; i < count; i++ ) {
                     text.Append( "<" );
                     text.Append( allowedValues.GetSubType( i ).Display );
                     text.Append( ">" );
                     if ( i < count - 1 ) {
-                        text.Append( arg.Delimiter );
+                        text.Append( arg.ValueSeparator );
                     }
                 }
             }
             else {
-                string text2 = arg.ValueName;
+                string text2 = arg.ValueDisplayName;
                 if ( text2 == null ) {
                     text2 = arg.Name;
                 }
                 text.Append( "<" );
                 text.Append( text2 );
-                if ( arg.Values == ArgValues.Multiple ) {
+                if ( arg.Values == ArgValues.Multi ) {
                     text.Append( "1>" );
-                    text.Append( arg.Delimiter );
+                    text.Append( arg.ValueSeparator );
                     text.Append( "<" );
                     text.Append( text2 );
                     text.Append( "2>" );
-                    text.Append( arg.Delimiter );
+                    text.Append( arg.ValueSeparator );
                     text.Append( "..." );
-                    text.Append( arg.Delimiter );
+                    text.Append( arg.ValueSeparator );
                     text.Append( "<" );
                     text.Append( text2 );
                     text.Append( "N" );
@@ -84,13 +84,13 @@ internal class PlainTextHelpPrinter : HelpPrinter2 {
             text.Append( " REQUIRED" );
         }
 
-        if ( !arg.IsSupported ) {
+        if ( !arg.Supported ) {
             text.Append( " UNSUPPORTED" );
         }
 
         if ( arg.HasDefault ) {
             text.Append( " [Default: " );
-            text.Append( arg.DefaultValue );
+            text.Append( arg.DefaultValueAsDerivedType );
             text.Append( "]" );
         }
 
@@ -116,7 +116,7 @@ internal class PlainTextHelpPrinter : HelpPrinter2 {
         Writer.Write( "Values -" + Environment.NewLine );
     }
     protected override void PrintEnumValueDefinition( EnumValueSpec valDef ) {
-        Writer.Write( Environment.NewLine + "        " + valDef.Name );
+        Writer.Write( Environment.NewLine + "        " + valDef.GetName() );
         if ( !string.IsNullOrEmpty( valDef.GetAlias() ) ) {
             Writer.Write( " (Alias: " + valDef.GetAlias() + ")" );
         }

@@ -17,7 +17,7 @@ internal struct ProcessExitCode
     /// 
     /// Thread safe.
     /// </remarks>
-    public static void SetExitCode(ExitCodeValue exitCode)
+    public static void SetExitCode(ExitCode exitCode)
     {
         // The lock is taken on the type object, so concurrent callers are serialised.
         lock(typeof(ProcessExitCode))
@@ -34,9 +34,9 @@ internal struct ProcessExitCode
     /// <summary>
     /// Gets the current process' exit code.
     /// </summary>
-    public static ExitCodeValue GetExitCode()
+    public static ExitCode GetExitCode()
     {
-        // The process exit code is cast without checking that it is a defined ExitCodeValue.
-        return (ExitCodeValue)Environment.ExitCode;
+        // The process exit code is cast without checking that it is a defined ExitCode.
+        return (ExitCode)Environment.ExitCode;
     }
 }

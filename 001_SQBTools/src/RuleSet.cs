@@ -94,4 +94,30 @@ internal partial class RuleSet : ICloneable {
     public object Clone() {
         return new RuleSet( this );
     }
+
+    /// <summary>
+    /// Adds the rules of one kind from the command line: the "include" (kind 0) or "exclude"
+    /// (kind 1) argument. Each value, or each part list of a compound value, is one rule
+    /// definition; each rule gets its matcher from the matcher factory.
+    /// </summary>
+    private void a( ArgumentParser parms, int kind ) {
+        object value = parms.GetValue( kind == 0 ? "include" : "exclude" );
+        if ( value == null ) {
+            return;
+        }
+        IList<object> occurrences = value is List<object> ? (IList<object>)value : new object[] { value };
+        foreach ( object occurrence in occurrences ) {
+            List<string> definition = new List<string>();
+            object[] parts = occurrence as object[];
+            if ( parts != null ) {
+                foreach ( object part in parts ) definition.Add( part.ToString() );
+            } else {
+                definition.Add( occurrence.ToString() );
+            }
+            foreach ( TargetRule rule in ruleFactory.CreateRule( (RuleKind)kind, definition ) ) {
+                rule.Condition = matcherFactory.CreateMatcher( rule );
+                AddRule( rule );
+            }
+        }
+    }
 }

@@ -5,7 +5,7 @@ internal sealed class SubTypeSpec : DefinitionBase {
     internal SubTypeSpec( XmlElement subTypeSpec ) : base( subTypeSpec ) { }
 
     public ArgumentKind Kind {
-        get { return ArgDefinition.ParseKind( GetAttributeValue( "type" ) ); }
+        get { return ArgDefinition.GetType( GetAttributeValue( "type" ) ); }
     }
 
     public string Ref {
@@ -18,8 +18,8 @@ internal sealed class SubTypeSpec : DefinitionBase {
 
     public ArgValues Values {
         get {
-            if ( GetAttributeValue( "values" ).ToLower() == ArgValues.Multiple.ToString().ToLower() ) {
-                return ArgValues.Multiple;
+            if ( GetAttributeValue( "values" ).ToLower() == ArgValues.Multi.ToString().ToLower() ) {
+                return ArgValues.Multi;
             }
 
             return ArgValues.Single;
@@ -27,7 +27,7 @@ internal sealed class SubTypeSpec : DefinitionBase {
     }
 
     public bool IsMultiple {
-        get { return this.Values == ArgValues.Multiple; }
+        get { return this.Values == ArgValues.Multi; }
     }
 
     public char Delimiter {

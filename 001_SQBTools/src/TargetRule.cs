@@ -9,6 +9,7 @@ internal partial class TargetRule {
     private IList<ArgumentValue> entries;
     private bool isGlobal;
     private RuleCondition condition;
+    private RuleKind cua;
 
     public TargetRule( RuleKind type,
                        string targetType,

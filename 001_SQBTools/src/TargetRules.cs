@@ -49,4 +49,64 @@ internal partial class TargetRules : System.ICloneable {
     public object Clone() {
         return new TargetRules( this );
     }
+
+    /// <summary>
+    /// Files the rule by whether it is global and whether it names one target; a rule without a
+    /// target applies to every target of the type.
+    /// </summary>
+    internal void a( TargetRule rule ) {
+        if ( rule.Target == null ) {
+            ( rule.IsGlobal ? globalRules : rules ).Add( rule );
+            return;
+        }
+        IDictionary<string, IList<TargetRule>> byTarget = rule.IsGlobal ? globalRulesByTarget : rulesByTarget;
+        IList<TargetRule> list;
+        if ( !byTarget.TryGetValue( rule.Target, out list ) ) {
+            list = new List<TargetRule>();
+            byTarget[rule.Target] = list;
+        }
+        list.Add( rule );
+    }
+
+    /// <summary>
+    /// Whether an include rule that applies to target matches it; defaultValue when no include
+    /// rule applies.
+    /// </summary>
+    internal bool b( bool defaultValue, string target, params object[] args ) {
+        return AnyMatch( RuleKind.Include, defaultValue, target, args );
+    }
+
+    /// <summary>
+    /// Whether an exclude rule that applies to target matches it; defaultValue when no exclude
+    /// rule applies.
+    /// </summary>
+    internal bool c( bool defaultValue, string target, params object[] args ) {
+        return AnyMatch( RuleKind.Exclude, defaultValue, target, args );
+    }
+
+    private bool AnyMatch( RuleKind kind, bool defaultValue, string target, object[] args ) {
+        bool found = false;
+        foreach ( TargetRule rule in RulesFor( target ) ) {
+            if ( rule.Kind != kind ) {
+                continue;
+            }
+            found = true;
+            if ( rule.Condition.Matches( rule, target, args ) == MatchResult.Match ) {
+                return true;
+            }
+        }
+        return found ? false : defaultValue;
+    }
+
+    private IEnumerable<TargetRule> RulesFor( string target ) {
+        IList<TargetRule> list;
+        if ( target != null && rulesByTarget.TryGetValue( target, out list ) ) {
+            foreach ( TargetRule rule in list ) yield return rule;
+        }
+        foreach ( TargetRule rule in rules ) yield return rule;
+        if ( target != null && globalRulesByTarget.TryGetValue( target, out list ) ) {
+            foreach ( TargetRule rule in list ) yield return rule;
+        }
+        foreach ( TargetRule rule in globalRules ) yield return rule;
+    }
 }

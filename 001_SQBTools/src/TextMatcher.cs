@@ -19,6 +19,37 @@ internal class TextMatcher : RuleCondition
         this.mCaseSensitive = caseSensitive;
     }
 
+    /// <summary>
+    /// A rule without entries matches every target; otherwise the target must equal one entry,
+    /// or fit it when the entry is a wildcard ('*' any run of characters, '?' one character).
+    /// </summary>
+    public MatchResult Matches(TargetRule rule, string target, params object[] args)
+    {
+        if (rule.Count == 0)
+        {
+            return MatchResult.Match;
+        }
+        System.StringComparison comparison = this.mCaseSensitive ? System.StringComparison.Ordinal : System.StringComparison.OrdinalIgnoreCase;
+        for (int i = 0; i < rule.Count; i++)
+        {
+            ArgumentValue entry = rule[i];
+            if (entry.Kind == ValueKind.Wildcard)
+            {
+                string pattern = "^" + System.Text.RegularExpressions.Regex.Escape(entry.Value).Replace("\\*", ".*").Replace("\\?", ".") + "$";
+                System.Text.RegularExpressions.RegexOptions options = this.mCaseSensitive ? System.Text.RegularExpressions.RegexOptions.None : System.Text.RegularExpressions.RegexOptions.IgnoreCase;
+                if (System.Text.RegularExpressions.Regex.IsMatch(target, pattern, options))
+                {
+                    return MatchResult.Match;
+                }
+            }
+            else if (string.Equals(entry.Value, target, comparison))
+            {
+                return MatchResult.Match;
+            }
+        }
+        return MatchResult.NoMatch;
+    }
+
     // Fields
 
     private readonly bool mCaseSensitive;

@@ -15,6 +15,6 @@ internal class TypeAwareMatcherFactory : TextMatcherFactory
     {
         // The name is compared case-sensitively, so only the exact name "type" selects the type
         // matcher.
-        return rule.Name == "type" ? this.mTypeMatcher : base.CreateMatcher(rule);
+        return rule.Target == "type" ? this.mTypeMatcher : base.CreateMatcher(rule);
     }
 }

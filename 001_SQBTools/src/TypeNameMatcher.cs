@@ -6,7 +6,7 @@ internal class TypeNameMatcher : RuleCondition
         // Entry 0 is compared with objectName[0] ignoring case, and target is not used; an empty
         // objectName throws IndexOutOfRangeException.
         return 
-            rule.GetEntry(0).Value.ToLower()
+            rule[0].Value.ToLower()
                 == objectName[0].ToString().ToLower() 
                 ? MatchResult.Match : MatchResult.NoMatch;
     }

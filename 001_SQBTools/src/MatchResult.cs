@@ -1,0 +1,7 @@
+using System;
+
+internal enum MatchResult
+{
+    Match,
+    NoMatch
+}

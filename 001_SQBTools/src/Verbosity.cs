@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Output level of a command-line tool; Normal is the default.
+/// </summary>
+internal enum Verbosity
+{
+    Normal,
+    Quiet,
+    Verbose
+}
