@@ -158,6 +158,78 @@ internal partial class RecoveryForm : Form
         SelectDestination();
     }
 
+    /// <summary>
+    /// Takes the user to the first step: the destination where it is shown (restricted product),
+    /// otherwise the backup source.
+    /// </summary>
+    private void SelectDestination()
+    {
+        EnableShowOptions();
+        if (m_panelServer.Visible)
+        {
+            m_linkServer.Focus();
+        }
+        else
+        {
+            m_linkBackupSource.Focus();
+        }
+    }
+
+    /// <summary>
+    /// Enables the steps that can be taken now and points the arrow at the next one: the
+    /// destination (restricted product only), then the backup source, then the objects. Nothing
+    /// changes while the backup's objects are being read.
+    /// </summary>
+    private void EnableShowOptions()
+    {
+        if (m_spinny.Active)
+        {
+            return;
+        }
+        bool destinationChosen = !Launcher.IsRestrictedProduct || _sourceServer != null;
+        bool backupChosen = _backupInfo != null && _backupFile != null;
+
+        m_chooseServerArrow.Visible = !destinationChosen;
+        SetBackupGroupBoxEnabled(destinationChosen);
+        m_chooseBackupSetArrow.Visible = destinationChosen && !backupChosen;
+        m_chooseObjectArrow.Visible = backupChosen && m_objectsCheckTreeView.Nodes.Count > 0;
+    }
+
+    /// <summary>
+    /// Highlighting an object previews its schema: the script is read on a pool thread and shown
+    /// by UpdateObjectSchema; an object without a schema shows the warning text at once.
+    /// </summary>
+    void m_objectsCheckTreeView_AfterSelect(object sender, TreeViewEventArgs e)
+    {
+        DependencyReference selected = e.Node == null ? null : e.Node.Tag as DependencyReference;
+        DisableViewSQLBox();
+        if (selected == null || _backupInfo == null)
+        {
+            return;
+        }
+        m_lblNoObjects.Visible = false;
+        m_textPreview.Enabled = true;
+        if (!selected.IsSchemaAvailable)
+        {
+            m_textPreview.SQLTextBoxContent = WarningSQLText();
+            return;
+        }
+        m_schemaSpinny.Visible = true;
+        m_schemaSpinny.Active = true;
+        ThreadPool.QueueUserWorkItem(delegate
+                                     {
+                                         try
+                                         {
+                                             UpdateObjectSchema(selected);
+                                         }
+                                         catch (Exception ex)
+                                         {
+                                             // UpdateObjectSchema has already queued the spinner's reset.
+                                             Log.Info(ex, "Error reading the object's schema");
+                                         }
+                                     });
+    }
+
     private void SelectSourceNoSQLInstance()
     {
         m_linkServer_LinkClicked(null, null);

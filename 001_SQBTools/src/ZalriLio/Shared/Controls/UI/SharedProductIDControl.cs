@@ -585,7 +585,15 @@ namespace ZalriLio.Shared.Controls.UI
             NativeMessage message = new SharedProductIDControl.NativeMessage();
             // Message 15 is WM_PAINT, and remove flag 1 takes each message off the queue; only
             // messages for this window's handle are pumped.
-            while (PeekMessage(ref message, Handle.ToInt32(), 15, 15, 1)) { TranslateMessage(ref message); DispatchMessage(ref message); }
+            try
+            {
+                while (PeekMessage(ref message, Handle.ToInt32(), 15, 15, 1)) { TranslateMessage(ref message); DispatchMessage(ref message); }
+            }
+            catch (TypeLoadException)
+            {
+                // No user32 (Mono off Windows): paint the pending regions through WinForms.
+                Update();
+            }
         }
 
         private void ProductLogoClick(object sender, EventArgs e)
