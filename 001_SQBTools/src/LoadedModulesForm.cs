@@ -65,7 +65,7 @@ internal class LoadedModulesForm : Form
                     ModuleInfo moduleInfo = new ModuleInfo(processModule);
                     allModules.Add(moduleInfo);
 
-                    if (!moduleInfo.IsNative())
+                    if (!moduleInfo.IsNative)
                     {
                         ownModulesAndAssemblies.Add(moduleInfo);
                     }

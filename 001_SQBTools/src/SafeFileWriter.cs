@@ -186,7 +186,7 @@ internal class SafeFileWriter: ConnectionBase
     {
         // Flush/close file handle in case the client doesn't
         // call close as if this occurs we'll have file handle leakage
-         if (!base.Disposed && _filestream != null)
+         if (!base.IsDisposed && _filestream != null)
          {
             Commit(true);
          }
