@@ -36,21 +36,21 @@ internal sealed class AttributeGroup : SchemaComponent
     {
         if (!writeInformation.IsClosing)
         {
-            writeInformation.CurrentWriter.AppendText("<xsd:attributeGroup " + this.ReferenceAttributeName() + "=\"" + this.QualifiedName(!this.IsReferenced, cache) + "\"");
+            writeInformation.Writer.AppendText("<xsd:attributeGroup " + this.ReferenceAttributeName() + "=\"" + this.QualifiedName(!this.IsReferenced, cache) + "\"");
             if (writeInformation.Depth > 0)
             {
-                writeInformation.CurrentWriter.AppendText(">");
+                writeInformation.Writer.AppendText(">");
             }
             else
             {
-                writeInformation.CurrentWriter.AppendText(" />");
+                writeInformation.Writer.AppendText(" />");
             }
         }
         else
         {
             if (writeInformation.Depth > 0)
             {
-                writeInformation.CurrentWriter.AppendText("</xsd:attributeGroup>");
+                writeInformation.Writer.AppendText("</xsd:attributeGroup>");
             }
         }
     }

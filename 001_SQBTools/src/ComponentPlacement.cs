@@ -78,16 +78,16 @@ internal sealed class ComponentPlacement {
 	{
 		if (GetMinOccurs() == 0 && (GetMaxOccurs() == 0) && (flags & 8) == 8)
 		{
-			context.Writer().Write(" use=\"prohibited\"");
+			context.Writer.AppendText(" use=\"prohibited\"");
 		}
 		if (GetMinOccurs() == 1 && (GetMaxOccurs() == 1) && (flags & 32) == 32)
 		{
-			context.Writer().Write(" use=\"required\"");
+			context.Writer.AppendText(" use=\"required\"");
 		}
 		// A minimum of 1 is the schema default, so it is left out.
 		if (GetMinOccurs() != 1 && (flags & 2) == 2)
 		{
-			context.Writer().Write(" minOccurs=\"" + GetMinOccurs() + "\"");
+			context.Writer.AppendText(" minOccurs=\"" + GetMinOccurs() + "\"");
 		}
 		if (GetMaxOccurs() != 1)
 		{
@@ -96,13 +96,13 @@ internal sealed class ComponentPlacement {
 			var flag = ((flags & 4) == 4) && (GetMaxOccurs() == int.MaxValue);
 			if (flag)
 			{
-				context.Writer().Write(" maxOccurs=\"unbounded\"");
+				context.Writer.AppendText(" maxOccurs=\"unbounded\"");
 			}
 			else
 			{
 				if ((flags & 1) == 1)
 				{
-					context.Writer().Write(" maxOccurs=\"" + GetMaxOccurs() + "\"");
+					context.Writer.AppendText(" maxOccurs=\"" + GetMaxOccurs() + "\"");
 				}
 			}
 		}

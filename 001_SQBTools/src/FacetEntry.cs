@@ -54,13 +54,13 @@ internal sealed partial class FacetEntry
 		{
 			switch (kind)
 			{
-				case "DF" :
+				case "EU" :
 					return FacetKind.ENUMERATION;
 
-				case "DT" :
+				case "DF" :
 					return FacetKind.DEFAULT;
 
-				case "EU" :
+				case "DT" :
 					return FacetKind.ETOTAL_DIGITS;
 
 				case "IN" :
@@ -69,7 +69,7 @@ internal sealed partial class FacetEntry
 				case "IX" :
 					return FacetKind.MAXINCLUSIVE;
 
-				case "LN" :
+				case "LG" :
 					return FacetKind.LENGTH;
 
 				case "LX" :
@@ -81,7 +81,7 @@ internal sealed partial class FacetEntry
 				case "WS" :
 					return FacetKind.WHITESPACE;
 
-				case "LG" :
+				case "LN" :
 					return FacetKind.MINLENGTH;
 
 				case "EN" :
@@ -96,6 +96,32 @@ internal sealed partial class FacetEntry
 		}
 	}
 		
+	/// <summary>
+	/// Writes the facet as an empty xsd element carrying its value, for example
+	/// &lt;xsd:maxLength value="10" /&gt;; a facet of unknown kind writes nothing.
+	/// </summary>
+	internal void WriteFacet(WriteContext appendTo)
+	{
+		string element;
+		switch (Kind)
+		{
+			case FacetKind.DEFAULT: element = "fractionDigits"; break;
+			case FacetKind.ENUMERATION: element = "enumeration"; break;
+			case FacetKind.ETOTAL_DIGITS: element = "totalDigits"; break;
+			case FacetKind.LENGTH: element = "length"; break;
+			case FacetKind.MINLENGTH: element = "minLength"; break;
+			case FacetKind.MAXLENGTH: element = "maxLength"; break;
+			case FacetKind.PATTERN: element = "pattern"; break;
+			case FacetKind.WHITESPACE: element = "whiteSpace"; break;
+			case FacetKind.MININCLUSIVE: element = "minInclusive"; break;
+			case FacetKind.MAXINCLUSIVE: element = "maxInclusive"; break;
+			case FacetKind.MINEXCLUSIVE: element = "minExclusive"; break;
+			case FacetKind.MAXEXCLUSIVE: element = "maxExclusive"; break;
+			default: return;
+		}
+		appendTo.Writer.AppendText("<xsd:" + element + " value=\"" + value + "\" />");
+	}
+
 	/// <summary>
 	///   Gets the value.
 	/// </summary>

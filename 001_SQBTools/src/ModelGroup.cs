@@ -64,24 +64,24 @@ internal sealed class ModelGroup : SchemaComponent
         {
             if (needClosingTag)
             {
-                writeInformation.CurrentWriter.AppendText("<xsd:group " + this.ReferenceAttributeName() + "=\"" + this.QualifiedName(!this.IsReferenced, cache) + "\"");
+                writeInformation.Writer.AppendText("<xsd:group " + this.ReferenceAttributeName() + "=\"" + this.QualifiedName(!this.IsReferenced, cache) + "\"");
                 if (this.IsReferenced)
                 {
                     if (Scope != null)
                     {
                         Scope.WriteOccurrenceAttributes(writeInformation, 7);
                     }
-                    writeInformation.CurrentWriter.AppendText(" />");
+                    writeInformation.Writer.AppendText(" />");
                     return;
                 }
-                writeInformation.CurrentWriter.AppendText(">");
+                writeInformation.Writer.AppendText(">");
             }
 
             int addition = 0;
             switch (GroupKindValue)
             {
                 case 'A':
-                    writeInformation.CurrentWriter.AppendText("<xsd:all");
+                    writeInformation.Writer.AppendText("<xsd:all");
                     // This number is passed on to WriteOccurrenceAttributes. 'all' uses 2, while
                     // choice and sequence use 7.
                     addition = 2;
@@ -89,11 +89,11 @@ internal sealed class ModelGroup : SchemaComponent
                 case 'B':
                     break;
                 case 'C':
-                    writeInformation.CurrentWriter.AppendText("<xsd:choice");
+                    writeInformation.Writer.AppendText("<xsd:choice");
                     addition = 3 + 4;
                     break;
                 case 'S':
-                    writeInformation.CurrentWriter.AppendText("<xsd:sequence");
+                    writeInformation.Writer.AppendText("<xsd:sequence");
                     addition = 3 + 4;
                     break;
             }
@@ -105,11 +105,11 @@ internal sealed class ModelGroup : SchemaComponent
             // it.
             if (writeInformation.Depth == 0)
             {
-                writeInformation.CurrentWriter.AppendText(" />");
+                writeInformation.Writer.AppendText(" />");
             }
             else
             {
-                writeInformation.CurrentWriter.AppendText(">");
+                writeInformation.Writer.AppendText(">");
             }
         }
         else
@@ -121,20 +121,20 @@ internal sealed class ModelGroup : SchemaComponent
                     case 'B':
                         break;
                     case 'A':
-                        writeInformation.CurrentWriter.AppendText("</xsd:all>");
+                        writeInformation.Writer.AppendText("</xsd:all>");
                         break;
                     case 'C':
-                        writeInformation.CurrentWriter.AppendText("</xsd:choice>");
+                        writeInformation.Writer.AppendText("</xsd:choice>");
                         break;
                     case 'S':
-                        writeInformation.CurrentWriter.AppendText("</xsd:sequence>");
+                        writeInformation.Writer.AppendText("</xsd:sequence>");
                         break;
                 }
             }
             // Closes the xsd:group wrapper, but only if the opening pass opened one. Referenced
             // groups already self-closed.
             if (needClosingTag && !this.IsReferenced)
-                writeInformation.CurrentWriter.AppendText("</xsd:group>");
+                writeInformation.Writer.AppendText("</xsd:group>");
         }
 
     }

@@ -60,7 +60,7 @@ internal abstract class NamespaceContextBase {
 		var components = LoadComponentList(id, namespaceid, schemaids);
 		foreach (var component in components)
 		{
-			dictionary.Add(component.ComponentId(), new QualifiedNameReference(component, this));
+			dictionary.Add(component.ComponentId, new QualifiedNameReference(component, this));
 		}
 		return dictionary;
 	}

@@ -64,7 +64,7 @@ internal sealed class NodeOrderComparer : IComparer<SchemaNode>
 	int IComparer<SchemaNode>.Compare(SchemaNode node1, SchemaNode node2)
 	{
 		// Return Empty for identical objects
-		if (node1.Component.Id == node2.Component.Id)
+		if (node1.Component.ComponentId == node2.Component.ComponentId)
 			return 0;
 
 		// Render by component kind first.
@@ -99,7 +99,7 @@ internal sealed class NodeOrderComparer : IComparer<SchemaNode>
 		// Equal names fall back to the reference id, which keeps copies of one component in a
 		// stable order.
 		if (nameComparison == 0)
-			return node1.ComponentRef.Id - node2.ComponentRef.Id;
+			return node1.ComponentRef.ComponentId - node2.ComponentRef.ComponentId;
 		return nameComparison;
 	}
 }

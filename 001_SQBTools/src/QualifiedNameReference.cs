@@ -12,7 +12,7 @@ internal sealed class QualifiedNameReference
 		context = cache;
 		// Building a reference always records its namespace as used, so that the schema element
 		// declares it.
-		context.AddUsedNamespace(component.BaseId, component.ScopeId, false);
+		context.AddUsedNamespace(component.CollectionId, component.NamespaceId, false);
 	}
 	
 	internal SchemaComponent Component
@@ -22,13 +22,13 @@ internal sealed class QualifiedNameReference
 
 	internal string GetQualifiedName()
 	{
-		// Ids below 65536 always get the prefix for their scope id.
-		if (this.Component.Id < 65536) 
-			return NamespaceContextBase.GetSchemaPrefixWithColon(component.ScopeId) + this.Component.Name;
+		// Ids below 65536 always get the prefix for their namespace id.
+		if (this.Component.ComponentId < 65536) 
+			return NamespaceContextBase.GetSchemaPrefixWithColon(component.NamespaceId) + this.Component.Name;
 
-		if (component.SubType && context.IsLocalDefined(this.Component.Name))
+		if (component.IsQualified && context.IsLocalDefined(this.Component.Name))
 		{
-			string nsPrefix = context.GetNamespacePrefix(this.Component.Name, this.Component.ScopeId);
+			string nsPrefix = context.GetNamespacePrefix(this.Component.CollectionId, this.Component.NamespaceId);
 			if (!String.IsNullOrEmpty(nsPrefix))
 			{
 				int splitted;

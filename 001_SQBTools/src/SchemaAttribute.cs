@@ -47,11 +47,11 @@ internal sealed class SchemaAttribute : SchemaComponent
             string targetType = this.TypeInfo.GetQualifiedName();
             bool forceWriteOfType = (TypeInfo != null) && (!this.IsReferenced);
 
-            writeInformation.CurrentWriter.AppendText("<xsd:attribute " + this.ReferenceAttributeName() + "=\"" + this.QualifiedName(forceWriteOfType, cache) + "\"");
+            writeInformation.Writer.AppendText("<xsd:attribute " + this.ReferenceAttributeName() + "=\"" + this.QualifiedName(forceWriteOfType, cache) + "\"");
 
             if (forceWriteOfType && targetType != null)
             {
-                writeInformation.CurrentWriter.AppendText(" type=\"" + targetType + "\"");
+                writeInformation.Writer.AppendText(" type=\"" + targetType + "\"");
             }
 
             if ((Scope != null) && (!IsTopLevel))
@@ -62,7 +62,7 @@ internal sealed class SchemaAttribute : SchemaComponent
             // say so and the attribute is local.
             if (QualifiedFlag && (!this.IsReferenced) && (!cache.AttributeDefaultQualified) && (!IsTopLevel))
             {
-                writeInformation.CurrentWriter.AppendText(" form=\"qualified\"");
+                writeInformation.Writer.AppendText(" form=\"qualified\"");
             }
 
             // Status bit 1 marks fixed. A default taken from the scope uses the opposite test,
@@ -70,9 +70,9 @@ internal sealed class SchemaAttribute : SchemaComponent
             if ((DefaultText != null) && (!this.IsReferenced))
             {
                 if ((StatusBits & 1) == 1)
-                    writeInformation.CurrentWriter.AppendText(" fixed=\"" + DefaultText + "\"");
+                    writeInformation.Writer.AppendText(" fixed=\"" + DefaultText + "\"");
                 else
-                    writeInformation.CurrentWriter.AppendText(" default=\"" + DefaultText + "\"");
+                    writeInformation.Writer.AppendText(" default=\"" + DefaultText + "\"");
             }
             else
             {
@@ -80,28 +80,28 @@ internal sealed class SchemaAttribute : SchemaComponent
                 {
                     if ((StatusBits & 1) == 0)
                     {
-                        writeInformation.CurrentWriter.AppendText(" fixed=\"" + Scope.GetDefaultValue() + "\"");
+                        writeInformation.Writer.AppendText(" fixed=\"" + Scope.GetDefaultValue() + "\"");
                     }
                     else
                     {
-                        writeInformation.CurrentWriter.AppendText(" default=\"" + Scope.GetDefaultValue() + "\"");
+                        writeInformation.Writer.AppendText(" default=\"" + Scope.GetDefaultValue() + "\"");
                     }
                 }
             }
             if (writeInformation.Depth == 0)
             {
-                writeInformation.CurrentWriter.AppendText(" />");
+                writeInformation.Writer.AppendText(" />");
             }
             else
             {
-                writeInformation.CurrentWriter.AppendText(">");
+                writeInformation.Writer.AppendText(">");
             }
         }
         else
         {
             if (writeInformation.Depth > 0)
             {
-                writeInformation.CurrentWriter.AppendText("</xsd:attribute>");
+                writeInformation.Writer.AppendText("</xsd:attribute>");
             }
         }
     }

@@ -64,6 +64,14 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 	}
 
 	/// <summary>
+	/// A scrubbed entry (made without a namespace) is never written and takes no child schemas.
+	/// </summary>
+	internal bool IsScrubbed
+	{
+		get { return isScrubbed; }
+	}
+
+	/// <summary>
 	/// "Owner" returns the schema id as well. saveMe is always true.
 	/// </summary>
 	public override object GetTheValue(string propertyName, out bool saveMe)
@@ -108,7 +116,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 					throw new InvalidOperationException();
 
 				// Load them  the first time they are accessed.
-				cache.GetQueryer().GetSchemaLocalAndNamespace(this.SchemaId, out schemaName, out schemaNamespace);
+				cache.GetQueryer().GetSchemaAndPrincipalNames(this.SchemaId, out schemaName, out schemaNamespace);
 			}
 			
 			if (schemaNamespace == null)
@@ -128,7 +136,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 					throw new InvalidOperationException();
 
 				// Load them  the first time they are accessed.
-				cache.GetQueryer().GetSchemaLocalAndNamespace(this.SchemaId, 
+				cache.GetQueryer().GetSchemaAndPrincipalNames(this.SchemaId, 
 					out schemaName, out schemaNamespace);
 			}
 			
@@ -210,7 +218,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		cache = collection;
 
 		// Step 2: Retrieve the set of Xml Schema object I am interested in.
-		if (!cache.GetQueryer().HasSchemaComponents(this.SchemaId, namespaceId, componentIds)) 
+		if (!cache.GetQueryer().TryLoadComponentIds(this.SchemaId, namespaceId, componentIds)) 
 			return;
 
 		// No schema components in this namespace
@@ -224,7 +232,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 
 		// Get the complete namespace (all namespaces can reference other namespaces).
 		SchemaNamespaceContext cachedNamespaces = cache.GetOrAddSchema(this.SchemaId, namespaceId);
-		IList<SchemaComponent> allComponents = cachedNamespaces.GetQueryer().Components;
+		IList<SchemaComponent> allComponents = cachedNamespaces.GetSystemContext().GetSystemComponents();
 
 		// Retrieve the components
 		IList<SchemaComponent> loadComponents = cachedNamespaces.LoadComponentList(
@@ -271,7 +279,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 								cachedNamespaces,
 								rootNode,
 								loadComponents[ltr], 
-								cachedNamespaces.ComponentReferences, 
+								cachedNamespaces.GetPlacements(), 
 								mergedComponents, 	
 								circularRefrenceBuffer);
 							// The count only records that a placement was tried. A
@@ -288,7 +296,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 								cachedNamespaces,
 								rootNode,
 								circularRefrenceBuffer[ltr], 
-								cachedNamespaces.ComponentReferences, 
+								cachedNamespaces.GetPlacements(), 
 								mergedComponents, 	
 								circularRefrenceBuffer);
 							circularReferenceTrapping++;
@@ -305,7 +313,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 								cachedNamespaces,
 								rootNode,
 								loadComponents[ltr], 
-								cachedNamespaces.ComponentReferences, 
+								cachedNamespaces.GetPlacements(), 
 								mergedComponents, 	
 								circularRefrenceBuffer);
 							circularReferenceTrapping++;
@@ -320,7 +328,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 								cachedNamespaces,
 								rootNode,
 								circularRefrenceBuffer[ltr], 
-								cachedNamespaces.ComponentReferences, 
+								cachedNamespaces.GetPlacements(), 
 								mergedComponents, 	
 								circularRefrenceBuffer);
 							circularReferenceTrapping++;
@@ -417,11 +425,11 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		SchemaNode joinSubstitution;
 		// Reference ids above 65535 point to components inside this tree, so the target is looked
 		// up among the nodes. Lower ids are looked up in the flat component list instead.
-		if (writeParent.Component.ReferenceId > 65535)
+		if (writeParent.Component.BaseId > 65535)
 		{
 			// Ref to Extension Components
 			joinSubstitution = GetReferenceNode(rootNode, 
-				writeParent.Component.ReferenceId);
+				writeParent.Component.BaseId);
 			if (joinSubstitution == null)
 				return;
 
@@ -431,7 +439,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 				xsdRenderCache);
 			if (!forcedNamespace && 
 				isXmlComplexType && 
-				writeParent.Component.Id > 65535 &&
+				writeParent.Component.ComponentId > 65535 &&
 				(!isExtension || writeParent.Level != 0))
 			{
 				// Extensions at level 0 get no sequence. Restrictions and nested extensions do.
@@ -444,11 +452,11 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		}
 
 		// Element and Type not extensions
-		if (writeParent.Component.ReferenceId != 0)
+		if (writeParent.Component.BaseId != 0)
 		{
 			foreach(SchemaComponent addNamespace in allComponents)
 			{
-				if (addNamespace.Id == writeParent.Component.ReferenceId) 
+				if (addNamespace.ComponentId == writeParent.Component.BaseId) 
 				{
 					writeParent.Component.TypeInfo = 
 						new QualifiedNameReference(
@@ -456,10 +464,10 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 						xsdRenderCache);
 					if (!forcedNamespace && 
 						isXmlComplexType && 
-						writeParent.Component.Id > 65535)
+						writeParent.Component.ComponentId > 65535)
 					{
 						if ((writeParent.Level == 0 || 
-							(writeParent.Level > 0 && writeParent.GetChild(0).Component.Id >= 0)) &&
+							(writeParent.Level > 0 && writeParent[0].Component.ComponentId >= 0)) &&
 							(!isExtension || writeParent.Level != 0))
 						{
 							writeParent.AddChildFirst(
@@ -480,7 +488,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 	/// </summary>
 	private static SchemaNode GetReferenceNode(SchemaNode node, int referenceId)
 	{
-		if (node.Component.Id == referenceId && !node.Component.IsReferenced)
+		if (node.Component.ComponentId == referenceId && !node.Component.IsReferenced)
 			return node;
 
 		foreach (SchemaNode child in node.ChildNodes)
@@ -498,7 +506,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 	{
 		// Placement keys have the form "parentId:childId". For example, parent 70000 with child
 		// 70012 gives "70000:70012".
-		string placementKey = parent.Component.Id + ":" + node.Component.Id;
+		string placementKey = parent.Component.ComponentId + ":" + node.Component.ComponentId;
 		List<ComponentPlacement> placements;
 		// Merged placements win over resolved references for the same key.
 		if (mergedComponents.TryGetValue(placementKey, out placements) || 
@@ -550,7 +558,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 			try
 			{
 				if (componentType == typeof(SchemaType))
-					indexedTypes.Add(component.Id, (SchemaType) component);
+					indexedTypes.Add(component.ComponentId, (SchemaType) component);
 			}
 			catch (ArgumentException){}
 		}
@@ -586,11 +594,11 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 			attributes, 
 			wildcards);
 
-		IndexNodes(rendered.GetQueryer().Components, indexedTypes);
+		IndexNodes(rendered.GetSystemContext().GetSystemComponents(), indexedTypes);
 
 		// Get State Information
 		Dictionary<int, FacetCollection> resolvedState = rendered.LoadComponentGroups(localReferences);
-		Dictionary<int, FacetCollection> localState = rendered.ComponentFacets;
+		Dictionary<int, FacetCollection> localState = rendered.GetFacets();
 
 		// Resolve State
 		foreach (int resolveState in complexTypes.Keys)
@@ -607,10 +615,10 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		}
 
 		// Resolve References
-		foreach (string resolveType in rendered.ComponentReferences.Keys)
+		foreach (string resolveType in rendered.GetPlacements().Keys)
 		{
 			List<ComponentPlacement> resolveReferences;
-			if (rendered.ComponentReferences.TryGetValue(resolveType, out resolveReferences))
+			if (rendered.GetPlacements().TryGetValue(resolveType, out resolveReferences))
 			{					
 				// Only the first placement of each cached reference is resolved. Merged references
 				// below resolve every placement.
@@ -648,7 +656,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 			CompositorEntry resolveAttributes;
 			// Cached groups take precedence over the compositors loaded for the local ids. Every
 			// model group placed with that id gets the same compositor.
-			if (rendered.ComponentGroups.TryGetValue(resolveRef, out resolveAttributes) || 
+			if (rendered.GetCompositors().TryGetValue(resolveRef, out resolveAttributes) || 
 				elementAttributes.TryGetValue(resolveRef, out resolveAttributes))
 			{
 				List<ModelGroup> modelGroupReference;
@@ -683,13 +691,13 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		if (elementReferences.TryGetValue(addReference.GetPlacedComponentId(), out assignElements))
 			foreach (SchemaElement convertRef in assignElements)
 			{
-				// In a placement, GetDefaultValue holds the parent id and GetPlacementId holds the
+				// In a placement, GetComponentId holds the parent id and GetPlacementId holds the
 				// 1-based order that must match.
-				if (((SchemaComponent)convertRef).ParentId == addReference.GetDefaultValue() && 
+				if (((SchemaComponent)convertRef).ScopeId == addReference.GetComponentId() && 
 					((SchemaComponent)convertRef).Order == addReference.GetPlacementId()) 
 				{
 					convertRef.Scope = addReference;
-					rendered.AddUsedNamespace(((SchemaComponent)convertRef).BaseId, ((SchemaComponent)convertRef).ScopeId, false);
+					rendered.AddUsedNamespace(((SchemaComponent)convertRef).CollectionId, ((SchemaComponent)convertRef).NamespaceId, false);
 				}
 			}
 	}
@@ -703,7 +711,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		SchemaType toComplexType;
 		// When both ends of the placement are types, the placed type becomes a child of the type
 		// at the parent id, and element matching is skipped.
-		if (complexTypes.TryGetValue(addReference.GetDefaultValue(), out fromComplexType) && 
+		if (complexTypes.TryGetValue(addReference.GetComponentId(), out fromComplexType) && 
 			complexTypes.TryGetValue(addReference.GetPlacedComponentId(), out toComplexType))
 		{
 			fromComplexType.AddChildIfAbsent(toComplexType);
@@ -712,14 +720,14 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 
 		List<SchemaElement> assignAddressable;
 		if (complexTypes.TryGetValue(addReference.GetPlacedComponentId(), out fromComplexType) &&
-			elementReferences.TryGetValue(addReference.GetDefaultValue(), out assignAddressable))
+			elementReferences.TryGetValue(addReference.GetComponentId(), out assignAddressable))
 		{
 			foreach(SchemaElement assign in assignAddressable)
 			{
 				if (((SchemaComponent)fromComplexType).Order == addReference.GetPlacementId()) 
 				{
 					assign.TypeDefinition = fromComplexType;
-					rendered.AddUsedNamespace(((SchemaComponent)fromComplexType).BaseId, ((SchemaComponent)fromComplexType).ScopeId, false);
+					rendered.AddUsedNamespace(((SchemaComponent)fromComplexType).CollectionId, ((SchemaComponent)fromComplexType).NamespaceId, false);
 				}
 			}
 		}
@@ -731,16 +739,16 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		IDictionary<int, SchemaType> indexedTypes)
 	{
 		SchemaType convertTo;
-		if (complexTypes.TryGetValue(addReference.GetDefaultValue(), out convertTo) || 
-			indexedTypes.TryGetValue(addReference.GetDefaultValue(), out convertTo)) 
+		if (complexTypes.TryGetValue(addReference.GetComponentId(), out convertTo) || 
+			indexedTypes.TryGetValue(addReference.GetComponentId(), out convertTo)) 
 		{
 			SchemaType convertMe;
 			if (complexTypes.TryGetValue(addReference.GetPlacedComponentId(), out convertMe) || 
 				indexedTypes.TryGetValue(addReference.GetPlacedComponentId(), out convertMe)) 
 			{
 				convertTo.AddChildIfAbsent(convertMe);
-				rendered.AddUsedNamespace(((SchemaComponent)convertTo).BaseId, ((SchemaComponent)convertTo).ScopeId, false);
-				rendered.AddUsedNamespace(((SchemaComponent)convertMe).BaseId, ((SchemaComponent)convertMe).ScopeId, false);
+				rendered.AddUsedNamespace(((SchemaComponent)convertTo).CollectionId, ((SchemaComponent)convertTo).NamespaceId, false);
+				rendered.AddUsedNamespace(((SchemaComponent)convertMe).CollectionId, ((SchemaComponent)convertMe).NamespaceId, false);
 			}
 		}
 	}
@@ -753,10 +761,10 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		if (modelGroups.TryGetValue(convertReference.GetPlacedComponentId(), out assignGroup))
 			foreach (ModelGroup assign in assignGroup)
 			{
-				if (((SchemaComponent)assign).ParentId == convertReference.GetDefaultValue()) 
+				if (((SchemaComponent)assign).ScopeId == convertReference.GetComponentId()) 
 				{
 					assign.Scope = convertReference;
-					rendered.AddUsedNamespace(((SchemaComponent)assign).BaseId, ((SchemaComponent)assign).ScopeId, false);
+					rendered.AddUsedNamespace(((SchemaComponent)assign).CollectionId, ((SchemaComponent)assign).NamespaceId, false);
 				}
 			}
 	}
@@ -768,7 +776,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		IDictionary<int, SchemaType> indexedTypes)			
 	{
 		List<SchemaAttribute> assignAttributes;
-		if (attributes.TryGetValue(addReference.GetDefaultValue(), out assignAttributes))
+		if (attributes.TryGetValue(addReference.GetComponentId(), out assignAttributes))
 		{
 			// To Indexed Schema
 			SchemaType toIndexed;
@@ -782,7 +790,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 						assign.TypeInfo = new QualifiedNameReference(toIndexed, rendered);
 						// The last argument is true here because these namespaces come from
 						// attribute type references.
-						rendered.AddUsedNamespace(((SchemaComponent)assign).BaseId, ((SchemaComponent)assign).ScopeId, true);
+						rendered.AddUsedNamespace(((SchemaComponent)assign).CollectionId, ((SchemaComponent)assign).NamespaceId, true);
 					}
 				}
 			}
@@ -791,7 +799,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		if (attributes.TryGetValue(addReference.GetPlacedComponentId(), out assignAttributes))
 			foreach (SchemaAttribute assign in assignAttributes)
 			{
-				if (((SchemaComponent)assign).ParentId == addReference.GetDefaultValue() && 
+				if (((SchemaComponent)assign).ScopeId == addReference.GetComponentId() && 
 					((SchemaComponent)assign).Order == addReference.GetPlacementId()) 
 				{
 					assign.Scope = addReference;
@@ -824,58 +832,58 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 				{
 					// Element
 					List<SchemaElement> references;
-					if (elementReferences.TryGetValue(rootNode.Component.Id, out references))
+					if (elementReferences.TryGetValue(rootNode.Component.ComponentId, out references))
 						references.Add((SchemaElement) rootNode.Component);
 					else
 					{
 						references = new List<SchemaElement>(2);
 						references.Add((SchemaElement) rootNode.Component);
-						elementReferences.Add(rootNode.Component.Id, references);
+						elementReferences.Add(rootNode.Component.ComponentId, references);
 					}
 				}
 				else if (componentType == typeof(Wildcard))
 				{
 					// Wildcard
 					List<Wildcard> componentList;
-					if (wildcards.TryGetValue(rootNode.Component.Id, out componentList))
+					if (wildcards.TryGetValue(rootNode.Component.ComponentId, out componentList))
 						componentList.Add((Wildcard) rootNode.Component);
 					else
 					{
 						componentList = new List<Wildcard>(2);
 						componentList.Add((Wildcard) rootNode.Component);
-						wildcards.Add(rootNode.Component.Id, componentList);
+						wildcards.Add(rootNode.Component.ComponentId, componentList);
 					}
 				}
 				else if (componentType == typeof(SchemaType))
 				{
 					// Complex Type
-					if (!complexTypes.ContainsKey(rootNode.Component.Id))
-						complexTypes.Add(rootNode.Component.Id, (SchemaType) rootNode.Component); 
+					if (!complexTypes.ContainsKey(rootNode.Component.ComponentId))
+						complexTypes.Add(rootNode.Component.ComponentId, (SchemaType) rootNode.Component); 
 				}
 				else if (componentType == typeof(ModelGroup))
 				{
 					// Model Group
 					List<ModelGroup> references;
-					if (modelGroups.TryGetValue(rootNode.Component.Id, out references))
+					if (modelGroups.TryGetValue(rootNode.Component.ComponentId, out references))
 						references.Add((ModelGroup) rootNode.Component);
 					else
 					{
 						references = new List<ModelGroup>(2);
 						references.Add((ModelGroup) rootNode.Component);
-						modelGroups.Add(rootNode.Component.Id, references);
+						modelGroups.Add(rootNode.Component.ComponentId, references);
 					}
 				}
 				else if (componentType == typeof(SchemaAttribute))
 				{
 					// Attribute
 					List<SchemaAttribute> assignAttribute;
-					if (attributes.TryGetValue(rootNode.Component.Id, out assignAttribute))
+					if (attributes.TryGetValue(rootNode.Component.ComponentId, out assignAttribute))
 						assignAttribute.Add((SchemaAttribute) rootNode.Component);
 					else
 					{
 						assignAttribute = new List<SchemaAttribute>(2);
 						assignAttribute.Add((SchemaAttribute) rootNode.Component);
-						attributes.Add(rootNode.Component.Id, assignAttribute);
+						attributes.Add(rootNode.Component.ComponentId, assignAttribute);
 					}
 				}
 			}
@@ -899,10 +907,10 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 			{
 				foreach (ComponentPlacement addCircularRef in resolver)
 				{
-					if (addCircularRef.GetPlacedComponentId() == node.Id)
+					if (addCircularRef.GetPlacedComponentId() == node.ComponentId)
 					{
 						SchemaComponent mergedRef = SchemaComponent.CloneByType(node);
-						mergedRef.ScopeId = addCircularRef.GetDefaultValue();
+						mergedRef.ScopeId = addCircularRef.GetComponentId();
 						mergedRef.IsReferenced = true;
 						mergedRef.IsDirty = false;
 						circularred.Add(mergedRef);
@@ -926,12 +934,12 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 	{
 		// A component from another schema is marked referenced and its namespace is recorded. From
 		// then on it skips the top-level merge branch below.
-		if (writeComponent.BaseId != rendered.SchemaId)
+		if (writeComponent.CollectionId != rendered.GetDefaultSchema())
 		{
 			writeComponent.IsReferenced = true;
 			rendered.AddUsedNamespace(
-				    writeComponent.BaseId,
-				    writeComponent.ScopeId,
+				    writeComponent.CollectionId,
+				    writeComponent.NamespaceId,
 				    writeComponent is SchemaAttribute);
 		}
 
@@ -947,10 +955,10 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 				{
 					foreach (ComponentPlacement addOrphan in resolver)
 					{
-						if (addOrphan.GetPlacedComponentId() == writeComponent.Id)
+						if (addOrphan.GetPlacedComponentId() == writeComponent.ComponentId)
 						{
 							SchemaComponent copyNode = SchemaComponent.CloneByType(writeComponent);
-							copyNode.ScopeId = addOrphan.GetDefaultValue();
+							copyNode.ScopeId = addOrphan.GetComponentId();
 							copyNode.IsReferenced = true;
 							copyNode.IsDirty = false;
 							orphans.Add(copyNode);
@@ -961,8 +969,8 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 
 			// A top-level local component is placed directly under the given parent, so the
 			// ParentId lookup is skipped.
-			if (writeComponent.BaseId == rendered.SchemaId && 
-				writeComponent.ScopeId == rendered.GetDefaultNamespace())
+			if (writeComponent.CollectionId == rendered.GetDefaultSchema() && 
+				writeComponent.NamespaceId == rendered.GetDefaultNamespace())
 			{
 				PlaceNode(writeParent, new SchemaNode(writeParent, writeComponent), referencesResolved, mergedComponents);
 				writeComponent.IsDirty = true;
@@ -971,7 +979,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		}
 
 		// Continue with write but stop components that should not be referenced.
-		if (writeComponent.ScopeId != rendered.GetDefaultNamespace() && 
+		if (writeComponent.NamespaceId != rendered.GetDefaultNamespace() && 
 			!writeComponent.IsReferenced)
 		{
 			writeComponent.IsDirty = true;
@@ -982,10 +990,10 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		SchemaNode thisParent = writeParent;
 		// Parent ids above 65535 name a node that must already be placed. Returning without
 		// setting IsDirty leaves the component for a later pass.
-		if (writeComponent.ParentId > 65535)
+		if (writeComponent.ScopeId > 65535)
 		{
 			thisParent = GetReferenceNode(writeParent, 
-				writeComponent.ParentId);
+				writeComponent.ScopeId);
 			if (thisParent == null)
 				return;
 		}

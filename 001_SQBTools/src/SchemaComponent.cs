@@ -304,7 +304,7 @@ internal class SchemaComponent
                         result = this.Name;
                         return (result);
                     }
-                    string s = context.GetNamespacePrefix(this.Name, this.NamespaceId);
+                    string s = context.GetNamespacePrefix(this.CollectionId, this.NamespaceId);
                     if (!string.IsNullOrEmpty(s))
                     {
                         int ind;

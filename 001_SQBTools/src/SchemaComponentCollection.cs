@@ -82,7 +82,7 @@ internal sealed class SchemaComponentCollection : ObjectCollectionBase, IEnumera
 	{
 		foreach (var entry in entries)
 		{
-			if (entry != null && entry.CollectionId() == objID && entry.EntryKind() == 1)
+			if (entry != null && entry.SchemaId == objID && !entry.IsScrubbed)
 			{
 				return entry;
 			}
@@ -133,7 +133,7 @@ internal sealed class SchemaComponentCollection : ObjectCollectionBase, IEnumera
 	{
 		get
 		{
-			if (!entries[i].IsLoaded())
+			if (!entries[i].IsConverted)
 			{
 				entries[i].Load(this);
 			}

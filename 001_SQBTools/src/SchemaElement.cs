@@ -70,11 +70,11 @@ internal sealed class SchemaElement : SchemaComponent
             // to be nested as a child node instead.
             bool forceWriteOfType = (_type != null) && (!string.IsNullOrEmpty(_type.Name)) && (!this.IsReferenced);
 
-            writeInformation.CurrentWriter.AppendText("<xsd:element " + this.ReferenceAttributeName() + "=\"" + this.QualifiedName(forceWriteOfType, cache) + "\"");
+            writeInformation.Writer.AppendText("<xsd:element " + this.ReferenceAttributeName() + "=\"" + this.QualifiedName(forceWriteOfType, cache) + "\"");
 
             if (forceWriteOfType)
             {
-                writeInformation.CurrentWriter.AppendText(" type=\"" + _type.QualifiedName(false, cache) + "\"");
+                writeInformation.Writer.AppendText(" type=\"" + _type.QualifiedName(false, cache) + "\"");
             }
 
             if ((Scope != null) && (!IsTopLevel))
@@ -83,18 +83,18 @@ internal sealed class SchemaElement : SchemaComponent
             }
             if (QualifiedFlag && (!this.IsReferenced) && (!cache.ElementDefaultQualified) && (!IsTopLevel))
             {
-                writeInformation.CurrentWriter.AppendText(" form=\"qualified\"");
+                writeInformation.Writer.AppendText(" form=\"qualified\"");
             }
 
             if (((StatusBits & 8) == 8) && (!this.IsReferenced))
             {
-                writeInformation.CurrentWriter.AppendText(" nillable=\"true\"");
+                writeInformation.Writer.AppendText(" nillable=\"true\"");
             }
 
             // The mask 18 needs both bit 2 and bit 16 to be set before abstract is written.
             if (((StatusBits & 18) == 18) && (!this.IsReferenced))
             {
-                writeInformation.CurrentWriter.AppendText(" abstract=\"true\"");
+                writeInformation.Writer.AppendText(" abstract=\"true\"");
             }
 
             switch (_derivationType)
@@ -104,7 +104,7 @@ internal sealed class SchemaElement : SchemaComponent
                 case 'S':
                     // A substitution group is only written for derivation 'S', and the name comes
                     // from TypeInfo.
-                    writeInformation.CurrentWriter.AppendText(" substitutionGroup=\"" + (this.TypeInfo.GetQualifiedName()) + "\"");
+                    writeInformation.Writer.AppendText(" substitutionGroup=\"" + (this.TypeInfo.GetQualifiedName()) + "\"");
                     break;
             }
 
@@ -115,32 +115,32 @@ internal sealed class SchemaElement : SchemaComponent
                 // All 3 are true
                 if ((StatusBits & 224) == 224)
                 {
-                    writeInformation.CurrentWriter.AppendText(" block=\"#all\"");
+                    writeInformation.Writer.AppendText(" block=\"#all\"");
                 }
                 else
                 {
-                    writeInformation.CurrentWriter.AppendText(" block=\"");
+                    writeInformation.Writer.AppendText(" block=\"");
                     bool justWritten = false;
                     if ((StatusBits & 32) == 32)
                     {
-                        writeInformation.CurrentWriter.AppendText("extension");
+                        writeInformation.Writer.AppendText("extension");
                         justWritten = true;
                     }
                     if ((StatusBits & 64) == 64)
                     {
                         if (justWritten)
-                            writeInformation.CurrentWriter.AppendText(" ");
-                        writeInformation.CurrentWriter.AppendText("restriction");
+                            writeInformation.Writer.AppendText(" ");
+                        writeInformation.Writer.AppendText("restriction");
                         justWritten = true;
                     }
                     if ((StatusBits & 128) == 128)
                     {
                         if (justWritten)
-                            writeInformation.CurrentWriter.AppendText(" ");
-                        writeInformation.CurrentWriter.AppendText("substitution");
+                            writeInformation.Writer.AppendText(" ");
+                        writeInformation.Writer.AppendText("substitution");
                     }
 
-                    writeInformation.CurrentWriter.AppendText("\"");
+                    writeInformation.Writer.AppendText("\"");
                 }
             }
 
@@ -148,11 +148,11 @@ internal sealed class SchemaElement : SchemaComponent
             {
                 if ((this.StatusBits & 1) == 1)
                 {
-                    writeInformation.CurrentWriter.AppendText(" fixed=\"" + DefaultText + "\"");
+                    writeInformation.Writer.AppendText(" fixed=\"" + DefaultText + "\"");
                 }
                 else
                 {
-                    writeInformation.CurrentWriter.AppendText(" default=\"" + DefaultText + "\"");
+                    writeInformation.Writer.AppendText(" default=\"" + DefaultText + "\"");
                 }
             }
             else
@@ -161,11 +161,11 @@ internal sealed class SchemaElement : SchemaComponent
                 {
                     if ((this.StatusBits & 1) == 1)
                     {
-                        writeInformation.CurrentWriter.AppendText(" fixed=\"" + Scope.GetDefaultValue() + "\"");
+                        writeInformation.Writer.AppendText(" fixed=\"" + Scope.GetDefaultValue() + "\"");
                     }
                     else
                     {
-                        writeInformation.CurrentWriter.AppendText(" default=\"" + Scope.GetDefaultValue() + "\"");
+                        writeInformation.Writer.AppendText(" default=\"" + Scope.GetDefaultValue() + "\"");
                     }
                 }
             }
@@ -175,31 +175,31 @@ internal sealed class SchemaElement : SchemaComponent
             {
                 if ((StatusBits & 768) == 768)
                 {
-                    writeInformation.CurrentWriter.AppendText(" final=\"#all\"");
+                    writeInformation.Writer.AppendText(" final=\"#all\"");
                 }
                 else if ((StatusBits & 256) == 256)
                 {
-                    writeInformation.CurrentWriter.AppendText(" final=\"extension\"");
+                    writeInformation.Writer.AppendText(" final=\"extension\"");
                 }
                 else if ((StatusBits & 512) == 512)
                 {
-                    writeInformation.CurrentWriter.AppendText(" final=\"restriction\"");
+                    writeInformation.Writer.AppendText(" final=\"restriction\"");
                 }
             }
             if (writeInformation.Depth == 0)
             {
-                writeInformation.CurrentWriter.AppendText(" />");
+                writeInformation.Writer.AppendText(" />");
             }
             else
             {
-                writeInformation.CurrentWriter.AppendText(">");
+                writeInformation.Writer.AppendText(">");
             }
         }
         else
         {
             if (writeInformation.Depth != 0)
             {
-                writeInformation.CurrentWriter.AppendText("</xsd:element>");
+                writeInformation.Writer.AppendText("</xsd:element>");
             }
         }
     }

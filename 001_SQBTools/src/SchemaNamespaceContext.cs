@@ -212,14 +212,14 @@ internal sealed class SchemaNamespaceContext : NamespaceContextBase {
 		while (reader.Read())
 		{
 			var entry = new FacetEntry(reader);
-			if (dictionary.TryGetValue(entry.ComponentId(), out var value))
+			if (dictionary.TryGetValue(entry.ComplexTypeId, out var value))
 			{
 				value.AddFacet(entry);
 				continue;
 			}
-			value = new FacetCollection(entry.ComponentId());
+			value = new FacetCollection(entry.ComplexTypeId);
 			value.AddFacet(entry);
-			dictionary.Add(entry.ComponentId(), value);
+			dictionary.Add(entry.ComplexTypeId, value);
 		}
 		return dictionary;
 	}

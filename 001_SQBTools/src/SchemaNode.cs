@@ -74,6 +74,17 @@ internal sealed class SchemaNode
         }
     }
 
+    /// <summary>
+    /// Depth below the schema root: the root is -1 and its children, the top-level components, are 0.
+    /// </summary>
+    internal int Level
+    {
+        get
+        {
+            return ParentNode == null ? -1 : ParentNode.Level + 1;
+        }
+    }
+
     internal SchemaNode Parent
     {
         get

@@ -37,9 +37,9 @@ internal sealed class SchemaRootNode : SchemaComponent
 
 			// Local namespace declarations are left out here; only non-local ones become
 			// attributes on the schema element.
-			foreach (SchemaNamespaceContext.NamespaceDeclaration writeSpace in context.UsedNamespaces)
+			foreach (SchemaNamespaceContext.NamespaceDeclaration writeSpace in context.GetNamespaceDeclarations())
 			{
-				if (!writeSpace.isLocal) 
+				if (!writeSpace.includeOnly) 
 				{
 					writeInformation.Writer.AppendText(" " + 
 						writeSpace.prefix + "=\"" + 
@@ -59,7 +59,7 @@ internal sealed class SchemaRootNode : SchemaComponent
 
 			// A second pass over the same declarations, because import elements are written as
 			// children of the schema element.
-			foreach (SchemaNamespaceContext.NamespaceDeclaration writeSpace in context.UsedNamespaces)
+			foreach (SchemaNamespaceContext.NamespaceDeclaration writeSpace in context.GetNamespaceDeclarations())
 			{
 				if (writeSpace.include) 
 				{

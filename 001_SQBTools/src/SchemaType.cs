@@ -177,19 +177,19 @@ internal sealed class SchemaType : SchemaComponent
                         string baseName = this.TypeInfo.GetQualifiedName();
                         if (string.IsNullOrEmpty(baseName))
                         {
-                            writeInformation.CurrentWriter.AppendText("<xsd:restriction");
+                            writeInformation.Writer.AppendText("<xsd:restriction");
                         }
                         else
                         {
-                            writeInformation.CurrentWriter.AppendText("<xsd:restriction base=\"" + baseName + "\"");
+                            writeInformation.Writer.AppendText("<xsd:restriction base=\"" + baseName + "\"");
                         }
                         if (hasContent)
                         {
-                            writeInformation.CurrentWriter.AppendText(">");
+                            writeInformation.Writer.AppendText(">");
                         }
                         else
                         {
-                            writeInformation.CurrentWriter.AppendText(" />");
+                            writeInformation.Writer.AppendText(" />");
                         }
                         break;
                     }
@@ -198,19 +198,19 @@ internal sealed class SchemaType : SchemaComponent
                         string baseName = this.TypeInfo.GetQualifiedName();
                         if (string.IsNullOrEmpty(baseName))
                         {
-                            writeInformation.CurrentWriter.AppendText("<xsd:extension");
+                            writeInformation.Writer.AppendText("<xsd:extension");
                         }
                         else
                         {
-                            writeInformation.CurrentWriter.AppendText("<xsd:extension base=\"" + baseName + "\"");
+                            writeInformation.Writer.AppendText("<xsd:extension base=\"" + baseName + "\"");
                         }
                         if (hasContent)
                         {
-                            writeInformation.CurrentWriter.AppendText(">");
+                            writeInformation.Writer.AppendText(">");
                         }
                         else
                         {
-                            writeInformation.CurrentWriter.AppendText(" />");
+                            writeInformation.Writer.AppendText(" />");
                         }
                         break;
                     }
@@ -226,13 +226,13 @@ internal sealed class SchemaType : SchemaComponent
                 case 'R':
                     if (hasContent)
                     {
-                        writeInformation.CurrentWriter.AppendText("</xsd:restriction>");
+                        writeInformation.Writer.AppendText("</xsd:restriction>");
                     }
                     break;
                 case 'X':
                     if (hasContent)
                     {
-                        writeInformation.CurrentWriter.AppendText("</xsd:extension>");
+                        writeInformation.Writer.AppendText("</xsd:extension>");
                     }
                     break;
                 case 'N':
@@ -255,78 +255,78 @@ internal sealed class SchemaType : SchemaComponent
             {
                 if (string.IsNullOrEmpty(this.NameValue))
                 {
-                    writeInformation.CurrentWriter.AppendText("<xsd:complexType");
+                    writeInformation.Writer.AppendText("<xsd:complexType");
                 }
                 else
                 {
-                    writeInformation.CurrentWriter.AppendText("<xsd:complexType name=\"" + this.NameValue + "\"");
+                    writeInformation.Writer.AppendText("<xsd:complexType name=\"" + this.NameValue + "\"");
                 }
 
                 if (this.HasSecondaryStatus)
                 {
-                    writeInformation.CurrentWriter.AppendText(" mixed=\"true\"");
+                    writeInformation.Writer.AppendText(" mixed=\"true\"");
                 }
                 if ((StatusBits & 1) == 1)
                 {
-                    writeInformation.CurrentWriter.AppendText(" abstract=\"true\"");
+                    writeInformation.Writer.AppendText(" abstract=\"true\"");
                 }
                 // Bits 4 and 8 give block extension and restriction, and both set gives "#all".
                 if ((StatusBits & 12) > 0)
                 {
                     if ((StatusBits & 12) == 12)
                     {
-                        writeInformation.CurrentWriter.AppendText(" block=\"#all\"");
+                        writeInformation.Writer.AppendText(" block=\"#all\"");
                     }
                     else if ((StatusBits & 4) == 4)
                     {
-                        writeInformation.CurrentWriter.AppendText(" block=\"extension\"");
+                        writeInformation.Writer.AppendText(" block=\"extension\"");
                     }
                     else if ((StatusBits & 8) == 8)
                     {
-                        writeInformation.CurrentWriter.AppendText(" block=\"restriction\"");
+                        writeInformation.Writer.AppendText(" block=\"restriction\"");
                     }
                 }
                 if ((StatusBits & 48) > 0)
                 {
                     if ((StatusBits & 48) == 48)
                     {
-                        writeInformation.CurrentWriter.AppendText(" final=\"#all\"");
+                        writeInformation.Writer.AppendText(" final=\"#all\"");
                     }
                     else if ((StatusBits & 16) == 16)
                     {
-                        writeInformation.CurrentWriter.AppendText(" final=\"extension\"");
+                        writeInformation.Writer.AppendText(" final=\"extension\"");
                     }
                     else if ((StatusBits & 32) == 32)
                     {
-                        writeInformation.CurrentWriter.AppendText(" final=\"restriction\"");
+                        writeInformation.Writer.AppendText(" final=\"restriction\"");
                     }
                 }
                 if (complexCompo == 'C')
                 {
-                    writeInformation.CurrentWriter.AppendText("><xsd:simpleContent");
+                    writeInformation.Writer.AppendText("><xsd:simpleContent");
                 }
                 else
                 {
-                    writeInformation.CurrentWriter.AppendText("><xsd:complexContent");
+                    writeInformation.Writer.AppendText("><xsd:complexContent");
 
                 }
                 if (this.HasSecondaryStatus)
                 {
-                    writeInformation.CurrentWriter.AppendText(" mixed=\"true\"");
+                    writeInformation.Writer.AppendText(" mixed=\"true\"");
                 }
 
                 //closing opening tag
-                writeInformation.CurrentWriter.AppendText(">");
+                writeInformation.Writer.AppendText(">");
             }
             else
             {
                 if (string.IsNullOrEmpty(NameValue))
                 {
-                    writeInformation.CurrentWriter.AppendText("<xsd:simpleType");
+                    writeInformation.Writer.AppendText("<xsd:simpleType");
                 }
                 else
                 {
-                    writeInformation.CurrentWriter.AppendText("<xsd:simpleType name=\"" + this.NameValue + "\"");
+                    writeInformation.Writer.AppendText("<xsd:simpleType name=\"" + this.NameValue + "\"");
                 }
 
                 // For simple types bits 32, 64 and 128 mean final restriction, list and union,
@@ -335,35 +335,35 @@ internal sealed class SchemaType : SchemaComponent
                 {
                     if ((StatusBits & 224) == 224)
                     {
-                        writeInformation.CurrentWriter.AppendText(" final=\"#all\"");
+                        writeInformation.Writer.AppendText(" final=\"#all\"");
                     }
                     else
                     {
-                        writeInformation.CurrentWriter.AppendText(" final=\"");
+                        writeInformation.Writer.AppendText(" final=\"");
                         bool somethingJustWritten = false;
                         if ((StatusBits & 32) == 32)
                         {
-                            writeInformation.CurrentWriter.AppendText("restriction");
+                            writeInformation.Writer.AppendText("restriction");
                             somethingJustWritten = true;
                         }
                         if ((StatusBits & 64) == 64)
                         {
                             if (somethingJustWritten)
-                                writeInformation.CurrentWriter.AppendText(" ");
-                            writeInformation.CurrentWriter.AppendText("list");
+                                writeInformation.Writer.AppendText(" ");
+                            writeInformation.Writer.AppendText("list");
                             somethingJustWritten = true;
                         }
                         if ((StatusBits & 128) == 128)
                         {
                             if (somethingJustWritten)
-                                writeInformation.CurrentWriter.AppendText(" ");
-                            writeInformation.CurrentWriter.AppendText("union");
+                                writeInformation.Writer.AppendText(" ");
+                            writeInformation.Writer.AppendText("union");
                         }
-                        writeInformation.CurrentWriter.AppendText("\"");
+                        writeInformation.Writer.AppendText("\"");
                     }
 
                 }
-                writeInformation.CurrentWriter.AppendText(">");
+                writeInformation.Writer.AppendText(">");
             }
         }
         else
@@ -372,16 +372,16 @@ internal sealed class SchemaType : SchemaComponent
             {
                 if (complexCompo == 'C')
                 {
-                    writeInformation.CurrentWriter.AppendText("</xsd:simpleContent></xsd:complexType>");
+                    writeInformation.Writer.AppendText("</xsd:simpleContent></xsd:complexType>");
                 }
                 else
                 {
-                    writeInformation.CurrentWriter.AppendText("</xsd:complexContent></xsd:complexType>");
+                    writeInformation.Writer.AppendText("</xsd:complexContent></xsd:complexType>");
                 }
             }
             else
             {
-                writeInformation.CurrentWriter.AppendText("</xsd:simpleType>");
+                writeInformation.Writer.AppendText("</xsd:simpleType>");
             }
         }
 
@@ -448,49 +448,49 @@ internal sealed class SchemaType : SchemaComponent
                             string memberList = getUnionMemberTypesValue();
                             if (String.IsNullOrEmpty(memberList))
                             {
-                                writeInformation.CurrentWriter.AppendText("<xsd:list");
+                                writeInformation.Writer.AppendText("<xsd:list");
                             }
                             else
                             {
-                                writeInformation.CurrentWriter.AppendText("<xsd:list itemType=\"" + memberList + "\"");
+                                writeInformation.Writer.AppendText("<xsd:list itemType=\"" + memberList + "\"");
                             }
                             if (writeInformation.Depth == 0)
                             {
-                                writeInformation.CurrentWriter.AppendText(" />");
+                                writeInformation.Writer.AppendText(" />");
                             }
                             else
                             {
-                                writeInformation.CurrentWriter.AppendText(">");
+                                writeInformation.Writer.AppendText(">");
                             }
                             break;
                         }
                     case 'N':
-                        writeInformation.CurrentWriter.AppendText("START ANYTYPE TYPE");
+                        writeInformation.Writer.AppendText("START ANYTYPE TYPE");
                         break;
                     case 'Z':
-                        writeInformation.CurrentWriter.AppendText("START ANYSIMPLETYPE TYPE");
+                        writeInformation.Writer.AppendText("START ANYSIMPLETYPE TYPE");
                         break;
                     case 'P':
-                        writeInformation.CurrentWriter.AppendText("START PRIMITIVE TYPE");
+                        writeInformation.Writer.AppendText("START PRIMITIVE TYPE");
                         break;
                     case 'U':
                         {
                             string memberList = getUnionMemberTypesValue();
                             if (String.IsNullOrEmpty(memberList))
                             {
-                                writeInformation.CurrentWriter.AppendText("<xsd:union");
+                                writeInformation.Writer.AppendText("<xsd:union");
                             }
                             else
                             {
-                                writeInformation.CurrentWriter.AppendText("<xsd:union memberTypes=\"" + memberList + "\"");
+                                writeInformation.Writer.AppendText("<xsd:union memberTypes=\"" + memberList + "\"");
                             }
                             if (writeInformation.Depth == 0)
                             {
-                                writeInformation.CurrentWriter.AppendText(" />");
+                                writeInformation.Writer.AppendText(" />");
                             }
                             else
                             {
-                                writeInformation.CurrentWriter.AppendText(">");
+                                writeInformation.Writer.AppendText(">");
                             }
                             break;
                         }
@@ -509,22 +509,22 @@ internal sealed class SchemaType : SchemaComponent
                     case 'L':
                         if (needClosingTag)
                         {
-                            writeInformation.CurrentWriter.AppendText("</xsd:list>");
+                            writeInformation.Writer.AppendText("</xsd:list>");
                         }
                         break;
                     case 'N':
-                        writeInformation.CurrentWriter.AppendText("END ANYTYPE TYPE");
+                        writeInformation.Writer.AppendText("END ANYTYPE TYPE");
                         break;
                     case 'Z':
-                        writeInformation.CurrentWriter.AppendText("END ANYSIMPLETYPE TYPE");
+                        writeInformation.Writer.AppendText("END ANYSIMPLETYPE TYPE");
                         break;
                     case 'P':
-                        writeInformation.CurrentWriter.AppendText("END PRIMITIVE TYPE");
+                        writeInformation.Writer.AppendText("END PRIMITIVE TYPE");
                         break;
                     case 'U':
                         if (needClosingTag)
                         {
-                            writeInformation.CurrentWriter.AppendText("</xsd:union>");
+                            writeInformation.Writer.AppendText("</xsd:union>");
                         }
                         break;
                 }

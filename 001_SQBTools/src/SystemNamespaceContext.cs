@@ -58,7 +58,7 @@ internal sealed class SystemNamespaceContext : NamespaceContextBase {
 		var components = GetSystemComponents();
 		foreach (var component in components)
 		{
-			dictionary.Add(component.ComponentId(), new QualifiedNameReference(component, this));
+			dictionary.Add(component.ComponentId, new QualifiedNameReference(component, this));
 		}
 		return dictionary;
 	}

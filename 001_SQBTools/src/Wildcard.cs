@@ -83,11 +83,11 @@ internal sealed class Wildcard : SchemaComponent
             switch (wildcardType)
             {
                 case 'V':
-                    writeInformation.CurrentWriter.AppendText("<xsd:anyAttribute");
+                    writeInformation.Writer.AppendText("<xsd:anyAttribute");
                     addition = 0;
                     break;
                 case 'W':
-                    writeInformation.CurrentWriter.AppendText("<xsd:any");
+                    writeInformation.Writer.AppendText("<xsd:any");
                     addition = 3 + 4;
                     break;
             }
@@ -100,11 +100,11 @@ internal sealed class Wildcard : SchemaComponent
                 {
                     ns = "##other";
                 }
-                writeInformation.CurrentWriter.AppendText(" namespace=\"" + XmlEscaper.EscapeXmlText(ns) + "\"");
+                writeInformation.Writer.AppendText(" namespace=\"" + XmlEscaper.EscapeXmlText(ns) + "\"");
             }
             if (this.ElementFormQualified == 'P')
             {
-                writeInformation.CurrentWriter.AppendText(" processContents=\"skip\"");
+                writeInformation.Writer.AppendText(" processContents=\"skip\"");
             }
 
             if (Scope != null)
@@ -114,11 +114,11 @@ internal sealed class Wildcard : SchemaComponent
 
             if (writeInformation.Depth == 0)
             {
-                writeInformation.CurrentWriter.AppendText(" />");
+                writeInformation.Writer.AppendText(" />");
             }
             else
             {
-                writeInformation.CurrentWriter.AppendText(">");
+                writeInformation.Writer.AppendText(">");
             }
         }
         else
@@ -128,10 +128,10 @@ internal sealed class Wildcard : SchemaComponent
                 switch (wildcardType)
                 {
                     case 'V':
-                        writeInformation.CurrentWriter.AppendText("</xsd:anyAttribute>");
+                        writeInformation.Writer.AppendText("</xsd:anyAttribute>");
                         break;
                     case 'W':
-                        writeInformation.CurrentWriter.AppendText("</xsd:any>");
+                        writeInformation.Writer.AppendText("</xsd:any>");
                         break;
                 }
             }
