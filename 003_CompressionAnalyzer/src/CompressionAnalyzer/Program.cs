@@ -64,7 +64,7 @@ namespace CompressionAnalyzer
 
         private static string DecodePassword(string s)
         {
-            return Crypto.Decrypt(s);
+            return DesStringCipher.Decrypt(s);
         }
     }
 }

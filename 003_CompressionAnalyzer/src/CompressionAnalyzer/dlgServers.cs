@@ -47,13 +47,17 @@ namespace CompressionAnalyzer
             SqlDataSourceEnumerator instance;
             DataTable dataSources;
 
-            // The finally block restores the cursor even if enumeration throws. The exception
-            // still propagates and the list stays empty.
+            // The finally block restores the cursor even if enumeration throws. Where enumeration
+            // is not implemented (Mono) the list stays empty and the server is typed instead.
             try
             {
                 instance = SqlDataSourceEnumerator.Instance;
 
                 dataSources = instance.GetDataSources();
+            }
+            catch (NotImplementedException)
+            {
+                dataSources = new DataTable();
             }
             finally
             {
