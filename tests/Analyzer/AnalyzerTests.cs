@@ -32,10 +32,11 @@ namespace Tests.Analyzer
             byte[] sales = Encoding.ASCII.GetBytes(sb.ToString(0, 1 << 20));
             SalesLength = sales.Length;
             File.WriteAllBytes(Path.Combine(Folder, "Sales.mdf"), sales);
-            byte[] big = new byte[64 << 20];
+            byte[] big = new byte[16 << 20];
             rnd.NextBytes(big);
             File.WriteAllBytes(Path.Combine(Folder, "Big.mdf"), big);
             m_stub = new SqlServerStub.StubServer(Folder, "sa", "secret");
+            m_stub.BlockDelayMs = 100;
             Server = "127.0.0.1," + m_stub.Start();
         }
 
@@ -246,7 +247,7 @@ namespace Tests.Analyzer
 
             Assert.Equal(2, Get<int>(form, "m_status"));
             Assert.Equal("Cancelled full-backup analysis", Get<Label>(results, "lblStatus").Text);
-            Assert.InRange(Get<CompressionDetails>(form, "m_details").ProcessedSize, 1, (64 << 20) - 1);
+            Assert.InRange(Get<CompressionDetails>(form, "m_details").ProcessedSize, 1, (16 << 20) - 1);
         }
 
         // Each level's ratio is the share of the processed data saved; level 4 at -1 swaps its row

@@ -155,13 +155,15 @@ namespace CompressionAnalyzer {
             this.grpResults.Location = new System.Drawing.Point(12, 130);
             this.grpResults.Name = "grpResults";
             this.grpResults.Size = new System.Drawing.Size(490, 262);
+            this.grpResults.Padding = new System.Windows.Forms.Padding(7, 3, 7, 3);
             this.grpResults.TabIndex = 12;
             this.grpResults.TabStop = false;
             this.grpResults.Text = "Results";
             // 
             // ucCompressionResults1
             // 
-            this.ucCompressionResults1.Location = new System.Drawing.Point(7, 19);
+            this.ucCompressionResults1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.ucCompressionResults1.Location = new System.Drawing.Point(3, 16);
             this.ucCompressionResults1.Name = "ucCompressionResults1";
             this.ucCompressionResults1.Size = new System.Drawing.Size(476, 236);
             this.ucCompressionResults1.TabIndex = 0;
