@@ -164,7 +164,7 @@ namespace CompressionAnalyzer
 				}
 				dr.Close();
 			}
-			catch (SqlException ex)
+			catch (Exception ex)
 			{
 				m_error = ex.Message;
 			}
