@@ -154,5 +154,30 @@ namespace Tests.UI
                 Log2.a("", LogCategory.None);
             }
         }
+
+        [Fact]
+        public void ImageComboBoxReplacesOneGroupsItemsAndSkipsItsHeadings()
+        {
+            using (ImageComboBox combo = new ImageComboBox())
+            using (Form host = new Form())
+            {
+                host.Controls.Add(combo);
+                combo.AddGroup(new DelayLoadInfo("Local Servers", false));
+                combo.AddGroup(new DelayLoadInfo("Network Servers", true));
+                combo.m_AddComboItem("Local Servers", new object[] { "A", "B" });
+                combo.m_AddComboItem("Network Servers", new object[] { "N1" });
+                combo.SelectedItem = "B";
+                combo.m_AddComboItem("Network Servers", new object[] { "N2", "N3" });
+                Assert.Equal(new[] { "Local Servers", "A", "B", "Network Servers", "N2", "N3" },
+                    System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<object>(combo.Items), o => o is DelayLoadInfo ? ((DelayLoadInfo)o).Name : o.ToString())));
+                Assert.Equal("B", combo.SelectedItem);
+                // Choosing a heading moves to its first item; an empty group's heading chooses nothing.
+                combo.SelectedIndex = 3;
+                Assert.Equal("N2", combo.SelectedItem);
+                combo.m_AddComboItem("Network Servers", new object[0]);
+                combo.SelectedIndex = 3;
+                Assert.Equal(-1, combo.SelectedIndex);
+            }
+        }
     }
 }
