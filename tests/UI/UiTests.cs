@@ -11,6 +11,7 @@ namespace Tests.UI
     /// progress dialog's task states, the help system's choice between help file and web page,
     /// and the log.
     /// </summary>
+    [Collection("Forms")]
     public class UiTests
     {
         [Fact]
