@@ -245,7 +245,7 @@ internal sealed class ResilientFileStream2 : Stream {
             return signature == "SSBE" || signature == "SSBF";
         }
     }
-    public static BackupSetHeader ReadHeader(String filename, ICollection<String> passwords) {
+    public static HeaderBase ReadHeader(String filename, ICollection<String> passwords) {
         VerifyCallingAssembly(Assembly.GetCallingAssembly());
         String password = ResolvePassword(filename, passwords);
         using (FileStream inputStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read)) {
@@ -254,7 +254,7 @@ internal sealed class ResilientFileStream2 : Stream {
             while (totalRead < header.Length) {
                 totalRead += inputStream.Read(header, totalRead, header.Length - totalRead);
             }
-            BackupSetHeader backupSetHeader = HeaderParser.OpenHeader(header, password);
+            HeaderBase backupSetHeader = HeaderParser.OpenHeader(header, password);
             return backupSetHeader;
         }
     }
@@ -701,9 +701,9 @@ namespace ZalriLio.BackupReader.SqbReader {
 }
 internal abstract class ZlibNative {
     [DllImport("zlib1.dll", EntryPoint = "compress")]
-    public static extern Int32 Compress(Byte[] destination, ref Int32 destinationLength, Byte[] source, Int32 sourceLength);
+    public static extern Int32 Compress(Byte[] destination, ref UIntPtr destinationLength, Byte[] source, UIntPtr sourceLength);
     [DllImport("zlib1.dll", EntryPoint = "compress2")]
-    public static extern Int32 Compress2(Byte[] destination, ref Int32 destinationLength, Byte[] source, Int32 sourceLength, Int32 level);
+    public static extern Int32 Compress2(Byte[] destination, ref UIntPtr destinationLength, Byte[] source, UIntPtr sourceLength, Int32 level);
     [DllImport("zlib1.dll", EntryPoint = "uncompress")]
-    public static extern Int32 Uncompress(Byte[] destination, ref Int32 destinationLength, Byte[] source, Int32 sourceLength);
+    public static extern Int32 Uncompress(Byte[] destination, ref UIntPtr destinationLength, Byte[] source, UIntPtr sourceLength);
 }
