@@ -1,0 +1,166 @@
+using System;
+using System.IO;
+using SQBConverterGUI;
+using Xunit;
+
+namespace Tests.Sqb
+{
+    public class SqbTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "sqb-" + Guid.NewGuid().ToString("N"));
+
+        public SqbTests() { Directory.CreateDirectory(dir); }
+
+        public void Dispose() { Directory.Delete(dir, true); }
+
+        string Save(string name, byte[] bytes)
+        {
+            string path = Path.Combine(dir, name);
+            File.WriteAllBytes(path, bytes);
+            return path;
+        }
+
+        static byte[] ReadAll(Stream stream, int count)
+        {
+            var result = new MemoryStream();
+            var buffer = new byte[3000];
+            int read;
+            while (result.Length < count && (read = stream.Read(buffer, 0, (int)Math.Min(buffer.Length, count - result.Length))) > 0)
+                result.Write(buffer, 0, read);
+            return result.ToArray();
+        }
+
+        // Recovery program's .sqb reading: the device stream gives back the wrapped backup, in every mode.
+        [Theory]
+        [InlineData("None")]
+        [InlineData("Password")]
+        [InlineData("StrongPassword")]
+        [InlineData("SaltedPassword")]
+        [InlineData("SaltedStrongPassword")]
+        public void ReaderGivesBackTheWrappedStream(string modeName)
+        {
+            var mode = (EncryptionMode)Enum.Parse(typeof(EncryptionMode), modeName);
+            byte[] bak = SqbFileWriter.Bak(10000, 1);
+            string path = Save("a.sqb", SqbFileWriter.Write(mode, "secret", bak));
+
+            using (var reader = new SqbDatabaseReader(path, new[] { "other", "secret" }))
+            {
+                Assert.Single(reader.DeviceStreams);
+                Assert.Equal(bak.Length, reader.DeviceStreams[0].Length);
+                Assert.Equal(bak, ReadAll(reader.DeviceStreams[0], int.MaxValue));
+            }
+            HeaderBase header = SqbDatabaseReader.ReadHeader(path, new[] { "secret" });
+            Assert.Equal(SqbFileWriter.Database, header.Database);
+            Assert.Equal(SqbFileWriter.Server, header.Server);
+            Assert.Equal(mode, header.EncryptionMode);
+        }
+
+        [Fact]
+        public void MultiThreadSingleFileHasOneSeekableStreamPerDevice()
+        {
+            byte[] first = SqbFileWriter.Bak(9000, 2), second = SqbFileWriter.Bak(5500, 3);
+            string path = Save("m.sqb", SqbFileWriter.Write(EncryptionMode.SaltedPassword, "pw", 60, 1000, first, second));
+
+            using (var reader = new SqbDatabaseReader(path, "pw"))
+            {
+                Assert.Equal(2, reader.DeviceStreams.Length);
+                Stream stream = reader.DeviceStreams[1];
+                Assert.Equal(second.Length, stream.Length);
+                stream.Seek(4321, SeekOrigin.Begin);
+                byte[] expected = new byte[second.Length - 4321];
+                Buffer.BlockCopy(second, 4321, expected, 0, expected.Length);
+                Assert.Equal(expected, ReadAll(stream, int.MaxValue));
+                Assert.Equal(first, ReadAll(reader.DeviceStreams[0], int.MaxValue));
+            }
+        }
+
+        // Header rules: signatures decide the header class, byte 5 and the leading marker decide
+        // whether it opened, the level and device bytes give the header's values.
+        [Theory]
+        [InlineData(-1, 0, "6.0 v6 1")]
+        [InlineData(981, 45, "4.5 - 1")]
+        [InlineData(1017, 0, "6.0 v6 1")]
+        [InlineData(5, 3, "null")]
+        [InlineData(1, (int)'E', "null")]
+        [InlineData(509, (int)'X', "unknown")]
+        [InlineData(1022, (int)'X', "unknown")]
+        public void HeaderRules(int offset, int value, string expected)
+        {
+            byte[] bytes = SqbFileWriter.Write(EncryptionMode.None, "", new byte[10]);
+            if (offset >= 0) bytes[offset] = (byte)value;
+            byte[] header = new byte[HeaderParser.MaxHeaderSize()];
+            Buffer.BlockCopy(bytes, 0, header, 0, header.Length);
+            string actual;
+            try
+            {
+                HeaderBase opened = HeaderParser.OpenHeader(header, "");
+                actual = opened == null ? "null"
+                    : opened.RequiredProductLevel + (opened.IsV6File ? " v6 " : " - ") + opened.VDIDeviceCount;
+            }
+            catch (SqbException)
+            {
+                actual = "unknown";
+            }
+            Assert.Equal(expected, actual);
+        }
+
+        [Fact]
+        public void WrongPasswordIsRefused()
+        {
+            string path = Save("e.sqb", SqbFileWriter.Write(EncryptionMode.SaltedStrongPassword, "secret", SqbFileWriter.Bak(3000, 4)));
+
+            Assert.True(SqbDatabaseReader.HasValidPassword(path, "secret"));
+            Assert.False(SqbDatabaseReader.HasValidPassword(path, "Secret"));
+            Assert.False(SqbDatabaseReader.HasValidPassword(path, ""));
+            Assert.Throws<WrongPasswordException>(() => new SqbDatabaseReader(path, new[] { "Secret" }));
+            Assert.Throws<WrongPasswordException>(() => new BackupFileReader(path, "Secret"));
+        }
+
+        // Converter: .sqb -> .bak gives the wrapped bytes; .sqb -> .sqb 5 is accepted again and still
+        // wraps them.
+        [Theory]
+        [InlineData("None", "Valid")]
+        [InlineData("Password", "Encrypted")]
+        [InlineData("SaltedStrongPassword", "Encrypted")]
+        public void ConverterWritesBakAndSqb5(string modeName, string status)
+        {
+            var mode = (EncryptionMode)Enum.Parse(typeof(EncryptionMode), modeName);
+            byte[] bak = SqbFileWriter.Bak(200000, 5);
+            string path = Save("c.sqb", SqbFileWriter.Write(mode, "pässword", 60, 65536, bak));
+            string error;
+            Assert.Equal(status, DelphiInterop.CheckSQBFile(path, out error).ToString());
+
+            Assert.True(DelphiInterop.DoConvert(path, path + ".bak", "pässword", false, false, out error), error);
+            Assert.Equal(bak, File.ReadAllBytes(path + ".bak"));
+
+            string sqb5 = Path.Combine(dir, "c5.sqb");
+            Assert.True(DelphiInterop.DoConvert(path, sqb5, "pässword", false, true, out error), error);
+            Assert.Equal(status, DelphiInterop.CheckSQBFile(sqb5, out error).ToString());
+            byte[] header = File.ReadAllBytes(sqb5);
+            Assert.Equal(new byte[] { 50, 50 }, new[] { header[517], header[981] });
+            using (var reader = new SqbDatabaseReader(sqb5, "pässword"))
+                Assert.Equal(bak, ReadAll(reader.DeviceStreams[0], int.MaxValue));
+        }
+
+        [Theory]
+        [InlineData("wrong password", "password")]
+        [InlineData("missing input", "does not exist")]
+        [InlineData("output exists", "already exists")]
+        [InlineData("damaged", "damaged")]
+        public void ConverterFailsWithErrorText(string failure, string text)
+        {
+            byte[] file = SqbFileWriter.Write(EncryptionMode.SaltedPassword, "secret", SqbFileWriter.Bak(20000, 6));
+            if (failure == "damaged") Array.Resize(ref file, file.Length - 100);
+            string path = Save("f.sqb", file), output = Path.Combine(dir, "f.bak");
+            if (failure == "output exists") File.WriteAllText(output, "old");
+            if (failure == "missing input") File.Delete(path);
+
+            string error;
+            Assert.False(DelphiInterop.DoConvert(path, output, failure == "wrong password" ? "wrong" : "secret", false, false, out error));
+            Assert.Contains(text, error);
+            Assert.Equal(failure == "output exists", File.Exists(output));
+            if (failure == "output exists")
+                Assert.True(DelphiInterop.DoConvert(path, output, "secret", true, false, out error), error);
+        }
+    }
+}
