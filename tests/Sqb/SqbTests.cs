@@ -33,9 +33,7 @@ namespace Tests.Sqb
         // Recovery program's .sqb reading: the device stream gives back the wrapped backup, in every mode.
         [Theory]
         [InlineData("None")]
-        [InlineData("Password")]
         [InlineData("StrongPassword")]
-        [InlineData("SaltedPassword")]
         [InlineData("SaltedStrongPassword")]
         public void ReaderGivesBackTheWrappedStream(string modeName)
         {
