@@ -114,34 +114,66 @@ namespace Tests.Sqb
             Assert.Throws<WrongPasswordException>(() => new BackupFileReader(path, "Secret"));
         }
 
-        // Converter: .sqb -> .bak gives the wrapped bytes; .sqb -> .sqb 5 is accepted again and still
-        // wraps them.
+        // Converter's job, through the window's add and convert code: a plain and an encrypted .sqb
+        // to .bak (the wrapped bytes) and to .sqb 5 (accepted again); a wrong password leaves that
+        // row in error with the helper's text.
         [Theory]
-        [InlineData("None", "Valid")]
-        [InlineData("Password", "Encrypted")]
-        [InlineData("SaltedStrongPassword", "Encrypted")]
-        public void ConverterWritesBakAndSqb5(string modeName, string status)
+        [InlineData(false, "pässword", "Success", "")]
+        [InlineData(true, "pässword", "Success", "")]
+        [InlineData(false, "wrong", "Error", "The password for")]
+        public void ConverterWindowConvertsPlainAndEncryptedFiles(bool toSqb, string password, string encryptedStatus, string message)
         {
-            var mode = (EncryptionMode)Enum.Parse(typeof(EncryptionMode), modeName);
             byte[] bak = SqbFileWriter.Bak(200000, 5);
-            string path = Save("c.sqb", SqbFileWriter.Write(mode, "pässword", 60, 65536, bak));
-            string error;
-            Assert.Equal(status, DelphiInterop.CheckSQBFile(path, out error).ToString());
+            Save("plain.sqb", SqbFileWriter.Write(EncryptionMode.None, "", 60, 65536, bak));
+            Save("secret.sqb", SqbFileWriter.Write(EncryptionMode.SaltedStrongPassword, "pässword", 60, 65536, bak));
+            using (var form = new MainForm())
+            {
+                form.Show();
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                Action<string, object[]> call = (name, args) => typeof(MainForm).GetMethod(name, flags).Invoke(form, args);
+                var model = (FilesTableModel)typeof(MainForm).GetField("m_model", flags).GetValue(form);
+                call("CheckAndAddFile", new object[] { Path.Combine(dir, "plain.sqb") });
+                call("CheckAndAddFile", new object[] { Path.Combine(dir, "secret.sqb") });
+                Assert.True(model.GetRow(1).Encrypted);
 
-            Assert.True(DelphiInterop.DoConvert(path, path + ".bak", "pässword", false, false, out error), error);
+                var rows = new System.Collections.Generic.List<FileRow>(model);
+                call("DoWork", new object[] { rows, new ProgressDialog(), toSqb, false, true, false, "", password });
+                System.Windows.Forms.Application.DoEvents();
+
+                Assert.Equal(FileStatus.Success, rows[0].Status);
+                Assert.Equal(encryptedStatus, rows[1].Status.ToString());
+                Assert.StartsWith(message, rows[1].ErrorMessage);
+                foreach (FileRow row in rows)
+                {
+                    if (row.Status != FileStatus.Success) continue;
+                    string error;
+                    if (!toSqb)
+                        Assert.Equal(bak, File.ReadAllBytes(row.NewName));
+                    else
+                        Assert.Equal(row.Encrypted ? DelphiInterop.SQBFileStatus.Encrypted : DelphiInterop.SQBFileStatus.Valid,
+                            DelphiInterop.CheckSQBFile(row.NewName, out error));
+                }
+            }
+        }
+
+        // Unsalted modes: every extent starts at the derived counter. .sqb 5 keeps the header's key
+        // and the extents, so the reader still gives back the backup.
+        [Fact]
+        public void UnsaltedFileToBakAndSqb5()
+        {
+            byte[] bak = SqbFileWriter.Bak(100000, 8);
+            string path = Save("c.sqb", SqbFileWriter.Write(EncryptionMode.Password, "pw", bak)), sqb5 = path + ".sqb", error;
+
+            Assert.True(DelphiInterop.DoConvert(path, path + ".bak", "pw", false, false, out error), error);
             Assert.Equal(bak, File.ReadAllBytes(path + ".bak"));
-
-            string sqb5 = Path.Combine(dir, "c5.sqb");
-            Assert.True(DelphiInterop.DoConvert(path, sqb5, "pässword", false, true, out error), error);
-            Assert.Equal(status, DelphiInterop.CheckSQBFile(sqb5, out error).ToString());
+            Assert.True(DelphiInterop.DoConvert(path, sqb5, "pw", false, true, out error), error);
             byte[] header = File.ReadAllBytes(sqb5);
             Assert.Equal(new byte[] { 50, 50 }, new[] { header[517], header[981] });
-            using (var reader = new SqbDatabaseReader(sqb5, "pässword"))
+            using (var reader = new SqbDatabaseReader(sqb5, "pw"))
                 Assert.Equal(bak, ReadAll(reader.DeviceStreams[0], int.MaxValue));
         }
 
         [Theory]
-        [InlineData("wrong password", "password")]
         [InlineData("missing input", "does not exist")]
         [InlineData("output exists", "already exists")]
         [InlineData("damaged", "damaged")]
@@ -154,7 +186,7 @@ namespace Tests.Sqb
             if (failure == "missing input") File.Delete(path);
 
             string error;
-            Assert.False(DelphiInterop.DoConvert(path, output, failure == "wrong password" ? "wrong" : "secret", false, false, out error));
+            Assert.False(DelphiInterop.DoConvert(path, output, "secret", false, false, out error));
             Assert.Contains(text, error);
             Assert.Equal(failure == "output exists", File.Exists(output));
             if (failure == "output exists")
