@@ -5,13 +5,14 @@ using System.Text;
 namespace Tests.Sqb
 {
     /// <summary>
-    /// Test helper: writes a .sqb file (TvdiHeader4 header, body as documented in BackupFileReader)
+    /// Test helper: writes a .sqb file (TvdiHeader4 header, or the 3.x TvdiHeader for Legacy; body as
+    /// documented in BackupFileReader)
     /// around the given backup streams, one per device, plain or encrypted with a password.
     /// Nothing in the programs writes .sqb files; this is the input for their readers.
     /// </summary>
     internal static class SqbFileWriter
     {
-        public const string Server = "SQLHOST\\Ünïcode";
+        public const string Server = "SQLHOST\\INST2";
         public const string Database = "Sales";
 
         public static byte[] Write(EncryptionMode mode, string password, params byte[][] devices)
@@ -21,22 +22,33 @@ namespace Tests.Sqb
 
         public static byte[] Write(EncryptionMode mode, string password, byte level, int extentSize, params byte[][] devices)
         {
-            var header = new byte[1024];
-            PutString(header, 0, "SSBF");
-            header[5] = 4;
-            PutUnicode(header, 294, Server);
-            PutString(header, 507, "SSBF");
-            PutString(header, 512, "SQB4");
-            header[517] = level;
-            PutUnicode(header, 518, Database);
-            header[981] = level;
-            header[982] = (byte)(mode == EncryptionMode.None ? 0 : 1);
+            var header = new byte[mode == EncryptionMode.Legacy ? 512 : 1024];
             byte[] salt = Guid.NewGuid().ToByteArray();
-            Buffer.BlockCopy(salt, 0, header, 983, 16);
-            BitConverter.GetBytes(DateTime.UtcNow.Ticks).CopyTo(header, 1000);
-            header[1016] = (byte)(devices.Length > 1 ? 1 : 0);
-            header[1017] = (byte)devices.Length;
-            PutString(header, 1019, "SQB4");
+            if (mode == EncryptionMode.Legacy)
+            {
+                PutString(header, 0, "SSBE");
+                header[5] = 2;
+                PutString(header, 33, Server);
+                PutString(header, 131, Database);
+                PutString(header, 507, "SSBE");
+            }
+            else
+            {
+                PutString(header, 0, "SSBF");
+                header[5] = 4;
+                PutUnicode(header, 294, Server);
+                PutString(header, 507, "SSBF");
+                PutString(header, 512, "SQB4");
+                header[517] = level;
+                PutUnicode(header, 518, Database);
+                header[981] = level;
+                header[982] = (byte)(mode == EncryptionMode.None ? 0 : 1);
+                Buffer.BlockCopy(salt, 0, header, 983, 16);
+                BitConverter.GetBytes(DateTime.UtcNow.Ticks).CopyTo(header, 1000);
+                header[1016] = (byte)(devices.Length > 1 ? 1 : 0);
+                header[1017] = (byte)devices.Length;
+                PutString(header, 1019, "SQB4");
+            }
 
             byte[] key = null, counter = null;
             bool salted = mode == EncryptionMode.SaltedPassword || mode == EncryptionMode.SaltedStrongPassword;
@@ -45,7 +57,8 @@ namespace Tests.Sqb
                 BackupCrypto.DeriveKeys(password, salted ? salt : null, out key, out counter, mode);
                 // Counter mode: encrypting is the same operation as decrypting.
                 BackupCrypto.DecryptSegment(header, 0, 506, key, salted ? BackupCrypto.CreateSeedBlock() : new byte[16]);
-                BackupCrypto.DecryptSegment(header, 518, 258, key, salted ? BackupCrypto.CreateDefaultSeedBlock() : new byte[16]);
+                if (mode != EncryptionMode.Legacy)
+                    BackupCrypto.DecryptSegment(header, 518, 258, key, salted ? BackupCrypto.CreateDefaultSeedBlock() : new byte[16]);
             }
 
             var file = new MemoryStream();

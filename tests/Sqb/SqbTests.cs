@@ -33,6 +33,7 @@ namespace Tests.Sqb
         // Recovery program's .sqb reading: the device stream gives back the wrapped backup, in every mode.
         [Theory]
         [InlineData("None")]
+        [InlineData("Legacy")]
         [InlineData("StrongPassword")]
         [InlineData("SaltedStrongPassword")]
         public void ReaderGivesBackTheWrappedStream(string modeName)
