@@ -1,0 +1,14 @@
+// A stand-in for SQL Server for this project's programs and tests: the column types it returns.
+namespace SqlServerStub
+{
+	internal enum SqlType
+	{
+		Int,
+		BigInt,
+		SmallInt,
+		TinyInt,
+		NVarChar,
+		VarBinary,
+		Bit
+	}
+}
