@@ -17,10 +17,13 @@ namespace SqlServerStub
 		private static readonly object LogLock = new object();
 		private static readonly string[] Reserved =
 		{
-			"ADD", "ALL", "ALTER", "AND", "AS", "ASC", "BEGIN", "BY", "CASE", "CAST", "CREATE", "DECLARE", "DEFAULT", "DELETE", "DESC",
-			"DROP", "ELSE", "END", "EXEC", "EXECUTE", "FROM", "GO", "GRANT", "GROUP", "HAVING", "IF", "IN", "INSERT", "INTO", "IS",
-			"JOIN", "LIKE", "NOT", "NULL", "ON", "OR", "ORDER", "PRINT", "RETURN", "SELECT", "SET", "TABLE", "TOP", "UNION",
-			"UPDATE", "USE", "VALUES", "WHERE", "WHILE", "WITH"
+			"ADD", "ALL", "ALTER", "AND", "AS", "ASC", "BACKUP", "BEGIN", "BREAK", "BULK", "BY", "CASE", "CAST", "CHECKPOINT", "CLOSE",
+			"COMMIT", "CONTINUE", "CREATE", "DBCC", "DEALLOCATE", "DECLARE", "DEFAULT", "DELETE", "DENY", "DESC", "DISABLE", "DROP",
+			"ELSE", "ENABLE", "END", "EXEC", "EXECUTE", "FETCH", "FROM", "GO", "GOTO", "GRANT", "GROUP", "HAVING", "IF", "IN",
+			"INSERT", "INTO", "IS", "JOIN", "KILL", "LIKE", "MERGE", "NOT", "NULL", "ON", "OPEN", "OR", "ORDER", "PRINT",
+			"RAISERROR", "READTEXT", "RECONFIGURE", "RESTORE", "RETURN", "REVOKE", "ROLLBACK", "SAVE", "SELECT", "SET", "SHUTDOWN",
+			"TABLE", "THROW", "TOP", "TRUNCATE", "UNION", "UPDATE", "UPDATETEXT", "USE", "VALUES", "WAITFOR", "WHERE", "WHILE",
+			"WITH", "WRITETEXT"
 		};
 		private static readonly string[] SetOptions =
 		{

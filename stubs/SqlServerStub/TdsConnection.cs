@@ -90,14 +90,23 @@ namespace SqlServerStub
 						writer.EnvChange(18, new byte[0], new byte[0]);
 					}
 					SqlEngine engine = new SqlEngine(session, writer, CheckAttention);
-					if (type == PacketBatch)
-						engine.ExecuteBatch(Encoding.Unicode.GetString(message, HeadersLength(message), message.Length - HeadersLength(message)));
-					else if (type == PacketRpc)
-						Rpc(message, engine);
-					else if (type == PacketTransaction)
-						engine.Fail(new SqlErrorException(3902, 16, 1, "Transactions are not supported by this server."));
-					else
+					if (type != PacketBatch && type != PacketRpc && type != PacketTransaction)
 						break;
+					try
+					{
+						if (type == PacketBatch)
+							engine.ExecuteBatch(Encoding.Unicode.GetString(message, HeadersLength(message), message.Length - HeadersLength(message)));
+						else if (type == PacketRpc)
+							Rpc(message, engine);
+						else
+							engine.Fail(new SqlErrorException(3902, 16, 1, "Transactions are not supported by this server."));
+					}
+					catch (Exception ex) when (!(ex is IOException || ex is SocketException || ex is ObjectDisposedException))
+					{
+						// A fault of the stand-in itself (e.g. a data file it cannot read) goes back as an error.
+						server.WriteLog("spid {0}: {1}", Spid, ex);
+						engine.Fail(new SqlErrorException(50000, 16, 1, ex.GetType().Name + ": " + ex.Message));
+					}
 					writer.Finish();
 					if (CheckAttention())
 					{
