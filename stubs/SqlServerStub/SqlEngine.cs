@@ -14,6 +14,7 @@ namespace SqlServerStub
 	internal class SqlEngine
 	{
 		private const ushort CommandSelect = 0xC1;
+		private const int CompatibilityLevel = TdsConnection.VersionMajor * 10;
 		private static readonly object LogLock = new object();
 		private static readonly string[] Reserved =
 		{
@@ -412,6 +413,12 @@ namespace SqlServerStub
 				writer.Row(columns, figures);
 				Done(CommandSelect, 1, true);
 			}
+			else if (known && procedure == "sp_dbcmptlevel" && arguments.Count == 1)
+			{
+				// Reports the level of a database as an informational message; every database is at the server's level.
+				DatabaseArgument(procedure, arguments);
+				writer.Info(15054, 1, 10, string.Format("The current compatibility level is {0}.", CompatibilityLevel), session.ServerName, procedure, 1);
+			}
 			else if (inMaster && procedure == "sqbtestcancel")
 				Server.Test(DatabaseArgument(procedure, arguments)).Cancel();
 			else
@@ -593,7 +600,7 @@ namespace SqlServerStub
 						row["sid"] = new byte[] { 1 };
 						// 1024 = read only; the other bits of the programs' masks (loading, offline) never apply to a file.
 						row["status"] = Server.IsReadOnly(db) ? 1024 : 0;
-						row["cmptlevel"] = (byte)110;
+						row["cmptlevel"] = (byte)CompatibilityLevel;
 						row["filename"] = Server.DataFile(db);
 						rows.Add(row);
 					}
