@@ -138,7 +138,7 @@ namespace Tests.Sqb
                 Assert.True(model.GetRow(1).Encrypted);
 
                 var rows = new System.Collections.Generic.List<FileRow>(model);
-                call("DoWork", new object[] { rows, new ProgressDialog(), toSqb, false, true, false, "", password });
+                call("DoWork", new object[] { rows, new SQBConverterGUI.ProgressDialog(), toSqb, false, true, false, "", password });
                 System.Windows.Forms.Application.DoEvents();
 
                 Assert.Equal(FileStatus.Success, rows[0].Status);
