@@ -716,7 +716,7 @@ namespace Tests.Fixtures
         /// <summary>MTF_DATE_TIME: 14-bit year, 4-bit month, 5-bit day, 5-bit hour, 6-bit minute, 6-bit second, big-endian.</summary>
         static byte[] MtfDate(DateTime d)
         {
-            ulong v = ((ulong)d.Year << 26) | ((ulong)d.Month << 22) | ((ulong)d.Day << 17) | ((ulong)d.Hour << 12) | ((ulong)d.Minute << 6) | (ulong)d.Second;
+            ulong v = ((ulong)(uint)d.Year << 26) | ((uint)d.Month << 22) | ((uint)d.Day << 17) | ((uint)d.Hour << 12) | ((uint)d.Minute << 6) | (uint)d.Second;
             return new[] { (byte)(v >> 32), (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
         }
 
