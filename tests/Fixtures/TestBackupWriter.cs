@@ -18,7 +18,8 @@ namespace Tests.Fixtures
     /// fixed data, column count, null bitmap, variable column count and end offsets, variable data.</para>
     /// <para>The catalog holds the system tables the 2008 catalog load reads (sysallocunits, sysrowsets,
     /// sysrscols, syscolpars, sysschobjs, sysclsobjs, sysscalartypes, sysfiles1, sysnsobjs,
-    /// systypedsubobjs, sysidxstats, sysiscols, sysowners, sysprivs, syssingleobjrefs, sysobjvalues) with
+    /// systypedsubobjs, sysidxstats, sysiscols, sysowners, sysprivs, syssingleobjrefs, sysobjvalues; also the
+    /// empty sysmultiobjrefs and sysxprops) with
     /// the rows that describe them and the user objects: schema Sales, the heap Sales.Customers, the
     /// clustered Sales.Orders, the view Sales.BigCustomers and the procedure Sales.GetOrders.</para>
     /// </summary>
@@ -200,6 +201,8 @@ namespace Tests.Fixtures
                 SysName("dfltsch", true), C("status", Int), C("created", DateTimeT), C("modified", DateTimeT));
             Table privs = Sys("sysprivs", 29, 1, C("class", TinyInt), C("id", Int), C("subid", Int), C("grantee", Int), C("grantor", Int), C("type", Char, 4), C("state", Char, 1));
             Table singleRefs = Sys("syssingleobjrefs", 49, 1, C("class", TinyInt), C("depid", Int), C("depsubid", Int), C("indepid", Int), C("indepsubid", Int), C("status", Int));
+            Table multiRefs = Sys("sysmultiobjrefs", 51, 1, C("class", TinyInt), C("depid", Int), C("depsubid", Int), C("indepid", Int), C("indepsubid", Int), C("status", Int));
+            Table xprops = Sys("sysxprops", 71, 1, C("class", TinyInt), C("id", Int), C("subid", Int), SysName("name"), C("value", Variant, nullable: true));
             Table objValues = Sys("sysobjvalues", 60, 1, C("valclass", TinyInt), C("objid", Int), C("subobjid", Int), C("valnum", Int), C("value", Variant, nullable: true),
                 C("imageval", VarBinary, -1, nullable: true));
 
@@ -223,7 +226,7 @@ namespace Tests.Fixtures
             customers.Rows.AddRange(CustomerRows);
             orders.Rows.AddRange(OrderRows);
 
-            List<Table> tables = new List<Table> { allocUnits, rowsets, rscols, colpars, schobjs, clsobjs, scalarTypes, files, nsobjs, typedSubobjs, idxstats, iscols, owners, privs, singleRefs, objValues, customers, orders };
+            List<Table> tables = new List<Table> { allocUnits, rowsets, rscols, colpars, schobjs, clsobjs, scalarTypes, files, nsobjs, typedSubobjs, idxstats, iscols, owners, privs, singleRefs, multiRefs, xprops, objValues, customers, orders };
 
             foreach (Table t in tables)
             {
