@@ -10,7 +10,7 @@ namespace Tests.Fixtures
     /// <summary>
     /// Reads the fixture back with a small independent reader: the MTF block walk, the page map of the
     /// MQDA extents, the IAM/PFS walk from the sysallocunits IAM, and FixedVar rows decoded with the
-    /// layouts the catalog itself describes. Set SQB_FIXTURE_BAK to a path to also write the file there.
+    /// layouts the catalog itself describes. Set SQB_FIXTURE_BAK to a path to also write the file there (to try the programs on it by hand).
     /// </summary>
     public class TestBackupWriterTests
     {
@@ -36,7 +36,8 @@ namespace Tests.Fixtures
             string path = Environment.GetEnvironmentVariable("SQB_FIXTURE_BAK");
             if (!string.IsNullOrEmpty(path))
             {
-                File.WriteAllBytes(path, file);
+                TestBackupWriter.WriteTo(path);
+                Assert.Equal(file, File.ReadAllBytes(path));
             }
 
             // MTF: blocks on 512-byte boundaries, streams 4-byte aligned, a SPAD with 256 readable bytes ends each block
