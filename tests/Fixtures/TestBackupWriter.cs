@@ -608,7 +608,6 @@ namespace Tests.Fixtures
             // boot page: slot 0 holds the database info; dbi_version 655 (SQL Server 2008) at 100
             byte[] boot = NewPage(9, 13, 0, 1, HeaderSize + 1024);
             BitConverter.GetBytes((ushort)HeaderSize).CopyTo(boot, PageSize - 2);
-            boot[HeaderSize] = 0x08;
             BitConverter.GetBytes((ushort)655).CopyTo(boot, 100);
             BitConverter.GetBytes((ushort)655).CopyTo(boot, 102);
             pages[9] = boot;
