@@ -4,6 +4,10 @@ using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
+// Mono's WinForms runs every form through one X connection; test classes that pump messages on
+// several threads at once (modal progress dialogs here, the converter's window) disturb each other.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests.UI
 {
     /// <summary>
