@@ -2,14 +2,17 @@ using System.Collections.Generic;
 using System.Diagnostics;
 
 /// <summary>
-/// Keeps the logged lines in memory until flushed; flushing hands them to the trace listeners.
+/// Keeps the most recent logged lines in memory, up to its capacity; flushing hands them to the
+/// trace listeners.
 /// </summary>
 internal class ListLogAppender : NamedLogAppender
 {
+	private readonly int capacity;
 	private readonly List<string> lines = new List<string>();
 
-	public ListLogAppender(int categoryMask) : base("List", categoryMask)
+	public ListLogAppender(int capacity) : base("List", (int)LogCategory.All)
 	{
+		this.capacity = capacity;
 	}
 
 	public IList<string> Lines
@@ -22,6 +25,10 @@ internal class ListLogAppender : NamedLogAppender
 		lock (lines)
 		{
 			lines.Add(line);
+			if (lines.Count > capacity)
+			{
+				lines.RemoveAt(0);
+			}
 		}
 	}
 

@@ -137,26 +137,31 @@ namespace Tests.UI
         [Fact]
         public void LogPassesMessagesAtOrAboveTheLevelToTheAppendersTakingThem()
         {
-            ListLogAppender all = new ListLogAppender((int)LogCategory.All);
-            ListLogAppender errors = new ListLogAppender((int)(LogCategory.Error | LogCategory.Fatal));
-            Log2.a("Tests", LogCategory.Info);
-            Log2.a().Add(all);
+            // As LogConfiguration sets them up: the last lines of every kind in memory, errors in
+            // a file.
+            ListLogAppender recent = new ListLogAppender(2);
+            Log2.a("UiTests" + Guid.NewGuid().ToString("N"), LogCategory.Info);
+            FileLogAppender errors = new FileLogAppender(0x60);
+            Log2.a().Add(recent);
             Log2.a().Add(errors);
             try
             {
                 Log.Verbose("hidden");
+                Log.Info("first");
                 Log.Info("shown {0}", 1);
                 Log.Error(new InvalidOperationException("bad"), "failed");
-                Assert.Equal(2, all.Lines.Count);
-                Assert.Contains("shown 1", all.Lines[0]);
-                Assert.Single(errors.Lines);
-                Assert.Contains("failed", errors.Lines[0]);
-                Assert.Contains("bad", errors.Lines[0]);
+                Assert.Equal(2, recent.Lines.Count);
+                Assert.Contains("shown 1", recent.Lines[0]);
+                string file = System.IO.File.ReadAllText(errors.FilePath);
+                Assert.Contains("failed", file);
+                Assert.Contains("bad", file);
+                Assert.DoesNotContain("shown", file);
             }
             finally
             {
                 Log2.a().Clear();
                 Log2.a("", LogCategory.None);
+                System.IO.File.Delete(errors.FilePath);
             }
         }
 
