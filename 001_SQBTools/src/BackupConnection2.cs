@@ -594,6 +594,7 @@ internal sealed partial class BackupConnection2 : BackupConnection, IDbConnectio
             }
             return statusHandler;
         }
+        set { statusHandler = value; }
     }
 
     //send arbitrary progress and status update binds to the calling process
@@ -602,16 +603,16 @@ internal sealed partial class BackupConnection2 : BackupConnection, IDbConnectio
     {
         // Repeated or empty messages are not logged. Only a change in message or percentage writes
         // a log entry.
-        if (e.Message() != this.lastStatusMessage && !string.IsNullOrEmpty(e.Message()))
+        if (e.Message != this.lastStatusMessage && !string.IsNullOrEmpty(e.Message))
         {
-            Logger2.a().a("Status message: {0}", e.Message());
-            this.lastStatusMessage = e.Message();
+            Logger2.a().a("Status message: {0}", e.Message);
+            this.lastStatusMessage = e.Message;
         }
 
-        if (e.PercentComplete() != this.lastPercentComplete)
+        if (e.Percentage != this.lastPercentComplete)
         {
-            Logger2.a().a("Status: {0}% complete", e.PercentComplete());
-            this.lastPercentComplete = e.PercentComplete();
+            Logger2.a().a("Status: {0}% complete", e.Percentage);
+            this.lastPercentComplete = e.Percentage;
         }
     }
 

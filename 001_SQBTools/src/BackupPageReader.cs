@@ -199,14 +199,14 @@ internal class BackupPageReader : IPageProvider, IDisposable
                 }
                 position += 16 * 4096;
                 // The progress count grows by 80 for each 64 KB extent, not by the bytes read.
-                progress.Processed = progress.Processed + 80;
+                progress.Completed = progress.Completed + 80;
 
                 // Progress is reported once every 100 extents to keep events few.
                 if (++counter == 100)
                 {
                     if (status != null)
                     {
-                        status(this, new ProgressEventArgs(progress.CurrentItem, progress.Percent));
+                        status(this, new ProgressEventArgs(progress.Description, progress.Percentage));
                     }
                     counter = 0;
                 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Summary description for BackupListInstance.
 /// </summary>
-internal class BackupSet3 : System.IDisposable
+internal class BackupSet3 : System.IDisposable, FileStreamPart
 {
     private readonly MtfReader mtfFile;	// MTF file
     private LogBlock[] entries;	// bunch of backup sets
@@ -36,6 +36,11 @@ internal class BackupSet3 : System.IDisposable
         get { return this.path; }
         set { this.path = value; }
     }
+
+    // database and server names from the SQL configuration block
+    public string DatabaseName { get; set; }
+
+    public string ServerName { get; set; }
     private readonly List<TapeExtent> extents = new List<TapeExtent>();
 
     // Initilize SQL Backup for decoding

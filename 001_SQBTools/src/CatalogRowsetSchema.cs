@@ -49,7 +49,7 @@ internal sealed class CatalogRowsetSchema : RowsetSchemaBase {
                     int nullBitValue = nullBit & 65535;
                     byte bitPosition = (byte)(bitPos & 255);
 
-                    ColumnInfo columnInfo = new ColumnInfo(columnId, offsetValue, length, xtype, name, precision, scale, bitPosition, nullBitValue, collationId, maxInRowLength);
+                    ColumnInfo columnInfo = new ColumnInfo(columnId, offsetValue, length, (ColumnType)xtype, name, precision, scale, bitPosition, nullBitValue, collationId, maxInRowLength);
                     // columnCount tracks the highest ColNum, not the number of rows read.
                     if (columnInfo.ColNum > this.columnCount)
                     {
@@ -88,7 +88,7 @@ internal sealed class CatalogRowsetSchema : RowsetSchemaBase {
         // then cleared so MaxBaseColumn does not count it a second time.
         if (this.hasHiddenColumn)
         {
-            list2.Insert(0, new ColumnInfo(1, -1, 4, 56, null, 10, 0, 0, 1, 0, -1));
+            list2.Insert(0, new ColumnInfo(1, -1, 4, ColumnType.Int, null, 10, 0, 0, 1, 0, -1));
             this.hasHiddenColumn = false;
         }
         this.fixedColumns = list.ToArray();

@@ -98,7 +98,12 @@ internal sealed class ReorderedView<T0> : IList<T0>, ICollection<T0>, IEnumerabl
     {
         get
         {
-            throw new NotSupportedException();
+            // the map takes a position of this view to the position in the underlying list
+            if (!map.ContainsKey(index) || map[index] < 0 || map[index] >= collection.Count)
+            {
+                return default(T0);
+            }
+            return collection[map[index]];
         }
         set
         {

@@ -43,7 +43,7 @@ using ZalriLio.BackupReader;
 
         protected void OpenConnection()
         {
-            Logger2.Instance().Log("Opening database connection...", new object[0]);
+            Logger2.Instance.Log("Opening database connection...", new object[0]);
             sqLiteConnection = new SQLiteConnection();
 
             // May return null when the directory cannot be created; GetDBFilePath then falls back
@@ -63,7 +63,7 @@ using ZalriLio.BackupReader;
 
             sqLiteConnection.ConnectionString = sqlConnStr.ConnectionString;
             sqLiteConnection.Open();
-            Logger2.Instance().Log("done", new object[0]);
+            Logger2.Instance.Log("done", new object[0]);
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ using ZalriLio.BackupReader;
             string dataStoreDir = Environment.GetEnvironmentVariable("RGTEMP");
             if (string.IsNullOrEmpty(dataStoreDir))
             {
-                dataStoreDir = Path.Combine(Path.Combine(Environment.GetEnvironmentVariable("TEMP"), "ZalriLio"), Guid.NewGuid().ToString());
+                dataStoreDir = Path.Combine(Path.Combine(Environment.GetEnvironmentVariable("TEMP") ?? Path.GetTempPath(), "ZalriLio"), Guid.NewGuid().ToString());
             }
             else
             {

@@ -18,6 +18,33 @@ internal sealed class HeapTableIndex : IndexBase2 {
 	}
 
 	/// <summary>
+	/// The table's rows in the order of this index: through the clustered index by key when the
+	/// table has one, else from the heap by row id.
+	/// </summary>
+	public override IEnumerable<TableRow> GetRows(IEnumerable<string> columns, IPageProvider pageProvider, IamRowReader rowProvider) {
+		PageCache cache = new PageCache();
+		foreach (IndexBase root in partitions) {
+			HeapPage partition = root as HeapPage;
+			if (partition == null) {
+				continue;
+			}
+			if (clusteredIndex != null) {
+				foreach (IndexKey key in partition.EnumerateClusteredKeys(clusteredIndex.Root)) {
+					yield return new TableRow2(schemaWithoutDroppedColumns, clusteredIndex.FindIndexKeyRow(key, cache));
+				}
+			}
+			else {
+				foreach (RecordId rid in partition.EnumerateRowIds()) {
+					Record row = rowProvider.ReadRecord(rid, hobtSchema, null);
+					if (row != null) {
+						yield return new TableRow2(schemaWithoutDroppedColumns, row);
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
 	/// Enumerates the records of all partitions merged into one ordered sequence
 	/// </summary>
 	private IEnumerable<DataRecord> EnumerateLeafRecords(RootIndex rootIndex) {

@@ -14,6 +14,6 @@ internal abstract class IndexBase2 {
     public IndexBase2(IndexBase[] partitionRoots, TableSchema tableSchema) {
         partitions = partitionRoots;
         this.tableSchema = tableSchema;
-        hobtSchema = tableSchema.HobtColumnMap()[0];
+        hobtSchema = tableSchema.Hobts[0];
     }
 }

@@ -20,6 +20,22 @@ using System.Collections.Generic;
 		/// <summary>
 		/// Maps partition column id to base id; a duplicate key would make the add fail.
 		/// </summary>
+		/// <summary>
+		/// The key columns of the clustered rowset (key ordinal above 0), in column order.
+		/// </summary>
+		protected override ColumnBase[] GetFullKeysForClusteredIndex(uint objectID, ulong rowsetID)
+		{
+			List<IndexRecord> keys = new List<IndexRecord>();
+			foreach (IndexRecord column in GetColumnsForIndex(rowsetID, true))
+			{
+				if (column.rootPage > 0)
+				{
+					keys.Add(column);
+				}
+			}
+			return ToKeyColumns(keys.ToArray());
+		}
+
 		protected override BiDictionary<int, int> GetRowsetColumnsMap(ulong rowsetID)
 		{
 			BiDictionary<int, int> baseOrdKeyToHobtColID = new BiDictionary<int, int>();

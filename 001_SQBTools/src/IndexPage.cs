@@ -57,7 +57,7 @@ internal sealed class IndexPage : IndexBase {
     public IEnumerable<Record> EnumerateRows() {
         for (int i = 0; i < SlotCount; i++) {
             Record row = GetRow(i);
-            if (row != null && !row.IsForwarded()) {
+            if (row != null && !row.IsForwarded) {
                 yield return row;
             }
         }
@@ -70,7 +70,7 @@ internal sealed class IndexPage : IndexBase {
             }
             try {
                 Record row = new Record(new RecordId(header.dwf, (ushort)i), overflow, schema, pageData, slotOffsets[i], pageProvider);
-                if (!row.IsBlob()) {
+                if (!row.IsBlob) {
                     rows[i] = row;
                 }
             }

@@ -71,9 +71,9 @@ internal abstract partial class IndexReaderBase : IndexFinder {
         }
         for (int i = 0; i < keyCols.Length; i++)
         {
-            if (dictionary.ContainsKey(keyCols[i].a))
+            if (dictionary.ContainsKey(keyCols[i].Name))
             {
-                keyCols[i].dkd = dictionary[keyCols[i].a];
+                keyCols[i].ColumnId = dictionary[keyCols[i].Name];
             }
         }
     }
@@ -170,11 +170,11 @@ internal abstract partial class IndexReaderBase : IndexFinder {
                     DataPageHeader header = PageReaderBase.ReadHeader(array3);
                     switch (header.GetPageType())
                     {
-                        case DataPageHeader.zb.Index:
+                        case PageType.Index:
                             array2[i] = new IndexPage2(list[i], array3, altRootIndex, altRootIndex, context);
                             break;
 
-                        case DataPageHeader.zb.Data:
+                        case PageType.Data:
                             array2[i] = new IndexPage(array3, doc.GetHobtSchema(list[i]), null, context);
                             break;
 

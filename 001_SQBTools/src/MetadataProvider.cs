@@ -158,6 +158,38 @@ internal abstract class MetadataProvider
 
 	internal abstract object OBJECT_ID(string objectName, int schemaid);
 
+	/// <summary>
+	/// The text of a module (view, procedure, function...) by its object id.
+	/// </summary>
+	internal abstract string GetViewDefinition(int objectId);
+
+	/// <summary>
+	/// The provider of the catalog views of a backup's database version, one per version and
+	/// context: 2008 (renamed tables), 2005, and 2000 and older.
+	/// </summary>
+	internal static MetadataProvider GetProvider(DatabaseContext backupViews, DbVersion version)
+	{
+		int slot = (int)version;
+		MetadataProvider provider = MetadataProvider.instances[slot];
+		if (provider == null || provider.context != backupViews)
+		{
+			if (version == DbVersion.Sql2008)
+			{
+				provider = new SqlTableNameResolver(backupViews);
+			}
+			else if (version == DbVersion.Sql2005)
+			{
+				provider = new SysCatalogBuilder(backupViews);
+			}
+			else
+			{
+				throw new BackupReaderException(string.Format("The catalog views of version {0} databases are not available", version));
+			}
+			MetadataProvider.instances[slot] = provider;
+		}
+		return provider;
+	}
+
 	private static bool IsInRange(int value, int min, int max)
 	{
 		return value >= min && value <= max;

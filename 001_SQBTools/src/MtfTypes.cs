@@ -137,7 +137,7 @@ internal sealed partial class MtfReader
 	private readonly bool isFileImage;
 	private Stream dataStream;
 	private readonly Stream sourceStream;
-	private MediaInfoBlock mediaInfo;
+	private MediaFamily mediaInfo;
 	private FileStreamBlockReader fileStreamReader;
 
 	public static bool IsMtfFile(string path)
@@ -306,7 +306,10 @@ internal sealed partial class MtfReader
 		{
 			position += (long)(22 + streamHeader.StreamLength);
 			position = AlignToFourBytes(position);
-			ReadFully(position, buffer);
+			if(!ReadFully(position, buffer))
+			{
+				return;
+			}
 			fixed(byte* nextPtr = buffer)
 			{
 				streamHeader = *(StreamHeader*)nextPtr;
@@ -314,6 +317,11 @@ internal sealed partial class MtfReader
 		}
 		position += (long)(22 + streamHeader.StreamLength);
 		position = AlignToFourBytes(position);
+	}
+
+	private void ReadCatalogInfoCopy(CatalogInfoCopy catalogCopy) // the configuration was taken from the MQCI stream already
+	{
+		SkipBlock(catalogCopy.Header);
 	}
 
 	private void ReadFileStreamBlock()
@@ -364,13 +372,16 @@ internal sealed partial class MtfReader
 			{
 				fixed(byte* mediaPtr = buffer)
 				{
-					mediaInfo = *(MediaInfoBlock*)(mediaPtr + 22);
+					mediaInfo = *(MediaFamily*)(mediaPtr + 22);
 				}
 			}	
 
 			position += (long)(22 + streamHeader.StreamLength);
 			position = AlignToFourBytes(position);
-			ReadFully(position, buffer);
+			if(!ReadFully(position, buffer))
+			{
+				return;
+			}
 			fixed(byte* nextPtr = buffer)
 			{
 				streamHeader = *(StreamHeader*)nextPtr;
@@ -396,6 +407,7 @@ internal sealed partial class MtfReader
 	private unsafe void ReadDataSetDescriptor(DataSetDescriptor descriptor) // this is a start of backup set block - usually one per backup set
 	{
 		currentBackupSet = new BackupSet3(this, descriptor.DataSetGuid);
+		backupSets.Add(currentBackupSet);
 		currentBackupSet.Position = position;
 		if(mediaInfo.ImageSize != 0)
 		{
@@ -444,7 +456,10 @@ internal sealed partial class MtfReader
 		{
 			position += (long)(22 + streamHeader.StreamLength);
 			position = AlignToFourBytes(position);
-			ReadFully(position, buffer);
+			if(!ReadFully(position, buffer))
+			{
+				return;
+			}
 			fixed(byte* nextPtr = buffer)
 			{
 				streamHeader = *(StreamHeader*)nextPtr;
@@ -496,6 +511,11 @@ internal sealed partial class MtfReader
 
 	private unsafe void ReadCatalogInfo(CatalogInfoHeader catalogInfo)
 	{
+		if(currentBackupSet != null)
+		{
+			currentBackupSet.ServerName = ReadBlockString(position, 56);
+			currentBackupSet.DatabaseName = ReadBlockString(position, 60);
+		}
 		position += (long)catalogInfo.Header.FirstEvent;
 		byte[] buffer = new byte[256];
 		if(!ReadFully(position, buffer))
@@ -574,11 +594,11 @@ internal sealed partial class MtfReader
 			{
 				if((ulong)streamHeader.StreamLength != 0)
 				{
-					DataBlockLocation location;
-					location = default(DataBlockLocation);
+					TapeExtent location;
+					location = default(TapeExtent);
 					location.Offset = position + 22 + 2;
 					location.Length = (long)((ulong)streamHeader.StreamLength - 2UL);
-					currentBackupSet.DataBlocks.Add(location);
+					currentBackupSet.Extents.Add(location);
 				}
 				position += (long)(22 + streamHeader.StreamLength);
 				position = AlignToFourBytes(position);
@@ -609,6 +629,29 @@ internal sealed partial class MtfReader
 				position = AlignToFourBytes(position);
 			}
 		}
+	}
+
+	// a string of the block at blockStart, through the TAPE_ADDRESS (size, offset) at addressOffset;
+	// byte 48 of the block header tells ANSI (1) from Unicode strings
+	private string ReadBlockString(long blockStart, int addressOffset)
+	{
+		byte[] header = new byte[Math.Max(52, addressOffset + 4)];
+		if(!ReadFully(blockStart, header))
+		{
+			return null;
+		}
+		ushort size = BitConverter.ToUInt16(header, addressOffset);
+		ushort offset = BitConverter.ToUInt16(header, addressOffset + 2);
+		if(size == 0)
+		{
+			return "";
+		}
+		byte[] text = new byte[size];
+		if(!ReadFully(blockStart + offset, text))
+		{
+			return null;
+		}
+		return header[48] == 1 ? Encoding.Default.GetString(text) : Encoding.Unicode.GetString(text);
 	}
 
 	private static long AlignToFourBytes(long offset)

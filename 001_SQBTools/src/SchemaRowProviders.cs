@@ -55,7 +55,7 @@ internal class SystemCatalogLoader : DataStoreBase
         RowsetSchemaBase indexesSchema = new IndexesSchema(sysindexesFirstIam);
         // Sysindexes must load first: the IAM of every other catalog table is looked up in it, so
         // it is read by scanning from its first IAM found on the pages rather than by a query.
-        AddTable("sysindexes", indexesSchema.GetColumnDetails(), rowProvider.GetTableRowsFromIAM(new AllocationUnitId(1, 2), new TableSchema(indexesSchema), null));
+        CreateSysTable("sysindexes", indexesSchema.GetColumnDetails(), rowProvider.GetTableRowsFromIAM(new AllocationUnitId(1, 2), new TableSchema(indexesSchema), null));
         // Progress runs over 12 steps scaled to 0..50; with integer division the first step
         // reports 4, the sixth 25 and the twelfth 50.
         tracker.SetStatus((++i * 50) / 12);
@@ -66,7 +66,7 @@ internal class SystemCatalogLoader : DataStoreBase
         // This query runs against the sysindexes table loaded just above, so it only works after
         // Part 1; PageId.Empty comes back if object 3 has no heap or clustered row there.
         RowsetSchemaBase columnsSchema = new ColumnsSchema(GetFirstIAMFromSysindexes(3));
-        AddTable("syscolumns", columnsSchema.GetColumnDetails(), rowProvider.GetTableRowsFromIAM(new AllocationUnitId(1, 3), new TableSchema(columnsSchema), null));
+        CreateSysTable("syscolumns", columnsSchema.GetColumnDetails(), rowProvider.GetTableRowsFromIAM(new AllocationUnitId(1, 3), new TableSchema(columnsSchema), null));
         tracker.SetStatus((++i * 50) / 12);
         CreateIndex("syscolumns", "id");
         tracker.SetStatus((++i * 50) / 12);
@@ -78,7 +78,7 @@ internal class SystemCatalogLoader : DataStoreBase
         this.isBootstrapped = true;
 
         TableSchema sysobjectsSchema = schemaProvider.GetTableSchema(1);
-        AddTable("sysobjects", sysobjectsSchema.Columns, rowProvider.GetTableRowsFromIAM(new AllocationUnitId(1, 1), sysobjectsSchema, null));
+        CreateSysTable("sysobjects", sysobjectsSchema.Columns, rowProvider.GetTableRowsFromIAM(new AllocationUnitId(1, 1), sysobjectsSchema, null));
 
         tracker.SetStatus((++i * 50) / 12);
         CreateIndex("sysobjects", "id");
@@ -137,7 +137,7 @@ internal class SystemCatalogLoader : DataStoreBase
     private void CreateMetaInformationStore(IPageProvider pageProvider)
     {
         // Make a table
-        using (IDbCommand command = sysTableStore.CreateCommand())
+        using (IDbCommand command = sqLiteConnection.CreateCommand())
         {
             command.CommandText = "CREATE TABLE " + PropertyKeys.DbPropertiesKey() + "(CollationID int, FullTextEnabled boolean)";
             command.ExecuteNonQuery();
@@ -155,7 +155,7 @@ internal class SystemCatalogLoader : DataStoreBase
         bool fullTextEnabled = (pageData[403 + BitConverter.ToInt16(pageData, 8190)] & 32) > 0;
 
         // Put in our data
-        using (IDbCommand command = sysTableStore.CreateCommand())
+        using (IDbCommand command = sqLiteConnection.CreateCommand())
         {
             command.CommandText = "INSERT INTO " + PropertyKeys.DbPropertiesKey() + " VALUES(@collationID,@fullTextEnabled)";
             AddParameter(command, "@collationID", pageProvider.DefaultCollationID);
@@ -175,7 +175,7 @@ internal class SystemCatalogLoader : DataStoreBase
         // Columns for this table
         TableSchema tableSchema = schemaProvider.GetTableSchema(id);
         // Add it
-        AddTable(tableName, tableSchema.Columns, rowProvider.GetTableRowsFromIAM(new AllocationUnitId(1, id), tableSchema, null));
+        CreateSysTable(tableName, tableSchema.Columns, rowProvider.GetTableRowsFromIAM(new AllocationUnitId(1, id), tableSchema, null));
 
     }
 
@@ -187,7 +187,7 @@ internal class SystemCatalogLoader : DataStoreBase
     {
         string commandText = "CREATE INDEX {1}_{0} ON {1} ({2});";
         string command = String.Format(commandText, indexCounter++, tableName, columnNames);
-        using (IDbCommand idc = sysTableStore.CreateCommand())
+        using (IDbCommand idc = sqLiteConnection.CreateCommand())
         {
             idc.CommandText = command;
             idc.ExecuteNonQuery();
@@ -204,7 +204,7 @@ internal class SystemCatalogLoader : DataStoreBase
     /// <returns></returns>
     private PageId GetFirstIAMFromSysindexes(int objectID)
     {
-        using (IDbCommand command = sysTableStore.CreateCommand())
+        using (IDbCommand command = sqLiteConnection.CreateCommand())
         {
             // An indid below 2 picks the heap or clustered index row; if more than one matches,
             // only the first row read is used.
@@ -286,6 +286,65 @@ internal class IndexRecord
         columnCount = record.GetInt32(14);
         // -1 marks that no sort order came from the record.
         sortOrder = -1;
+    }
+
+    /// <summary>
+    /// A rowset column from the SQLite copy of sysrscols (hobtid, hobtcolumnid, status, ordkey,
+    /// offset, bitpos, nullbit, maxinrowlen, typeinfo, collationid), in the fields the live query
+    /// fills. Offsets, bit positions and null bits hold the leaf value in the low and the internal
+    /// value in the high half; the type info holds the type and its length, precision or scale.
+    /// </summary>
+    internal static IndexRecord a(IDataRecord record, DefaultTypeInfo[] defaultTypeInformation)
+    {
+        IndexRecord column = new IndexRecord();
+        column.hobtId = (ulong)record.GetInt64(0);
+        column.objectId = record.GetInt32(1);
+        column.status = record.GetInt32(2);
+        column.rootPage = record.GetInt32(3);
+        int offset = record.GetInt32(4);
+        column.dataSpace = (short)(offset & 0xFFFF);
+        column.lobDataSpace = (short)(offset >> 16);
+        int bitPos = record.GetInt32(5);
+        column.flagsA = (byte)(bitPos & 0xFF);
+        column.flagsB = (byte)((bitPos >> 8) & 0xFF);
+        int nullBit = record.GetInt32(6);
+        column.refCount = nullBit & 0xFFFF;
+        column.columnCount = (nullBit >> 16) & 0xFFFF;
+        column.sortOrder = record.GetInt32(7);
+        int typeInfo = record.GetInt32(8);
+        int xtype = typeInfo & 0xFF;
+        column.fillFactor = xtype;
+        DefaultTypeInfo defaults = defaultTypeInformation == null ? null : defaultTypeInformation[xtype];
+        column.indexType = defaults == null ? 0 : defaults.Length;
+        column.keyFlag = defaults == null ? (byte)0 : defaults.Precision;
+        column.uniqueFlag = defaults == null ? (byte)0 : defaults.Scale;
+        switch ((ColumnType)xtype)
+        {
+            case ColumnType.Decimal:
+            case ColumnType.Numeric:
+                column.keyFlag = (byte)((typeInfo >> 8) & 0xFF);
+                column.uniqueFlag = (byte)((typeInfo >> 16) & 0xFF);
+                column.indexType = column.keyFlag <= 9 ? 5 : column.keyFlag <= 19 ? 9 : column.keyFlag <= 28 ? 13 : 17;
+                break;
+            case ColumnType.Time:
+            case ColumnType.DateTime2:
+            case ColumnType.DateTimeOffset:
+                column.uniqueFlag = (byte)((typeInfo >> 8) & 0xFF);
+                int timeLength = column.uniqueFlag <= 2 ? 3 : column.uniqueFlag <= 4 ? 4 : 5;
+                column.indexType = timeLength + ((ColumnType)xtype == ColumnType.Time ? 0 : 3) + ((ColumnType)xtype == ColumnType.DateTimeOffset ? 2 : 0);
+                break;
+            case ColumnType.Char:
+            case ColumnType.VarChar:
+            case ColumnType.NChar:
+            case ColumnType.NVarChar:
+            case ColumnType.Binary:
+            case ColumnType.VarBinary:
+                int length = (typeInfo >> 8) & 0xFFFF;
+                column.indexType = length == 0xFFFF ? -1 : length;
+                break;
+        }
+        column.keyId = record.IsDBNull(9) ? 0 : record.GetInt32(9);
+        return column;
     }
 }
 
@@ -1102,11 +1161,11 @@ internal sealed class AllocationRowProvider : IamRowReader
     public override IEnumerable<TableRow> GetTableRowsFromIAM(AllocationUnitId auID, TableSchema schema, IEnumerable<IColumn> columns)
     {
         // Only single-partition tables are read; each row is wrapped against the one HoBT schema.
-        if (schema.HobtColumnMap.Length > 1)
+        if (schema.Hobts.Length > 1)
         {
             throw new ApplicationException("Multiple partitions in schema for object ID " + auID.ObjectId + " - not supported in GetTableRowsFromIAM()");
         }
-        RowsetSchemaBase hobtSchema = schema.HobtColumnMap[0];
+        RowsetSchemaBase hobtSchema = schema.Hobts[0];
         foreach (Record currentHobt in GetHobtRowsFromIAM(auID, hobtSchema, columns))
         {
             yield return new TableRow2(schema, currentHobt);

@@ -238,6 +238,14 @@ internal sealed partial class SchemaProvider : ISchemaProvider
         }
     }
 
+    /// <summary>
+    /// The table with the columns of its base rowset.
+    /// </summary>
+    public TableSchema GetTableSchema(uint objectID)
+    {
+        return new TableSchema(GetHobtSchema(GetAllocUnitID(objectID)));
+    }
+
     public AllocationUnitId GetAllocUnitID(uint objectID)
     {
         AllocationUnitId allocUnitId;

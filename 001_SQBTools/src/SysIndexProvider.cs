@@ -20,6 +20,13 @@ internal class SysIndexProvider : IndexReaderBase {
         doc = schemaProvider;
     }
 
+    /// <summary>
+    /// The key columns of the clustered rowset, in column order.
+    /// </summary>
+    protected override ColumnBase[] GetFullKeysForClusteredIndex(uint objectID, ulong rowsetID) {
+        return ToKeyColumns(GetColumnsForIndex(rowsetID, true));
+    }
+
     protected override BiDictionary<int, int> GetRowsetColumnsMap(ulong rowsetID) {
         BiDictionary<int, int> map = new BiDictionary<int, int>();
         using (System.Data.IDataReader dataReader = sqlProvider2008.GetRowsetColumnsReader(rowsetID))

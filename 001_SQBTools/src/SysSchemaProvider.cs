@@ -63,6 +63,65 @@ internal sealed class SysSchemaProvider : ISchemaProvider {
         return (uint)result;
     }
 
+    /// <summary>
+    /// The table's columns come from syscolpars; its rowsets are the base rowsets (heap or
+    /// clustered index, one per partition) in sysrowsets; sysrscols maps each column to its place
+    /// in the rowset's records.
+    /// </summary>
+    public TableSchema GetTableSchema(uint objectID) {
+        System.Collections.Generic.List<RowsetSchemaBase> hobts = new System.Collections.Generic.List<RowsetSchemaBase>();
+        using (System.Data.IDbCommand dbCommand = sysTableStore.CreateCommand())
+        {
+            dbCommand.CommandText = "SELECT rowsetid FROM sysrowsets WHERE idmajor=@idmajor AND idminor<=1 ORDER BY rowsetid;";
+            DataStoreBase.AddParameter(dbCommand, "@idmajor", objectID);
+            using (System.Data.IDataReader dataReader = dbCommand.ExecuteReader())
+            {
+                while (dataReader.Read())
+                {
+                    hobts.Add(GetHobtSchema(new AllocationUnitId((ulong)dataReader.GetInt64(0))));
+                }
+            }
+        }
+        if (hobts.Count == 0)
+        {
+            throw new System.ArgumentException(string.Format("Couldn't locate object with ID {0}: it has no rowset", objectID));
+        }
+        System.Collections.Generic.List<ColumnBase2> columns = new System.Collections.Generic.List<ColumnBase2>();
+        int maxColumn = 0;
+        using (System.Data.IDbCommand dbCommand = sysTableStore.CreateCommand())
+        {
+            dbCommand.CommandText = "SELECT colid, name, xtype FROM syscolpars WHERE id=@id AND number=0 ORDER BY colid;";
+            DataStoreBase.AddParameter(dbCommand, "@id", objectID);
+            using (System.Data.IDataReader dataReader = dbCommand.ExecuteReader())
+            {
+                while (dataReader.Read())
+                {
+                    int colId = dataReader.GetInt32(0);
+                    columns.Add(new ColumnDescriptor2((ColumnType)dataReader.GetInt32(2), dataReader.GetString(1), colId));
+                    maxColumn = System.Math.Max(maxColumn, colId);
+                }
+            }
+        }
+        System.Collections.Generic.Dictionary<int, int> columnToHobt = new System.Collections.Generic.Dictionary<int, int>();
+        using (System.Data.IDbCommand dbCommand = sysTableStore.CreateCommand())
+        {
+            dbCommand.CommandText = "SELECT rscolid, hbcolid FROM sysrscols WHERE rsid=@rsid;";
+            DataStoreBase.AddParameter(dbCommand, "@rsid", hobts[0].RowsetId.RawValue);
+            using (System.Data.IDataReader dataReader = dbCommand.ExecuteReader())
+            {
+                while (dataReader.Read())
+                {
+                    int rsColId = dataReader.GetInt32(0);
+                    if (rsColId > 0 && !columnToHobt.ContainsKey(rsColId - 1))
+                    {
+                        columnToHobt.Add(rsColId - 1, dataReader.GetInt32(1) - 1);
+                    }
+                }
+            }
+        }
+        return new TableSchema(hobts.ToArray(), columns.ToArray(), columnToHobt, maxColumn);
+    }
+
     public AllocationUnitId GetAllocUnitID(uint objectID) {
         AllocationUnitId result;
         using (System.Data.IDbCommand dbCommand = sysTableStore.CreateCommand())

@@ -49,20 +49,20 @@ using System.Data;
             int i = 0;
             PageId sysAllocUnitsFirstIam = SysAllocUnitsSchema.FindFirstIam(pageProvider);
             SysAllocUnitsSchema sysAllocUnits = new SysAllocUnitsSchema(sysAllocUnitsFirstIam);
-            CreateSysTable("sysallocunits", sysAllocUnits.Columns, rowProvider.GetTableRowsFromIAM(sysAllocUnits.FirstIam, new TableSchema(sysAllocUnits), null));
+            CreateSysTable("sysallocunits", sysAllocUnits.Columns, rowProvider.GetTableRowsFromIAM(sysAllocUnits.RowsetId, new TableSchema(sysAllocUnits), null));
             
             // Progress moves in 14 steps; after the 14th call, i = 14 gives 14 * 100 / 14 = 100.
             tracker.SetStatus((++i) * 100 / 14);
             SysRowsetsSchema sysRowSets = new SysRowsetsSchema(GetSysHobtLocsFromSysAllocUnitsSQLite(SysRowsetsSchema.SysRowsetsRowsetId));
-            CreateSysTable("sysrowsets", sysRowSets.Columns, rowProvider.GetTableRowsFromIAM(sysRowSets.FirstIam, new TableSchema(sysRowSets), null));
+            CreateSysTable("sysrowsets", sysRowSets.Columns, rowProvider.GetTableRowsFromIAM(sysRowSets.RowsetId, new TableSchema(sysRowSets), null));
 
             tracker.SetStatus((++i) * 100 / 14);
             SysRscolsSchema sysRsCols = new SysRscolsSchema(GetSysHobtLocsFromSysAllocUnitsSQLite(SysRscolsSchema.SysRscolsRowsetId));
-            CreateSysTable("sysrscols", sysRsCols.Columns, rowProvider.GetTableRowsFromIAM(sysRsCols.FirstIam, new TableSchema(sysRsCols), null));
+            CreateSysTable("sysrscols", sysRsCols.Columns, rowProvider.GetTableRowsFromIAM(sysRsCols.RowsetId, new TableSchema(sysRsCols), null));
 
             tracker.SetStatus((++i) * 100 / 14);
             SysColParsSchema sysColPars = new SysColParsSchema(GetSysHobtLocsFromSysAllocUnitsSQLite(SysColParsSchema.SysColParsRowsetId));
-            CreateSysTable("syscolpars", sysColPars.Columns, rowProvider.GetTableRowsFromIAM(sysColPars.FirstIam, new TableSchema(sysColPars), null));
+            CreateSysTable("syscolpars", sysColPars.Columns, rowProvider.GetTableRowsFromIAM(sysColPars.RowsetId, new TableSchema(sysColPars), null));
 
             tracker.SetStatus((++i) * 100 / 14);
             // Set here because the schema provider queries the store through CreateCommand from
@@ -72,7 +72,7 @@ using System.Data;
             // The rest of the system tables are all in hobt format, so use the schema provider to determine the columns, and use the
             // system tables which have already been populated to retrieve the initial IAMPage
             RowsetSchemaBase schemaWrapper = schemaProvider.GetHobtSchema(new AllocationUnitId(1, 34));
-            CreateSysTable("sysschobjs", schemaWrapper.Columns, rowProvider.GetTableRowsFromIAM(schemaWrapper.FirstIam, new TableSchema(schemaWrapper), null));
+            CreateSysTable("sysschobjs", schemaWrapper.Columns, rowProvider.GetTableRowsFromIAM(schemaWrapper.RowsetId, new TableSchema(schemaWrapper), null));
 
             PopulateTable("sysclsobjs", schemaProvider, rowProvider);
             tracker.SetStatus((++i) * 100 / 14);
@@ -117,7 +117,7 @@ using System.Data;
             // Create the schema for sysdatabases
             using (IDbCommand command = sqLiteConnection.CreateCommand())
             {
-                command.CommandText = "CREATE TABLE " + PropertyKeys.DbPropertiesKey() + "(CollationID int, FullTextEnabled boolean)";
+                command.CommandText = "CREATE TABLE " + PropertyKeys.DbPropertiesKey + "(CollationID int, FullTextEnabled boolean)";
                 command.ExecuteNonQuery();
             }
 
@@ -133,7 +133,7 @@ using System.Data;
             // Incomplete system table, but not really used elsewhere.
             using (IDbCommand command = sqLiteConnection.CreateCommand())
             {
-                command.CommandText = "INSERT INTO " + PropertyKeys.DbPropertiesKey() + " VALUES(@collationID,@fullTextEnabled)";
+                command.CommandText = "INSERT INTO " + PropertyKeys.DbPropertiesKey + " VALUES(@collationID,@fullTextEnabled)";
                 AddParameter(command, "@collationID", pageProvider.DefaultCollationID);
                 AddParameter( command, "@fullTextEnabled", fullTextEnabled);
                 command.ExecuteNonQuery();
@@ -146,7 +146,7 @@ using System.Data;
             TableSchema schema = schemaProvider.GetTableSchema(objectID);
             // Only the first hobt's IAM chain is read, so a table is loaded from its first rowset
             // alone.
-            CreateSysTable(name, schema.Columns, rowProvider.GetTableRowsFromIAM(schema.HobtColumnMap()[0].FirstIam, schema, null));
+            CreateSysTable(name, schema.Columns, rowProvider.GetTableRowsFromIAM(schema.Hobts[0].RowsetId, schema, null));
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ internal class SystemCatalogLoader2 : DataStoreBase
         // FirstIAM_For_Owner.
         PageId allocUnitsFirstIam = AllocUnitsSchema.FindFirstIam(pageProvider);
         AllocUnitsSchema allocUnitsStore = new AllocUnitsSchema(allocUnitsFirstIam);
-        PopulateTable_HardcodedSchema("sysallocunits", (IEnumerable<IColumnInfo>)allocUnitsStore.Columns, rowProvider.GetTableRowsFromIAM(allocUnitsStore.RowsetId, new TableSchema(allocUnitsStore), null));
+        CreateSysTable("sysallocunits", (IEnumerable<IColumnInfo>)allocUnitsStore.Columns, rowProvider.GetTableRowsFromIAM(allocUnitsStore.RowsetId, new TableSchema(allocUnitsStore), null));
         // The ownerid index serves the FirstIAM_For_Owner lookups that follow.
         PopulateTable_Index("sysallocunits", "ownerid");
 
@@ -64,20 +64,20 @@ internal class SystemCatalogLoader2 : DataStoreBase
         // The first IAM comes from the sysallocunits rows loaded above; if no row matches,
         // PageId.Empty is passed on.
         RowsetsSchema rowsetsStore = new RowsetsSchema(FirstIAM_For_Owner(RowsetsSchema.RowsetsAllocUnitId));
-        PopulateTable_HardcodedSchema("sysrowsets", (IEnumerable<IColumnInfo>)rowsetsStore.Columns, rowProvider.GetTableRowsFromIAM(rowsetsStore.RowsetId, new TableSchema(rowsetsStore), null));
+        CreateSysTable("sysrowsets", (IEnumerable<IColumnInfo>)rowsetsStore.Columns, rowProvider.GetTableRowsFromIAM(rowsetsStore.RowsetId, new TableSchema(rowsetsStore), null));
         PopulateTable_Index("sysrowsets", "rowsetid");
         PopulateTable_Index("sysrowsets", "idmajor");
 
         tracker.SetStatus((++progress * 100) / 19);
 
         RowsetColumnsSchema rowsetColumnsStore = new RowsetColumnsSchema(FirstIAM_For_Owner(RowsetColumnsSchema.RowsetColumnsAllocUnitId));
-        PopulateTable_HardcodedSchema("sysrowsetcolumns", (IEnumerable<IColumnInfo>)rowsetColumnsStore.Columns, rowProvider.GetTableRowsFromIAM(rowsetColumnsStore.RowsetId, new TableSchema(rowsetColumnsStore), null));
+        CreateSysTable("sysrowsetcolumns", (IEnumerable<IColumnInfo>)rowsetColumnsStore.Columns, rowProvider.GetTableRowsFromIAM(rowsetColumnsStore.RowsetId, new TableSchema(rowsetColumnsStore), null));
         PopulateTable_Index("sysrowsetcolumns", "rowsetid");
 
         tracker.SetStatus((++progress * 100) / 19);
 
         HobtColumnsSchema hobtColumnsStore = new HobtColumnsSchema(FirstIAM_For_Owner(HobtColumnsSchema.HobtColumnsAllocUnitId));
-        PopulateTable_HardcodedSchema("syshobtcolumns", (IEnumerable<IColumnInfo>)hobtColumnsStore.Columns, rowProvider.GetTableRowsFromIAM(hobtColumnsStore.RowsetId, new TableSchema(hobtColumnsStore), null));
+        CreateSysTable("syshobtcolumns", (IEnumerable<IColumnInfo>)hobtColumnsStore.Columns, rowProvider.GetTableRowsFromIAM(hobtColumnsStore.RowsetId, new TableSchema(hobtColumnsStore), null));
         PopulateTable_Index("syshobtcolumns", "hobtid");
 
         tracker.SetStatus((++progress * 100) / 19);
@@ -85,13 +85,13 @@ internal class SystemCatalogLoader2 : DataStoreBase
         // sysschobjs and syscolpars have to be loaded before the map-driven tables, because
         // SchemaProvider resolves names and columns from them.
         SchemaObjectsSchema sysschobjsStore = new SchemaObjectsSchema(FirstIAM_For_Owner(SchemaObjectsSchema.SchemaObjectsAllocUnitId));
-        PopulateTable_HardcodedSchema("sysschobjs", (IEnumerable<IColumnInfo>)sysschobjsStore.Columns, rowProvider.GetTableRowsFromIAM(sysschobjsStore.RowsetId, new TableSchema(sysschobjsStore), null));
+        CreateSysTable("sysschobjs", (IEnumerable<IColumnInfo>)sysschobjsStore.Columns, rowProvider.GetTableRowsFromIAM(sysschobjsStore.RowsetId, new TableSchema(sysschobjsStore), null));
         PopulateTable_Index("sysschobjs", "id");
 
         tracker.SetStatus((++progress * 100) / 19);
 
         ColumnParamsSchema syscolparsStore = new ColumnParamsSchema(FirstIAM_For_Owner(ColumnParamsSchema.ColumnParamsAllocUnitId));
-        PopulateTable_HardcodedSchema("syscolpars", (IEnumerable<IColumnInfo>)syscolparsStore.Columns, rowProvider.GetTableRowsFromIAM(syscolparsStore.RowsetId, new TableSchema(syscolparsStore), null));
+        CreateSysTable("syscolpars", (IEnumerable<IColumnInfo>)syscolparsStore.Columns, rowProvider.GetTableRowsFromIAM(syscolparsStore.RowsetId, new TableSchema(syscolparsStore), null));
         PopulateTable_Index("syscolpars", "id");
 
         tracker.SetStatus((++progress * 100) / 19);
@@ -143,7 +143,7 @@ internal class SystemCatalogLoader2 : DataStoreBase
         // CollationID int
         // FullTextEnabled bool
 
-        using (IDbCommand cmd = _dbConnection.CreateCommand())
+        using (IDbCommand cmd = sqLiteConnection.CreateCommand())
         {
             cmd.CommandText = "CREATE TABLE " + PropertyKeys.DbPropertiesKey() + "(CollationID int, FullTextEnabled boolean)";
             cmd.ExecuteNonQuery();
@@ -162,7 +162,7 @@ internal class SystemCatalogLoader2 : DataStoreBase
         bool databaseEnabledForStandardCompression = (buffer[offsetNotThere + BitConverter.ToInt16(buffer, 8190)] & 32)
                                                   > 0;
 
-        using (IDbCommand cmd = _dbConnection.CreateCommand())
+        using (IDbCommand cmd = sqLiteConnection.CreateCommand())
         {
             cmd.CommandText = "INSERT INTO " + PropertyKeys.DbPropertiesKey() + " VALUES(@collationID,@fullTextEnabled)";
 
@@ -180,7 +180,7 @@ internal class SystemCatalogLoader2 : DataStoreBase
     {
         const string insertSQL = "CREATE INDEX {1}_{0} ON {1} ({2});";
         var sql = string.Format(insertSQL, _indexCounter++, tableName, columnToIndex);
-        using (IDbCommand cmd = _dbConnection.CreateCommand())
+        using (IDbCommand cmd = sqLiteConnection.CreateCommand())
         {
             cmd.CommandText = sql;
             cmd.ExecuteNonQuery();
@@ -196,7 +196,7 @@ internal class SystemCatalogLoader2 : DataStoreBase
         uint id = schemaProvider.GetObjectID(null, tableName);
 
         TableSchema schema = schemaProvider.GetTableSchema(id);
-        PopulateTable_HardcodedSchema(tableName, (IEnumerable<IColumnInfo>)schema.Columns, rowProvider.GetTableRowsFromIAM(schema.Hobts[0].RowsetId, schema, null));
+        CreateSysTable(tableName, (IEnumerable<IColumnInfo>)schema.Columns, rowProvider.GetTableRowsFromIAM(schema.Hobts[0].RowsetId, schema, null));
     }
 
     /// <summary>
@@ -207,7 +207,7 @@ internal class SystemCatalogLoader2 : DataStoreBase
     {
         PageId firstIam;
         byte[] iamBytes;
-        using (IDbCommand cmd = _dbConnection.CreateCommand())
+        using (IDbCommand cmd = sqLiteConnection.CreateCommand())
         {
             cmd.CommandText = "SELECT pgfirstiam FROM sysallocunits WHERE ownerid=@auID;";
             AddParameter(cmd, "@auID", ownerId.RawValue);
@@ -242,17 +242,17 @@ internal class ColumnDescriptor2 : ColumnBase2, IColumnInfo
         _colNum = colNum;
     }
 
-    public ColumnType Xtype
+    public override ColumnType Xtype
     {
         get { return _xType; }
     }
 
-    public string Name
+    public override string Name
     {
         get { return _name; }
     }
 
-    public int ColNum
+    public override int ColNum
     {
         get { return _colNum; }
     }

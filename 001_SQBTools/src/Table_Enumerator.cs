@@ -948,6 +948,14 @@ internal sealed partial class ObjectsTableDefinition : QueryBase
 	/// <summary>
 	/// collection of table component objects, for this query type
 	/// </summary>
+	/// <summary>
+	/// The query for the backup's catalog version.
+	/// </summary>
+	string QueryBase.Sql
+	{
+	    get { return backupViews.Version == DbVersion.Sql2000 ? LegacySql : CatalogSql; }
+	}
+
 	TableDefinition2 QueryBase.TableDefinition
 	{
 		get
@@ -1025,6 +1033,14 @@ internal sealed partial class DefinitionTableDefinition : QueryBase
     /// <summary>
     /// collection of table component objects, for this query type
     /// </summary>
+    /// <summary>
+    /// The query for the backup's catalog version.
+    /// </summary>
+    string QueryBase.Sql
+    {
+        get { return backupViews.Version == DbVersion.Sql2000 ? LegacySql : CatalogSql; }
+    }
+
     TableDefinition2 QueryBase.TableDefinition
 	{ get { if (tableDefinition == null) {tableDefinition = new TableDefinition2(); tableDefinition.Add (new ColumnDefinition2 ("Definition", DataType.Text, 1000, "Definition"));}; return tableDefinition;}
 	}

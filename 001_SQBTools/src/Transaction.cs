@@ -87,6 +87,14 @@ internal sealed class ObjectQuery : QueryBase
     /// <summary>
     /// The table definition for the columns the query returns
     /// </summary>
+    /// <summary>
+    /// The query for the backup's catalog version.
+    /// </summary>
+    string QueryBase.Sql
+    {
+        get { return backupViews.Version == DbVersion.Sql2000 ? BackupViewSQLServer2000 : BackupViewSQLServer2005; }
+    }
+
     TableDefinition2 QueryBase.TableDefinition
     {
         get
@@ -203,6 +211,14 @@ internal sealed class TypeQuery : QueryBase
     /// <summary>
     /// The table definition for the columns the query returns
     /// </summary>
+    /// <summary>
+    /// The query for the backup's catalog version.
+    /// </summary>
+    string QueryBase.Sql
+    {
+        get { return backupViews.Version == DbVersion.Sql2000 ? BackupViewSQLServer2000 : BackupViewSQLServer2005; }
+    }
+
     TableDefinition2 QueryBase.TableDefinition
     {
         get
@@ -277,6 +293,11 @@ internal sealed class ComputedDefinitionQuery : QueryBase
     /// <summary>
     /// The table definition for the columns the query returns
     /// </summary>
+    string QueryBase.Sql
+    {
+        get { return BackupViewSQLServer2005; }
+    }
+
     TableDefinition2 QueryBase.TableDefinition
     {
         get
@@ -341,6 +362,11 @@ internal sealed class TableTypeIdQuery : QueryBase
     /// <summary>
     /// The table definition for the columns the query returns
     /// </summary>
+    string QueryBase.Sql
+    {
+        get { return BackupViewSQLServer2005; }
+    }
+
     TableDefinition2 QueryBase.TableDefinition
     {
         get
@@ -475,6 +501,14 @@ internal sealed class ColumnQuery : QueryBase
     /// <summary>
     /// The table definition for the columns the query returns
     /// </summary>
+    /// <summary>
+    /// The query for the backup's catalog version.
+    /// </summary>
+    string QueryBase.Sql
+    {
+        get { return backupViews.Version == DbVersion.Sql2000 ? BackupViewSQLServer2000 : BackupViewSQLServer2005; }
+    }
+
     TableDefinition2 QueryBase.TableDefinition
     {
         get

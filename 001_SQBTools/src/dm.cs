@@ -56,6 +56,21 @@ class SqlSchemaLookup : ISchemaProvider
 		}
 	}
 
+	public RowsetSchemaBase GetHobtSchema(AllocationUnitId auID)
+	{
+		return new NamedPartitionColumnLoader(DbVersion.Sql2008, connection, auID, pageProvider.DefaultCollationID);
+	}
+
+	public TableSchema GetTableSchema(uint objectID)
+	{
+		return new TableSchema(GetHobtSchema(GetAllocUnitID(objectID)));
+	}
+
+	public IndexFinder IndexProvider
+	{
+		get { return indexFinder; }
+	}
+
 	public AllocationUnitId GetAllocUnitID(uint objectID)
 	{
 		// use the system_internals_allocation_units DMV
@@ -145,12 +160,12 @@ abstract partial class TableColumnLoader : RowsetSchemaBase
 				short                              leaf_offset = r.GetInt16(2);
 				int                       collationIDForColumn = r.IsDBNull(9) ? defaultCollationID : SqlCollationCatalog.GetCollationId(r.GetString(9), dbVersion);
 
-				ColumnInfo leaf = new ColumnInfo(partition_column_id, xtype, col, maxlength, name, precision, scale, leaf_bit_position, leaf_offset, collationIDForColumn, r.GetInt32(10));
+				ColumnInfo leaf = new ColumnInfo(partition_column_id, leaf_offset, maxlength, (ColumnType)xtype, name, precision, scale, leaf_bit_position, col, collationIDForColumn, r.GetInt32(10));
 			
 				// columnCount is the highest column id seen, not the number of rows read.
-				if (leaf.ColumnId > columnCount)
+				if (leaf.ColNum > columnCount)
 				{
-					columnCount = leaf.ColumnId;
+					columnCount = leaf.ColNum;
 				}
 				// A positive offset marks a fixed-length column and a negative offset a
 				// variable-length one. Zero goes to nullCols.
@@ -162,7 +177,7 @@ abstract partial class TableColumnLoader : RowsetSchemaBase
 				{
 					// ColumnId 0 with a variable offset is a hidden column. It has no id of its
 					// own, so columnCount gets one more after the loop.
-					if (leaf.ColumnId == 0)
+					if (leaf.ColNum == 0)
 					{
 						this.hasHiddenColumn = true;
 					}
@@ -523,7 +538,7 @@ class MetaInformationInitialiser : DataStoreBase
     private void StoreDatabaseProperties(IPageProvider pageProvider)
     {
         // Create table to store information in
-        using (IDbCommand command = storeConnection.CreateCommand())
+        using (IDbCommand command = sqLiteConnection.CreateCommand())
         {
             // The properties table is created here each time. Calling this twice on the same store
             // would try to create it again.
@@ -553,7 +568,7 @@ class MetaInformationInitialiser : DataStoreBase
         }
 
         // Write Default collation and FTS status
-        using (IDbCommand command = storeConnection.CreateCommand())
+        using (IDbCommand command = sqLiteConnection.CreateCommand())
         {
             command.CommandText = "INSERT INTO " + PropertyKeys.DbPropertiesKey +
                                      " VALUES(@collationID,@fullTextEnabled)";
@@ -577,7 +592,7 @@ class MetaInformationInitialiser : DataStoreBase
 	{
 		uint objectId = systemTables.GetObjectID(null, tableName);
 		TableSchema pfcAccessTable = systemTables.GetTableSchema(objectId);
-        base.StoreTable(tableName, pfcAccessTable.Columns, fileViewer.GetTableRowsFromIAM(pfcAccessTable.HobtColumnMap[0].FirstIam, pfcAccessTable, null));
+        base.CreateSysTable(tableName, pfcAccessTable.Columns, fileViewer.GetTableRowsFromIAM(pfcAccessTable.Hobts[0].RowsetId, pfcAccessTable, null));
 	}
 
 	private PageId GetFirstIamPage(AllocationUnitId rowsetID)
@@ -751,6 +766,8 @@ abstract class ColumnBase : IColumn, IColumnInfo
 	public abstract bool RowCompressed { get; set; }
 	
 	public abstract int MaxInRowLength { get; }
+
+	public abstract ColumnType Xtype { get; }
 }
 
 class SqlColumn : ColumnBase

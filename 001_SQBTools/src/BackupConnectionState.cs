@@ -1,0 +1,9 @@
+/// <summary>
+/// State of a BackupConnection; the order matters, later states compare greater.
+/// </summary>
+internal enum BackupConnectionState
+{
+	Changing,
+	SettingConnectionString,
+	Open,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Base of the data readers over backup rows; like the framework's readers it can be used across
+/// application domains.
+/// </summary>
+internal abstract class DataReaderBase : System.MarshalByRefObject
+{
+}

@@ -1,0 +1,38 @@
+/// <summary>
+/// T-SQL data types by name, as found in type definitions.
+/// </summary>
+internal enum SqlDataType
+{
+	Unknown,
+	BigInt,
+	Binary,
+	Bit,
+	Char,
+	Date,
+	DateTime,
+	DateTime2,
+	DateTimeOffset,
+	Decimal,
+	Float,
+	Image,
+	Int,
+	Money,
+	NChar,
+	NText,
+	NVarChar,
+	Numeric,
+	Real,
+	SmallDateTime,
+	SmallInt,
+	SmallMoney,
+	SqlVariant,
+	TableType,
+	Text,
+	Time,
+	Timestamp,
+	TinyInt,
+	UniqueIdentifier,
+	VarBinary,
+	VarChar,
+	Xml,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Maps SQL Server type codes to CLR types.
+/// </summary>
+internal interface TypeMapperBase
+{
+	System.Type GetType(int xtype);
+}
