@@ -265,7 +265,7 @@ internal sealed class BackupDataReader : DataReaderBase, IDataReader
 
     public System.Type GetFieldType(int i)
     {
-        return SqlTypeNames.GetFieldType(fieldColumns[i].Xtype);
+        return new SqlClrTypeMapper().GetType((int)fieldColumns[i].Xtype);
     }
 
     public float GetFloat(int i)

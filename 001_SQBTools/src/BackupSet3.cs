@@ -222,10 +222,10 @@ internal class BackupSet3 : System.IDisposable, FileStreamPart
         for (int i = (this.EntryCount - 1); i >= 0; i--)
         {
             LogBlock entry = this.GetEntry(i);
-            if ((entry != null) && (entry.Blocks != null))
+            if ((entry != null) && (entry.Extents != null))
             {
-                for (int j = entry.Blocks.Length - 1; j >= 0; j--)
-                    total += entry.Blocks[j].Size;
+                for (int j = entry.Extents.Length - 1; j >= 0; j--)
+                    total += entry.Extents[j].Length;
             }
         }
         return total;

@@ -6,6 +6,19 @@ internal sealed class ClusteredIndex : IndexBase2 {
 
     private List<int> keyColumns;
 
+    /// <summary>
+    /// A clustered index over the partitions' root pages; rows of several partitions are merged
+    /// in the order of the index's key columns.
+    /// </summary>
+    public ClusteredIndex(IndexBase[] partitionRoots, TableSchema tableSchema, RootIndex root)
+        : base(partitionRoots, tableSchema) {
+        this.root = root;
+        keyColumns = new List<int>();
+        foreach (ColumnBase key in root.GetKeyColumns(true)) {
+            keyColumns.Add(key.ColNum - 1);
+        }
+    }
+
     public RootIndex Root => root;
 
     public override bool Clustered => true;
@@ -96,7 +109,7 @@ internal sealed class ClusteredIndex : IndexBase2 {
     private IndexPage ReadPage(PageId fileId, IPageProvider pageProvider) {
         byte[] pageData = new byte[8192];
         bool page = pageProvider.GetPage(fileId, pageData);
-        IndexPage result = new IndexPage(pageData, tableSchema.HobtColumnMap()[0], pageProvider);
+        IndexPage result = new IndexPage(pageData, tableSchema.Hobts[0], pageProvider);
         if (result.IsValid) {
             return result;
         }

@@ -68,4 +68,37 @@ internal sealed class ColumnDefinition2
     internal DataType Type { get { return tcType; } }
     internal int Size { get { return tcSize; } }
     internal string[] ActualsName { get { return actualsName; } }
+
+    /// <summary>
+    /// The source property names the value is taken from (the binder's name for ActualsName).
+    /// </summary>
+    internal string[] SourceProperties { get { return actualsName; } }
+
+    /// <summary>
+    /// One source and no function: the value is the source's value as it is.
+    /// </summary>
+    internal bool IsSingleSource { get { return actualsName != null && actualsName.Length == 1 && calcFunc == null && func == null; } }
+
+    /// <summary>
+    /// The value computed from the source values by the column's function; without one, the
+    /// source values concatenated.
+    /// </summary>
+    internal object Combine(object[] args, out bool saveMe)
+    {
+        if (calcFunc != null)
+        {
+            return calcFunc(this, args, out saveMe);
+        }
+        if (func != null)
+        {
+            return func.GetValue(this, args, out saveMe);
+        }
+        saveMe = true;
+        object result = DBNull.Value;
+        foreach (object arg in args)
+        {
+            result = Concatenate(result, arg ?? DBNull.Value) ?? DBNull.Value;
+        }
+        return result == DBNull.Value ? null : result;
+    }
 }

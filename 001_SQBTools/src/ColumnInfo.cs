@@ -21,6 +21,16 @@ internal sealed class ColumnInfo : IColumn
 	{
 	}
 
+	public ColumnInfo(int colNum, int xoffset, int length, int xtype, string name)
+		: this(colNum, xoffset, length, (ColumnType)xtype, name)
+	{
+	}
+
+	public ColumnInfo(int colNum, int xoffset, int length, int xtype, string name, byte precision, byte scale, byte bitPos, int nullBitPosition, int collationId, int maxInRowLength)
+		: this(colNum, xoffset, length, (ColumnType)xtype, name, precision, scale, bitPos, nullBitPosition, collationId, maxInRowLength)
+	{
+	}
+
 	public ColumnInfo(int colNum, int xoffset, int length, ColumnType xtype, string name, byte precision, byte scale, byte bitPos, int nullBitPosition, int collationId, int maxInRowLength)
 	{
 		this.colNum = colNum;
@@ -37,6 +47,8 @@ internal sealed class ColumnInfo : IColumn
 	}
 
 	public int ColNum { get { return colNum; } }
+
+	public int ColumnId { get { return colNum; } }
 
 	public int Xoffset { get { return xoffset; } }
 

@@ -43,11 +43,11 @@ internal sealed class ColumnReader
             {
                 break;
             }
-            if (list.Contains(record.ForwardedRecordId))
+            if (list.Contains(record.ForwardedAddress))
             {
                 return null;
             }
-            rid = new RecordId(record.ForwardedRecordId.Page, record.ForwardedRecordId.Slot);
+            rid = new RecordId(record.ForwardedAddress.Page, record.ForwardedAddress.Slot);
         }
         return record.Values[column.ColNum - 1];
     }

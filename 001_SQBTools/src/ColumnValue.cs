@@ -29,6 +29,11 @@ internal class ColumnValue : IComparable<ColumnValue>
 	{
 	}
 
+	public ColumnValue(byte[] data, int xtype, int precision, int scale, bool compressed, int collationId, int bitPos, int length)
+		: this(data, (ColumnType)xtype, precision, scale, compressed, collationId, bitPos, length)
+	{
+	}
+
 	public ColumnValue(byte[] data, ColumnType xtype, int precision, int scale, bool compressed, int collationId, int bitPos, int length)
 	{
 		this.data = data;
@@ -75,6 +80,14 @@ internal class ColumnValue : IComparable<ColumnValue>
 	public byte[] Key
 	{
 		get { return RawBytes; }
+	}
+
+	/// <summary>
+	/// The stored bytes (the compressed-record reader's name for RawBytes).
+	/// </summary>
+	public byte[] a()
+	{
+		return RawBytes;
 	}
 
 	public byte[] GetBytes()
@@ -193,19 +206,19 @@ internal class ColumnValue : IComparable<ColumnValue>
 	/// decimal and numeric: a sign byte (1 positive) and the scaled magnitude, little-endian.
 	/// money and smallmoney: the amount in ten-thousandths.
 	/// </summary>
-	public decimal GetDecimalValue()
+	public SqlDecimal GetDecimalValue()
 	{
 		switch (xtype)
 		{
 			case ColumnType.Money:
-				return GetMoney() / 10000m;
+				return new SqlDecimal(GetMoney() / 10000m);
 			case ColumnType.SmallMoney:
-				return GetInt32Value() / 10000m;
+				return new SqlDecimal(GetInt32Value() / 10000m);
 			case ColumnType.Decimal:
 			case ColumnType.Numeric:
-				return GetSqlDecimal().Value;
+				return GetSqlDecimal();
 			default:
-				return Convert.ToDecimal(GetValue(), CultureInfo.InvariantCulture);
+				return new SqlDecimal(Convert.ToDecimal(GetValue(), CultureInfo.InvariantCulture));
 		}
 	}
 
@@ -383,7 +396,7 @@ internal class ColumnValue : IComparable<ColumnValue>
 			case ColumnType.Numeric:
 			case ColumnType.Money:
 			case ColumnType.SmallMoney:
-				return GetDecimalValue();
+				return GetDecimalValue().Value;
 			case ColumnType.DateTime:
 			case ColumnType.SmallDateTime:
 			case ColumnType.Date:

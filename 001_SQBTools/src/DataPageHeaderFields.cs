@@ -21,4 +21,12 @@ internal partial struct DataPageHeader
 	public PageId CurrentPage;
 	[FieldOffset(32)]
 	public PageId dwf;
+	[FieldOffset(3)]
+	public byte Depth;
+	[FieldOffset(22)]
+	public ushort RecordCount;
+	[FieldOffset(30)]
+	public ushort FreeDataOffset;
+	[FieldOffset(3)]
+	public byte SlotContentOffset;
 }

@@ -17,6 +17,31 @@ internal sealed class DataRecord : Record, IComparable<DataRecord> {
 	}
 
 	/// <summary>
+	/// Reads an index record: a status byte, the fixed columns, then (status 0x10) the column count
+	/// and null bitmap and (status 0x20) the variable columns. Records of a compressed page are read
+	/// in the compressed format. level is the page's level in the index.
+	/// </summary>
+	internal DataRecord(OverflowReader pageCompressionInfo, RowsetSchemaBase schema, byte[] bytes, int offset, int level, IPageProvider pageProvider) {
+		this.schema = schema;
+		this.columns = schema.AllColumns;
+		byte status = bytes[offset];
+		recordType = (RecordType)((status >> 1) & 7);
+		if (recordType == RecordType.GhostIndex || recordType == RecordType.GhostData) {
+			isBlobFragment = true;
+			return;
+		}
+		if (pageCompressionInfo != null) {
+			columnValues = ReadColumnValues(pageCompressionInfo, bytes, offset, pageProvider, false);
+			return;
+		}
+		int fixedEnd = RowHeaderSize;
+		foreach (IColumn column in schema.FixedColumns) {
+			fixedEnd = Math.Max(fixedEnd, column.Xoffset + column.Length);
+		}
+		columnValues = ReadFixedVarValues(bytes, offset, fixedEnd, (status & 0x10) > 0, (status & 0x20) > 0, pageProvider);
+	}
+
+	/// <summary>
 	/// Column format row header (or first bytes) is 1 byte
 	/// </summary>
 	protected override int RowHeaderSize {

@@ -18,6 +18,14 @@ internal sealed partial class DatabaseContext
 	}
 
 	/// <summary>
+	/// The state of the backup connection (the metadata queryer's name for State).
+	/// </summary>
+	internal System.Data.ConnectionState GetConnectionState()
+	{
+		return this.connection.State;
+	}
+
+	/// <summary>
 	/// The script version of a major server version number (7 and 8 read as SQL Server 2000).
 	/// </summary>
 	internal static DbVersion ToDbVersion(int majorVersion)

@@ -126,6 +126,27 @@ internal class ExtentMap
         return;
     }
 
+    /// <summary>
+    /// Reads a page this map holds into targetArray (8192 bytes); false when the map does not
+    /// hold the page or it cannot be read.
+    /// </summary>
+    internal bool GetPage(ushort fileId, uint pageId, byte[] targetArray)
+    {
+        PageLocation location;
+        if (pageLocations == null || !pageLocations.TryGetValue(new PageId((pageId >> 3) << 3, fileId), out location))
+        {
+            return false;
+        }
+        long position = backup.Extents[location.ExtentIndex].Offset + location.Offset + (pageId % 8) * 0x2000L;
+        if (backup.MtfFile.ReadAt(position, targetArray, 0x2000) != 0x2000)
+        {
+            return false;
+        }
+        BackupPageReader.RestoreSectorBits(targetArray);
+        PageId stored = new PageId(targetArray, 32);
+        return stored.GetFileId() == fileId && stored.GetPageNumber() == pageId;
+    }
+
     #region Nested types
 
     // Bitmap per File ID

@@ -154,6 +154,11 @@ internal struct AllocationUnitId
 		RawValue = ((ulong)indexID) << 48 | ((ulong)objectID) << 16;
 	}
 
+	public static bool a(AllocationUnitId left, AllocationUnitId right)
+	{
+		return left == right;
+	}
+
 	public static bool operator ==(AllocationUnitId left, AllocationUnitId right)
 	{
 		return left.RawValue == right.RawValue;
@@ -198,10 +203,10 @@ internal abstract class IamRowReader
 		pageProvider.GetPage( recordId.Page, page );
 		IndexPage indexPage = new IndexPage( page, schema, columns, pageProvider );
 		Record record = indexPage.GetRow( (int)recordId.Slot );
-		if( record.IsBlob() )
+		if( record.IsBlob )
 			return null;
-		if( record.IsForwarded() )
-			return this.ReadRecord( record.GetForwardedRecordId(), schema, columns );
+		if( record.IsForwarded )
+			return this.ReadRecord( record.ForwardedAddress, schema, columns );
 		return record;
 	}
 

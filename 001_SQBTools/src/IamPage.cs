@@ -33,14 +33,14 @@ internal sealed class IamPage : PageReaderBase
         }
         foreach (PageId singlePage in GetPFIDsInNextLink(m_pageData, singleExtentOffset))
         {
-            if (m_pageProvider.GetPfsPage(singlePage).IsValidLinkPage(singlePage) == false)
+            if (m_pageProvider.GetPfsPage(singlePage).IsPageAllocated(singlePage) == false)
                 continue;
             yield return singlePage;
         }
 
         foreach (PageId bitmapPage in FindEntryPFIDs(m_pageData, bitmapOffset))
         {
-            if (m_pageProvider.GetPfsPage(bitmapPage).IsValidLinkPage(bitmapPage) == false)
+            if (m_pageProvider.GetPfsPage(bitmapPage).IsPageAllocated(bitmapPage) == false)
                 continue;
             yield return bitmapPage;
         }

@@ -65,7 +65,7 @@ internal class IndexPage2 : IndexBase
         {
             int rowOffset = rowOffsets[i];
             DataRecord row = new DataRecord(compressionInfo, schema, bytes, rowOffset, header.SlotContentOffset, pageProvider);
-            if (!row.IsBlob()) leafPages[ix++] = row;
+            if (!row.IsBlob) leafPages[ix++] = row;
         }
     }
 
@@ -86,7 +86,7 @@ internal class IndexPage2 : IndexBase
         }
         this.pointerColumnIndex = schema.ColumnCount + 1;
         fixedColumns.Add(new ColumnInfo(this.pointerColumnIndex, fixedLength, 6, 0xAD, null));
-        RootIndex decorated = new RootIndex(schema.TableID, schema.IndexID, fixedColumns.ToArray(), varColumns.ToArray(), this.pointerColumnIndex);
+        RootIndex decorated = new RootIndex(schema.RowsetId, schema.Unique, fixedColumns.ToArray(), varColumns.ToArray(), this.pointerColumnIndex);
         decorated.TableSchema = schema.TableSchema;
         return decorated;
     }
@@ -101,7 +101,7 @@ internal class IndexPage2 : IndexBase
         byte[] pageBuffer = new byte[8192];
         foreach (DataRecord currentEntry in leafPages)
         {
-            PageId childPageId = currentEntry.PFID;
+            PageId childPageId = currentEntry.IndexValue;
             pageProvider.GetPage(childPageId, pageBuffer);
             DataPageHeader pageHeader = ReadHeader(pageBuffer);
             switch (pageHeader.PageType)
@@ -240,7 +240,7 @@ internal class IndexPage2 : IndexBase
         if (template == null) //need to lazy init this template and set it
         {
             RootIndex targetSchema = this.TargetSchema;
-            template = new IndexKey(targetSchema.TableID, targetSchema.IndexID, targetSchema.GetColumns(false), leafPages[index]);
+            template = new IndexKey(targetSchema.IsDescendingColumn, targetSchema.MapIndexColumnToTableColumn, targetSchema.GetKeyColumns(false), leafPages[index]);
             rowTemplates[index] = template;
         }
         return template;

@@ -445,7 +445,7 @@ internal abstract class MetadataProvider
 		}
 	}
 
-	private static string GetSqlCollationName(int collationId)
+	internal static string GetSqlCollationName(int collationId)
 	{
 		switch (collationId)
 		{

@@ -56,6 +56,32 @@ internal struct PageId
         return (int)Math.Pow(13, this.fileId) ^ ((int)this.pageNumber - 1) * (int)this.pageNumber;
     }
 
+    // the other names the page readers use for the page number and for comparing page ids
+    public uint GetPageNo()
+    {
+        return this.pageNumber;
+    }
+
+    public uint FileOffset
+    {
+        get { return this.pageNumber; }
+    }
+
+    public static bool IsEqual(PageId left, PageId right)
+    {
+        return left == right;
+    }
+
+    public static bool a(PageId left, PageId right)
+    {
+        return left == right;
+    }
+
+    public static bool NotEqual(PageId left, PageId right)
+    {
+        return left != right;
+    }
+
     public static bool operator ==(PageId left, PageId right)
     {
         return left.Equals(right);

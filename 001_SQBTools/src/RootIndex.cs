@@ -97,6 +97,40 @@ internal sealed class RootIndex : RowsetSchemaBase {
 		get { return downPointerColumnNumber; }
 	}
 
+	/// <summary>
+	/// All columns in the order they are stored: fixed, then variable.
+	/// </summary>
+	private IColumn[] ColumnsByPhysicalOffset {
+		get { return AllColumns; }
+	}
+
+	/// <summary>
+	/// The column holding the child page pointer (1-based).
+	/// </summary>
+	public int PointerColumn {
+		get { return downPointerColumnNumber; }
+	}
+
+	/// <summary>
+	/// The table the index belongs to, when known.
+	/// </summary>
+	public TableSchema TableSchema { get; set; }
+
+	/// <summary>
+	/// The sort direction of each key column by base column number (the key builders' name for
+	/// IsDescendingColumn).
+	/// </summary>
+	public bool[] GetNullableFlags() {
+		return IsDescendingColumn;
+	}
+
+	/// <summary>
+	/// The table column of each index column (the key builders' name for MapIndexColumnToTableColumn).
+	/// </summary>
+	public int[] GetKeyOffsets() {
+		return MapIndexColumnToTableColumn;
+	}
+
 	private Dictionary<int, bool> columnIdToIsDescending;
 
 	/// <summary>
@@ -148,7 +182,7 @@ internal sealed class RootIndex : RowsetSchemaBase {
 	/// </summary>
 	/// <param name="leafLevel">True to get only the base and duplicate key columns, false to get all columns</param>
 	/// <returns>The column data</returns>
-	public List<ColumnBase> HasHiddenColumn(bool leafLevel) {
+	public List<ColumnBase> GetKeyColumns(bool leafLevel) {
 		if( leafLevel && keyColumns != null ) {
 			return keyColumns;
 		}

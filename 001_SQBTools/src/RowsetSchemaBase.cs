@@ -47,6 +47,14 @@ internal abstract class RowsetSchemaBase {
         }
     }
 
+    /// <summary>
+    /// All columns of the rowset (the catalog loaders' name for AllColumns).
+    /// </summary>
+    public IColumn[] Columns
+    {
+        get { return this.AllColumns; }
+    }
+
     public IColumn[] AllColumns
     {
         get

@@ -55,7 +55,7 @@ internal class SystemCatalogLoader : DataStoreBase
         RowsetSchemaBase indexesSchema = new IndexesSchema(sysindexesFirstIam);
         // Sysindexes must load first: the IAM of every other catalog table is looked up in it, so
         // it is read by scanning from its first IAM found on the pages rather than by a query.
-        CreateSysTable("sysindexes", indexesSchema.GetColumnDetails(), rowProvider.GetTableRowsFromIAM(new AllocationUnitId(1, 2), new TableSchema(indexesSchema), null));
+        CreateSysTable("sysindexes", indexesSchema.Columns, rowProvider.GetTableRowsFromIAM(new AllocationUnitId(1, 2), new TableSchema(indexesSchema), null));
         // Progress runs over 12 steps scaled to 0..50; with integer division the first step
         // reports 4, the sixth 25 and the twelfth 50.
         tracker.SetStatus((++i * 50) / 12);
@@ -66,7 +66,7 @@ internal class SystemCatalogLoader : DataStoreBase
         // This query runs against the sysindexes table loaded just above, so it only works after
         // Part 1; PageId.Empty comes back if object 3 has no heap or clustered row there.
         RowsetSchemaBase columnsSchema = new ColumnsSchema(GetFirstIAMFromSysindexes(3));
-        CreateSysTable("syscolumns", columnsSchema.GetColumnDetails(), rowProvider.GetTableRowsFromIAM(new AllocationUnitId(1, 3), new TableSchema(columnsSchema), null));
+        CreateSysTable("syscolumns", columnsSchema.Columns, rowProvider.GetTableRowsFromIAM(new AllocationUnitId(1, 3), new TableSchema(columnsSchema), null));
         tracker.SetStatus((++i * 50) / 12);
         CreateIndex("syscolumns", "id");
         tracker.SetStatus((++i * 50) / 12);
@@ -139,7 +139,7 @@ internal class SystemCatalogLoader : DataStoreBase
         // Make a table
         using (IDbCommand command = sqLiteConnection.CreateCommand())
         {
-            command.CommandText = "CREATE TABLE " + PropertyKeys.DbPropertiesKey() + "(CollationID int, FullTextEnabled boolean)";
+            command.CommandText = "CREATE TABLE " + PropertyKeys.DbPropertiesKey + "(CollationID int, FullTextEnabled boolean)";
             command.ExecuteNonQuery();
         }
 
@@ -157,7 +157,7 @@ internal class SystemCatalogLoader : DataStoreBase
         // Put in our data
         using (IDbCommand command = sqLiteConnection.CreateCommand())
         {
-            command.CommandText = "INSERT INTO " + PropertyKeys.DbPropertiesKey() + " VALUES(@collationID,@fullTextEnabled)";
+            command.CommandText = "INSERT INTO " + PropertyKeys.DbPropertiesKey + " VALUES(@collationID,@fullTextEnabled)";
             AddParameter(command, "@collationID", pageProvider.DefaultCollationID);
             AddParameter(command, "@fullTextEnabled", fullTextEnabled);
             command.ExecuteNonQuery();

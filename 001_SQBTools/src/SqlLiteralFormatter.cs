@@ -155,9 +155,9 @@ internal static class SqlLiteralFormatter
 					// "{{{0}}}" escapes to literal braces, so a Guid is written as '{guid}'.
 					return string.Format("'{{{0}}}'", value);
 				}
-				if (value is ColumnDescriptor)
+				if (value is ColumnMetadataBase)
 				{
-					return FormatSqlValue(((ColumnDescriptor)value).Object);
+					return FormatSqlValue(((ColumnMetadataBase)value).Value);
 				}
 				if (value is System.Data.SqlTypes.SqlXml)
 				{

@@ -145,7 +145,7 @@ internal class SystemCatalogLoader2 : DataStoreBase
 
         using (IDbCommand cmd = sqLiteConnection.CreateCommand())
         {
-            cmd.CommandText = "CREATE TABLE " + PropertyKeys.DbPropertiesKey() + "(CollationID int, FullTextEnabled boolean)";
+            cmd.CommandText = "CREATE TABLE " + PropertyKeys.DbPropertiesKey + "(CollationID int, FullTextEnabled boolean)";
             cmd.ExecuteNonQuery();
         }
 
@@ -164,7 +164,7 @@ internal class SystemCatalogLoader2 : DataStoreBase
 
         using (IDbCommand cmd = sqLiteConnection.CreateCommand())
         {
-            cmd.CommandText = "INSERT INTO " + PropertyKeys.DbPropertiesKey() + " VALUES(@collationID,@fullTextEnabled)";
+            cmd.CommandText = "INSERT INTO " + PropertyKeys.DbPropertiesKey + " VALUES(@collationID,@fullTextEnabled)";
 
             AddParameter(cmd, "@collationID", pageProvider.DefaultCollationID);
             AddParameter(cmd, "@fullTextEnabled", databaseEnabledForStandardCompression);

@@ -964,6 +964,14 @@ sealed class LogBlock
 		this.parity = parity;
 	}
 
+	/// <summary>
+	/// Where the block starts in the backup: the offset of its first extent.
+	/// </summary>
+	public long StartPosition
+	{
+		get { return (this.extents == null || this.extents.Length == 0) ? 0L : this.extents[0].Offset; }
+	}
+
 	public LogBlock.Extent[] Extents
 	{
 		get { return this.extents; }

@@ -195,7 +195,7 @@ internal static class BinaryXmlConverter
 					source.Read(valueBytes, 0, length);
 					byte typeCode = (byte)((scale == 0) ? 26 : (27 + scale));
 					ColumnValue columnValue = new ColumnValue(valueBytes, 43, typeCode, scale, false, 0, 0, length);
-					writer.Write(columnValue.d());
+					writer.Write(columnValue.GetDateTimeOffsetString());
 					continue;
 				}
 				case 130:

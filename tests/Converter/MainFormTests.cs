@@ -54,7 +54,7 @@ namespace Tests.Converter
             return m_files.Write(name, "SSBF", "SSBF");
         }
 
-        Table Grid { get { return Field<Table>("m_tableFiles"); } }
+        SQBConverterGUI.Table Grid { get { return Field<SQBConverterGUI.Table>("m_tableFiles"); } }
 
         FilesTableModel Model { get { return Field<FilesTableModel>("m_model"); } }
 
