@@ -23,7 +23,7 @@ internal sealed class CatalogRowsetSchema : RowsetSchemaBase {
         {
             // Rows are ordered by hbcolid, so each list keeps the column order.
             command.CommandText = "SELECT \r\n\t                                src.hbcolid AS hbcolid, \r\n\t                                src.offset AS offset, \r\n\t                                src.nullbit AS nullbit, \r\n\t                                src.bitpos AS bitpos,\t\t\t\t\t\t\r\n\t                                scp.name AS name, \r\n\t                                scp.xtype AS xtype, \r\n\t                                scp.length AS length, \r\n\t                                scp.prec AS prec, \r\n\t                                scp.scale AS scale, \r\n\t                                scp.collationid AS collationid,\r\n                                    src.maxinrowlen AS maxinrowlen\r\n                                FROM sysrscols src \r\n                                LEFT JOIN syscolpars AS scp ON src.rscolid = scp.colid\r\n                                LEFT JOIN sysrowsets AS srs ON srs.rowsetid = src.rsid\r\n                                WHERE src.rsid=@rsid AND scp.id=srs.idmajor\r\n                                ORDER BY src.hbcolid;";
-            DataStoreBase.AddParameter(command, "@rsID", rowsetID.RawValue);
+            DataStoreBase.AddParameter(command, "@rsid", rowsetID.RawValue);
 
             using (System.Data.IDataReader reader = command.ExecuteReader())
             {
@@ -78,7 +78,7 @@ internal sealed class CatalogRowsetSchema : RowsetSchemaBase {
         {
             // Any row with rscolid 0 means the rowset has a hidden column.
             command2.CommandText = "SELECT * FROM sysrscols src WHERE src.rsid=@rsid AND src.rscolid=0";
-            DataStoreBase.AddParameter(command2, "@rsID", rowsetID.RawValue);
+            DataStoreBase.AddParameter(command2, "@rsid", rowsetID.RawValue);
             using (System.Data.IDataReader dataReader = command2.ExecuteReader())
             {
                 this.hasHiddenColumn = dataReader.Read();

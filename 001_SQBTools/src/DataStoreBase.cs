@@ -192,6 +192,12 @@ using ZalriLio.BackupReader;
             // Hack as SQLiteCommand.Parameters only supports adding by value, not adding by name and creating.
             if (command is SQLiteCommand)
             {
+                // SQLite keeps 64-bit signed integers; a rowset or allocation unit id is stored
+                // with the same bits.
+                if (value is ulong)
+                {
+                    value = unchecked((long)(ulong)value);
+                }
                 ((SQLiteCommand)command).Parameters.AddWithValue(parameterName, value);
                 return;
             }
