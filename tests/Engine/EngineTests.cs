@@ -47,23 +47,62 @@ namespace Tests.Engine
         }
 
         [Fact]
-        public void BackupListsTheUserObjectsInTheirTypeFolders()
+        public void RestorerListsTheChosenSetsObjectsAndScriptsThem()
         {
-            BackupReader2 reader = new BackupReader2(new TextHolder { Text = "AttachFilename=\"" + bak + "\"" });
-            reader.Open();
-            Dictionary<string, int> objects = new Dictionary<string, int>();
-            AbstractDataReader all = reader.QueryAll();
-            while (all.Read())
+            IList<BackupSet> sets;
+            Assert.Equal(BackupFileState.Ok, BackupRestorer.CheckFile(bak, new string[0], out sets));
+            BackupSet set = Assert.Single(sets);
+            Assert.Equal(TestBackupWriter.DatabaseName, set.DatabaseName);
+            Assert.Equal(TestBackupWriter.ServerName, set.ServerName);
+
+            using (BackupRestorer restorer = new BackupRestorer(new[] { bak }, new string[0]))
             {
-                objects[all.GetValue("schema_name") + "." + all.GetValue("name")] = Convert.ToInt32(all.GetValue("type"));
+                restorer.SelectBackupSet(set);
+                Dictionary<string, DependencyReference> objects = new Dictionary<string, DependencyReference>();
+                foreach (DependencyReference o in restorer.GetRestorableObjects())
+                {
+                    objects[o.QualifiedName] = o;
+                }
+                Assert.Equal(ObjectGroupKey.Table, objects["[Sales].[Customers]"].TypeInDatabase);
+                Assert.Equal(ObjectGroupKey.Table, objects["[Sales].[Orders]"].TypeInDatabase);
+                Assert.Equal(ObjectGroupKey.View, objects["[Sales].[BigCustomers]"].TypeInDatabase);
+                Assert.Equal(ObjectGroupKey.StoredProcedure, objects["[Sales].[GetOrders]"].TypeInDatabase);
+                Assert.Contains(restorer.GetRestorableObjects(), o => o.Name == "Sales" && o.TypeInDatabase == ObjectGroupKey.Schema);
+                Assert.False(objects.ContainsKey("[sys].[sysschobjs]"));
+
+                Assert.Contains(TestBackupWriter.ViewText.Trim(), restorer.GetObjectScript(objects["[Sales].[BigCustomers]"]));
+                Assert.Contains(TestBackupWriter.ProcedureText.Trim(), restorer.GetObjectScript(objects["[Sales].[GetOrders]"]));
+                string table = restorer.GetObjectScript(objects["[Sales].[Orders]"]);
+                Assert.Contains("CREATE TABLE [Sales].[Orders]", table);
+                Assert.Contains("[Note] [nvarchar](100)", table);
             }
-            all.Close();
-            reader.CloseConnection();
-            Assert.Equal(8, objects["Sales.Customers"]);
-            Assert.Equal(8, objects["Sales.Orders"]);
-            Assert.Equal(2, objects["Sales.BigCustomers"]);
-            Assert.Equal(1, objects["Sales.GetOrders"]);
-            Assert.Equal(11, objects[".Sales"]);
+        }
+
+        [Fact]
+        public void AFileThatIsNoBackupIsShownAsSuch()
+        {
+            string file = Path.Combine(dir, "notes.bak");
+            File.WriteAllText(file, "not a backup at all");
+            IList<BackupSet> sets;
+            Assert.Equal(BackupFileState.NotABackup, BackupRestorer.CheckFile(file, new string[0], out sets));
+            Assert.Empty(sets);
+        }
+
+        [Fact]
+        public void ABackupWhosePagesCannotBeReadFailsToListItsObjects()
+        {
+            byte[] bytes = File.ReadAllBytes(bak);
+            int data = System.Text.Encoding.ASCII.GetString(bytes).IndexOf("MQDA") + 22 + 2;
+            Array.Clear(bytes, data, 2 * 65536);
+            string file = Path.Combine(dir, "damaged.bak");
+            File.WriteAllBytes(file, bytes);
+            IList<BackupSet> sets;
+            Assert.Equal(BackupFileState.Ok, BackupRestorer.CheckFile(file, new string[0], out sets));
+            using (BackupRestorer restorer = new BackupRestorer(new[] { file }, new string[0]))
+            {
+                restorer.SelectBackupSet(sets[0]);
+                Assert.Throws<BackupReaderException>(() => restorer.GetRestorableObjects());
+            }
         }
     }
 }

@@ -1,0 +1,285 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+/// <summary>
+/// The backup the recovery window works on: its files and passwords, the backup set chosen, the
+/// objects that set holds and their scripts. Reads go through BackupReader2 on a connection
+/// opened on first use; progress is reported through Status.
+/// </summary>
+internal sealed class BackupRestorer : IDisposable
+{
+	private readonly List<string> files;
+	private readonly List<string> passwords;
+	private BackupSet selectedSet;
+	private BackupReader2 reader;
+
+	public event StatusHandler Status;
+
+	public BackupRestorer(IEnumerable<string> files, IEnumerable<string> passwords)
+	{
+		this.files = new List<string>(files);
+		this.passwords = new List<string>(passwords ?? new string[0]);
+	}
+
+	public IList<string> Files
+	{
+		get { return files.AsReadOnly(); }
+	}
+
+	public IList<string> Passwords
+	{
+		get { return passwords.AsReadOnly(); }
+	}
+
+	public BackupSet SelectedBackupSet
+	{
+		get { return selectedSet; }
+	}
+
+	/// <summary>
+	/// AttachFilename="..." for each file and Password="..." for each password.
+	/// </summary>
+	internal string ConnectionString
+	{
+		get
+		{
+			StringBuilder text = new StringBuilder();
+			foreach (string file in files)
+			{
+				text.AppendFormat("AttachFilename=\"{0}\";", file.Replace("\"", "\"\""));
+			}
+			foreach (string password in passwords)
+			{
+				text.AppendFormat("Password=\"{0}\";", password.Replace("\"", "\"\""));
+			}
+			return text.ToString();
+		}
+	}
+
+	/// <summary>
+	/// The backup sets of all the files.
+	/// </summary>
+	public IList<BackupSet> GetBackupSets()
+	{
+		BackupConnection2 connection = new BackupConnection2();
+		connection.ConnectionString = ConnectionString;
+		connection.Status = (StatusHandler)Delegate.Combine(connection.Status, new StatusHandler(OnConnectionStatus));
+		try
+		{
+			return connection.GetBackupSets();
+		}
+		finally
+		{
+			connection.Dispose();
+		}
+	}
+
+	/// <summary>
+	/// What one file holds: not a backup (no MTF or .sqb signature), a backup without SQL Server
+	/// backup sets, a backup that cannot be read, or SQL Server backup sets (returned in sets).
+	/// </summary>
+	public static BackupFileState CheckFile(string file, IEnumerable<string> passwords, out IList<BackupSet> sets)
+	{
+		sets = new List<BackupSet>();
+		try
+		{
+			bool sqb = file.EndsWith(".sqb", StringComparison.InvariantCultureIgnoreCase);
+			if (sqb ? !SqbDatabaseReader.IsSqbFile(file) : !MtfReader.IsMtfFile(file))
+			{
+				return BackupFileState.NotABackup;
+			}
+			BackupRestorer restorer = new BackupRestorer(new string[] { file }, passwords);
+			sets = restorer.GetBackupSets();
+		}
+		catch (Exception ex)
+		{
+			Logger2.a().a((object)ex);
+			return BackupFileState.ErrorOpening;
+		}
+		return sets.Count == 0 ? BackupFileState.NoSqlBackupSets : BackupFileState.Ok;
+	}
+
+	/// <summary>
+	/// Chooses the set the objects are read from; a reader on an earlier set is closed.
+	/// </summary>
+	public void SelectBackupSet(BackupSet backupSet)
+	{
+		CloseReader();
+		selectedSet = backupSet;
+	}
+
+	/// <summary>
+	/// The objects of the chosen set: tables, views, procedures, functions, rules, defaults, types,
+	/// XML schema collections and schemas. Types and XML schema collections have no script here.
+	/// </summary>
+	public IList<DependencyReference> GetRestorableObjects()
+	{
+		BackupReader2 backup = GetReader();
+		List<DependencyReference> objects = new List<DependencyReference>();
+		AbstractDataReader rows = backup.QueryAll();
+		try
+		{
+			while (rows.Read())
+			{
+				ObjectGroupKey type = (ObjectGroupKey)Convert.ToInt32(rows.GetValue("type"));
+				bool scripted = type != ObjectGroupKey.UserDefinedType && type != ObjectGroupKey.XmlSchemaCollection;
+				objects.Add(new DependencyReference(Convert.ToInt32(rows.GetValue("object_id")), Convert.ToString(rows.GetValue("schema_name")),
+					Convert.ToString(rows.GetValue("name")), type, scripted, false));
+			}
+		}
+		finally
+		{
+			rows.Close();
+		}
+		return objects;
+	}
+
+	/// <summary>
+	/// The CREATE script of an object of the chosen set.
+	/// </summary>
+	public string GetObjectScript(DependencyReference obj)
+	{
+		BackupReader2 backup = GetReader();
+		switch (obj.TypeInDatabase)
+		{
+			case ObjectGroupKey.Table:
+				return GetTable(backup, obj).Sql(backup.Version);
+			case ObjectGroupKey.View:
+				return new ViewDefinition(obj.ObjectId, GetModuleText(backup, obj.ObjectId)).Sql(backup.Version);
+			case ObjectGroupKey.StoredProcedure:
+				return new ProcedureDefinition(obj.ObjectId, GetModuleText(backup, obj.ObjectId)).Sql(backup.Version);
+			case ObjectGroupKey.Function:
+				return new FunctionDefinition(obj.ObjectId, GetModuleText(backup, obj.ObjectId)).Sql(backup.Version);
+			case ObjectGroupKey.Rule:
+			case ObjectGroupKey.Default:
+				return new ModuleDefinition(obj.ObjectId, GetModuleText(backup, obj.ObjectId)).Sql(backup.Version);
+			case ObjectGroupKey.Schema:
+				return new SchemaDefinition(obj.Name).Sql(backup.Version);
+			default:
+				throw new BackupReaderException(string.Format("Objects of type {0} cannot be scripted from a backup", obj.TypeInDatabase));
+		}
+	}
+
+	private static Table GetTable(BackupReader2 backup, DependencyReference obj)
+	{
+		Table table = new Table(obj.Owner, obj.Name, obj.ObjectId);
+		AbstractDataReader rows = backup.QueryColumns(obj.ObjectId);
+		try
+		{
+			while (rows.Read())
+			{
+				Column column = new Column(Convert.ToString(rows.GetValue("ColumnName")));
+				column.DataType = SqlTypeMap.FindTypeCode(Convert.ToString(rows.GetValue("TypeName")));
+				column.Length = ToInt(rows.GetValue("Length"));
+				column.Precision = ToInt(rows.GetValue("Precision"));
+				column.Scale = ToInt(rows.GetValue("Scale"));
+				if (ToInt(rows.GetValue("IsIdentity")) != 0)
+				{
+					column.IdentitySeed = ToInt(rows.GetValue("IdentitySeed"));
+					column.IdentityIncrement = ToInt(rows.GetValue("IdentityIncrement"));
+				}
+				table.Columns.Add(column);
+			}
+		}
+		finally
+		{
+			rows.Close();
+		}
+		return table;
+	}
+
+	private static int ToInt(object value)
+	{
+		if (value == null || value is DBNull)
+		{
+			return 0;
+		}
+		if (value is bool)
+		{
+			return (bool)value ? 1 : 0;
+		}
+		return Convert.ToInt32(value);
+	}
+
+	/// <summary>
+	/// The module's text: the text column where the catalog has one, else the UTF-16 bytes of
+	/// imageval; a text split over several rows is joined in order.
+	/// </summary>
+	private static string GetModuleText(BackupReader2 backup, int objectId)
+	{
+		StringBuilder text = new StringBuilder();
+		bool found = false;
+		AbstractDataReader rows = backup.QueryBySchemaId(objectId);
+		try
+		{
+			while (rows.Read())
+			{
+				object part = rows.GetValue("text");
+				byte[] bytes = rows.GetValue("imageval") as byte[];
+				if (part is string)
+				{
+					text.Append((string)part);
+					found = true;
+				}
+				else if (bytes != null)
+				{
+					text.Append(Encoding.Unicode.GetString(bytes));
+					found = true;
+				}
+			}
+		}
+		finally
+		{
+			rows.Close();
+		}
+		return found ? text.ToString() : null;
+	}
+
+	private BackupReader2 GetReader()
+	{
+		if (selectedSet == null)
+		{
+			throw new InvalidOperationException("No backup set has been selected");
+		}
+		if (reader == null)
+		{
+			// BackupReader2 picks the set named by its LSN range in brackets.
+			TextHolder connection = new TextHolder();
+			connection.Text = ConnectionString + "[" + selectedSet.FirstLsn + "+" + selectedSet.LastLsn + "]";
+			BackupReader2 backup = new BackupReader2(connection);
+			BackupConnection2 backupConnection = backup.Connection as BackupConnection2;
+			if (backupConnection != null)
+			{
+				backupConnection.Status = (StatusHandler)Delegate.Combine(backupConnection.Status, new StatusHandler(OnConnectionStatus));
+			}
+			backup.Open();
+			reader = backup;
+		}
+		return reader;
+	}
+
+	private void OnConnectionStatus(object sender, ProgressEventArgs e)
+	{
+		StatusHandler handler = Status;
+		if (handler != null)
+		{
+			handler(this, e);
+		}
+	}
+
+	private void CloseReader()
+	{
+		if (reader != null)
+		{
+			reader.CloseConnection();
+			reader = null;
+		}
+	}
+
+	public void Dispose()
+	{
+		CloseReader();
+	}
+}
