@@ -70,6 +70,7 @@ internal sealed class SysSchemaProvider : ISchemaProvider {
     /// </summary>
     public TableSchema GetTableSchema(uint objectID) {
         System.Collections.Generic.List<RowsetSchemaBase> hobts = new System.Collections.Generic.List<RowsetSchemaBase>();
+        long firstRowsetId = 0;
         using (System.Data.IDbCommand dbCommand = sysTableStore.CreateCommand())
         {
             dbCommand.CommandText = "SELECT rowsetid FROM sysrowsets WHERE idmajor=@idmajor AND idminor<=1 ORDER BY rowsetid;";
@@ -78,6 +79,10 @@ internal sealed class SysSchemaProvider : ISchemaProvider {
             {
                 while (dataReader.Read())
                 {
+                    if (hobts.Count == 0)
+                    {
+                        firstRowsetId = dataReader.GetInt64(0);
+                    }
                     hobts.Add(GetHobtSchema(new AllocationUnitId((ulong)dataReader.GetInt64(0))));
                 }
             }
@@ -106,7 +111,7 @@ internal sealed class SysSchemaProvider : ISchemaProvider {
         using (System.Data.IDbCommand dbCommand = sysTableStore.CreateCommand())
         {
             dbCommand.CommandText = "SELECT rscolid, hbcolid FROM sysrscols WHERE rsid=@rsid;";
-            DataStoreBase.AddParameter(dbCommand, "@rsid", hobts[0].RowsetId.RawValue);
+            DataStoreBase.AddParameter(dbCommand, "@rsid", firstRowsetId);
             using (System.Data.IDataReader dataReader = dbCommand.ExecuteReader())
             {
                 while (dataReader.Read())

@@ -104,5 +104,46 @@ namespace Tests.Engine
                 Assert.Throws<BackupReaderException>(() => restorer.GetRestorableObjects());
             }
         }
+        [Fact]
+        public void HeapRowsDecodeToTheirValues()
+        {
+            BackupConnection2 connection = new BackupConnection2();
+            connection.ConnectionString = "AttachFilename=\"" + bak + "\";AllowNoIndex";
+            connection.Open();
+            try
+            {
+                BackupCommand command = connection.CreateBackupCommand();
+                command.CommandText = "SELECT * FROM [Sales].[Customers]";
+                List<object[]> rows = new List<object[]>();
+                using (BackupDataReader reader = command.ExecuteBackupReader())
+                {
+                    while (reader.Read())
+                    {
+                        object[] values = new object[reader.FieldCount];
+                        reader.GetValues(values);
+                        rows.Add(values);
+                    }
+                }
+                Assert.Equal(TestBackupWriter.CustomerRows.Length, rows.Count);
+                for (int r = 0; r < rows.Count; r++)
+                {
+                    for (int c = 0; c < TestBackupWriter.CustomerColumns.Length; c++)
+                    {
+                        object expected = TestBackupWriter.CustomerRows[r][c];
+                        object actual = rows[r][c];
+                        if (expected is string && actual is string)
+                        {
+                            actual = ((string)actual).TrimEnd(' ');
+                        }
+                        Assert.True(Equals(expected, actual) || (expected is byte[] && actual is byte[] && ((byte[])expected).Length == ((byte[])actual).Length),
+                            TestBackupWriter.CustomerColumns[c] + " of row " + r + ": " + expected + " <> " + actual);
+                    }
+                }
+            }
+            finally
+            {
+                connection.Close();
+            }
+        }
     }
 }
