@@ -145,5 +145,38 @@ namespace Tests.Engine
                 connection.Close();
             }
         }
+
+        [Theory]
+        [InlineData("SELECT OrderId, Note FROM [Sales].[Orders] ORDER BY OrderId", "10:first order,11:,12:third")]
+        [InlineData("SELECT OrderId, Note FROM [Sales].[Orders] ORDER BY Note", null)]
+        public void ClusteredRowsComeInKeyOrderAndOtherOrdersNeedAnIndex(string sql, string expected)
+        {
+            BackupConnection2 connection = new BackupConnection2();
+            connection.ConnectionString = "AttachFilename=\"" + bak + "\"";
+            connection.Open();
+            try
+            {
+                BackupCommand command = connection.CreateBackupCommand();
+                command.CommandText = sql;
+                if (expected == null)
+                {
+                    Assert.Throws<BackupReaderException>(() => command.ExecuteBackupReader());
+                    return;
+                }
+                List<string> rows = new List<string>();
+                using (BackupDataReader reader = command.ExecuteBackupReader())
+                {
+                    while (reader.Read())
+                    {
+                        rows.Add(reader.GetValue(0) + ":" + reader.GetValue(1));
+                    }
+                }
+                Assert.Equal(expected, string.Join(",", rows));
+            }
+            finally
+            {
+                connection.Close();
+            }
+        }
     }
 }
