@@ -4,7 +4,7 @@ using Xunit;
 namespace Tests.Engine
 {
     /// <summary>
-    /// ColumnValue on stored bytes (FixedVar format) of the common column types.
+    /// Stored bytes of the common column types, and a FixedVar record on a data page.
     /// </summary>
     public class ColumnValueTests
     {
@@ -45,6 +45,37 @@ namespace Tests.Engine
             ColumnValue upper = new ColumnValue(new byte[] { 65, 66, 32 }, 175, 0, 0, false, 0, 0, 3);
             ColumnValue lower = new ColumnValue(new byte[] { 97, 98 }, 167, 0, 0, false, 0, 0, 2);
             Assert.Equal(0, upper.CompareTo(lower));
+        }
+
+        [Fact]
+        public void DataPageRecordHasItsFixedVariableAndNullColumns()
+        {
+            byte[] record = { 0x30, 0, 10, 0, 42, 0, 0, 0, (byte)'A', (byte)'B', 4, 0, 0x08, 2, 0, 22, 0, 22, 0, (byte)'B', (byte)'o', (byte)'b' };
+            byte[] page = new byte[8192];
+            page[0] = 1;
+            page[1] = 1;
+            BitConverter.GetBytes((ushort)1).CopyTo(page, 22);
+            BitConverter.GetBytes((ushort)(96 + record.Length)).CopyTo(page, 30);
+            BitConverter.GetBytes(37u).CopyTo(page, 32);
+            BitConverter.GetBytes((ushort)1).CopyTo(page, 36);
+            record.CopyTo(page, 96);
+            BitConverter.GetBytes((ushort)96).CopyTo(page, 8190);
+
+            DataPageHeader header = PageReaderBase.ReadHeader(page);
+            Assert.Equal(new PageId(37, 1), header.PageIdC);
+            Assert.Equal(PageType.Data, header.GetPageType());
+
+            IColumn[] fixedColumns = { new ColumnInfo(1, 4, 4, 56, "Id"), new ColumnInfo(2, 8, 2, 175, "Code") };
+            IColumn[] variableColumns = { new ColumnInfo(3, -1, 50, 167, "Name"), new ColumnInfo(4, -2, 50, 167, "Note") };
+            RootIndex schema = new RootIndex(new AllocationUnitId(0, 5), false, fixedColumns, variableColumns, 5);
+            IndexPage dataPage = new IndexPage(page, schema, null);
+            Assert.True(dataPage.IsValid);
+            Record row = dataPage.GetRow(0);
+            Assert.Equal(42, row.Values[0].GetValue());
+            Assert.Equal("AB", row.Values[1].GetValue());
+            Assert.Equal("Bob", row.Values[2].GetValue());
+            Assert.Null(row.Values[3]);
+            Assert.Equal(record.Length, row.RecordSize);
         }
     }
 }
