@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Text;
 
@@ -159,6 +160,53 @@ internal sealed class BackupRestorer : IDisposable
 				return new SchemaDefinition(obj.Name).Sql(backup.Version);
 			default:
 				throw new BackupReaderException(string.Format("Objects of type {0} cannot be scripted from a backup", obj.TypeInDatabase));
+		}
+	}
+
+	/// <summary>
+	/// Up to maxRows rows of a table of the chosen set, read from its pages in storage order; the
+	/// read stops early when cancellation is set.
+	/// </summary>
+	public DataTable GetTableData(DependencyReference table, int maxRows, CancellationFlag cancellation)
+	{
+		if (selectedSet == null)
+		{
+			throw new InvalidOperationException("No backup set has been selected");
+		}
+		BackupConnection2 connection = new BackupConnection2();
+		connection.ConnectionString = ConnectionString + "AllowNoIndex;";
+		connection.UseBackupSet(selectedSet);
+		connection.Open();
+		try
+		{
+			BackupCommand command = connection.CreateBackupCommand();
+			command.CommandText = "SELECT * FROM [" + table.Owner.Replace("]", "]]") + "].[" + table.Name.Replace("]", "]]") + "]";
+			DataTable data = new DataTable(table.Name);
+			using (BackupDataReader reader = command.ExecuteBackupReader())
+			{
+				for (int i = 0; i < reader.FieldCount; i++)
+				{
+					data.Columns.Add(reader.GetName(i), typeof(object));
+				}
+				while (data.Rows.Count < maxRows && (cancellation == null || !cancellation.Cancelled) && reader.Read())
+				{
+					object[] values = new object[reader.FieldCount];
+					reader.GetValues(values);
+					for (int i = 0; i < values.Length; i++)
+					{
+						if (values[i] == null)
+						{
+							values[i] = DBNull.Value;
+						}
+					}
+					data.Rows.Add(values);
+				}
+			}
+			return data;
+		}
+		finally
+		{
+			connection.Close();
 		}
 	}
 

@@ -75,6 +75,10 @@ namespace Tests.Engine
                 string table = restorer.GetObjectScript(objects["[Sales].[Orders]"]);
                 Assert.Contains("CREATE TABLE [Sales].[Orders]", table);
                 Assert.Contains("[Note] [nvarchar](100)", table);
+
+                DataTable customers = restorer.GetTableData(objects["[Sales].[Customers]"], 2, new CancellationFlag());
+                Assert.Equal(2, customers.Rows.Count);
+                Assert.Equal("Alice Smith", customers.Rows[0]["Name"]);
             }
         }
 
