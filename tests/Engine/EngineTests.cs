@@ -47,6 +47,23 @@ namespace Tests.Engine
         }
 
         [Fact]
+        public void ABlockWhoseStreamsRunPastTheEndOfTheFileEndsTheWalk()
+        {
+            byte[] backup = File.ReadAllBytes(bak);
+            byte[] block = new byte[512];
+            System.Text.Encoding.ASCII.GetBytes("FILE").CopyTo(block, 0);
+            BitConverter.GetBytes((ushort)64).CopyTo(block, 8);
+            System.Text.Encoding.ASCII.GetBytes("STAN").CopyTo(block, 64);
+            BitConverter.GetBytes(1000000UL).CopyTo(block, 72);
+            byte[] bytes = new byte[backup.Length + block.Length];
+            backup.CopyTo(bytes, 0);
+            block.CopyTo(bytes, backup.Length);
+            ulong total;
+            MtfReader reader = new MtfReader(new MemoryStream(bytes), null, out total, false);
+            Assert.Single(reader.BackupSets);
+        }
+
+        [Fact]
         public void RestorerListsTheChosenSetsObjectsAndScriptsThem()
         {
             IList<BackupSet> sets;
