@@ -39,6 +39,19 @@ partial class ColumnDefinition
 	private readonly int m_id;
 
     private ServerVersion m_Version;
+	private readonly ColumnSource m_Source;
+
+	/// <summary>
+	/// One row of sysdatabases: its name, compatibility level, status bits and owner sid, and the
+	/// version of the server it was read from.
+	/// </summary>
+	public ColumnDefinition(string name, int compatibilityLevel, int status, byte[] sid, ServerVersion version)
+	{
+		m_name = name;
+		m_id = compatibilityLevel;
+		m_Source = new ColumnSource(status, sid);
+		m_Version = version;
+	}
 
     public string Name
     {
