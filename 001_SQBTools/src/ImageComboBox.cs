@@ -110,6 +110,13 @@ internal class ImageComboBox : ComboBox
 				}
 				x += 16 + textPadding;
 				TextRenderer.DrawText(e.Graphics, item.ToString(), Font, new Point(x, e.Bounds.Top + 1), e.ForeColor);
+				// A database that is not simply online shows its state after its name.
+				DatabaseInfo database = imageItem == null ? null : imageItem.Tag as DatabaseInfo;
+				if (database != null && database.GetStatus() != DatabaseStatus.Normal && !inEdit)
+				{
+					x += TextRenderer.MeasureText(e.Graphics, item.ToString(), Font).Width;
+					TextRenderer.DrawText(e.Graphics, "(" + database.GetStatus() + ")", Font, new Point(x, e.Bounds.Top + 1), SystemColors.GrayText);
+				}
 			}
 		}
 		e.DrawFocusRectangle();

@@ -107,11 +107,11 @@ using System.Windows.Forms;
         {
             if (connectionDetails.UseIntegratedSecurity)
             {
-                WindowsAuthRadio.Select();
+                WindowsAuthRadio.Checked = true;
             }
             else
             {
-                SqlAuthRadio.Select();
+                SqlAuthRadio.Checked = true;
                 OnAuthenticationChanged();
                 UserNameTextBox.Text = connectionDetails.UserName;
                 OnUserNameChanged();
