@@ -78,6 +78,23 @@ internal class LoadedModulesForm : Form
 
         }
 
+        // Under Mono no process module names its file or version: the loaded assemblies are listed.
+        if (allModules.Count == 0)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (!(assembly is System.Reflection.Emit.AssemblyBuilder) && assembly.Location.Length != 0)
+                {
+                    ModuleInfo moduleInfo = new ModuleInfo(assembly.Location);
+                    if (!string.IsNullOrEmpty(moduleInfo.ProductVersion))
+                    {
+                        allModules.Add(moduleInfo);
+                        ownModulesAndAssemblies.Add(moduleInfo);
+                    }
+                }
+            }
+        }
+
         gridView1.DataSource = ownModulesAndAssemblies;
         // Seeding the tag as Ascending makes the first header click on column 0 sort it
         // Descending, matching the sort applied on the next line.
@@ -156,7 +173,7 @@ internal class LoadedModulesForm : Form
         // gridColumn1
         // 
         this.gridColumn1.HeaderText = "Directory";
-        this.gridColumn1.DataPropertyName = "FileName";
+        this.gridColumn1.DataPropertyName = "DirectoryName";
         this.gridColumn1.Name = "gridColumn1";
         this.gridColumn1.Visible = true;
         this.gridColumn1.Width = 281;
@@ -176,7 +193,7 @@ internal class LoadedModulesForm : Form
         // 
         this.nativeColumn.DefaultCellStyle.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleCenter;
         this.nativeColumn.HeaderText = "Native";
-        this.nativeColumn.DataPropertyName = "NativeModule";
+        this.nativeColumn.DataPropertyName = "IsNative";
         this.nativeColumn.Name = "Native";
         this.nativeColumn.Visible = true;
         this.nativeColumn.Width = 71;
@@ -186,7 +203,7 @@ internal class LoadedModulesForm : Form
         // 
         this.gridColumn5.DefaultCellStyle.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleRight;
         this.gridColumn5.HeaderText = ".NET Runtime Version";
-        this.gridColumn5.DataPropertyName = "DotNetVersion";
+        this.gridColumn5.DataPropertyName = "RuntimeVersion";
         this.gridColumn5.Name = "gridColumn5";
         this.gridColumn5.Visible = true;
         this.gridColumn5.Width = 144;

@@ -27,6 +27,22 @@ internal class ModuleInfo
             m_RuntimeVersion = reader.RuntimeVersion.ToString();
     }
 
+    /// <summary>
+    /// A loaded assembly's file, for where the process's module list names none (under Mono every
+    /// module names the runtime's executable and has no version).
+    /// </summary>
+    public ModuleInfo(string fileName)
+    {
+        m_RuntimeVersion = "NA";
+        m_ModuleName = System.IO.Path.GetFileName(fileName);
+        m_DirectoryName = System.IO.Path.GetDirectoryName(fileName);
+        m_ProductVersion = FileVersionInfo.GetVersionInfo(fileName).ProductVersion;
+        PeImageReader reader = new PeImageReader(fileName);
+        m_IsNative = !reader.IsDotNet;
+        if (reader.IsDotNet)
+            m_RuntimeVersion = reader.RuntimeVersion.ToString();
+    }
+
     public string ModuleName
     {
         get { return m_ModuleName; }
