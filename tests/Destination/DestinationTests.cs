@@ -160,6 +160,22 @@ namespace Tests.Destination
         }
 
         [Theory]
+        [InlineData("sa", "secret", false)]
+        [InlineData(null, null, true)]
+        public void StartupArgumentsGiveTheLoginWithItsEncodedPassword(string user, string password, bool windows)
+        {
+            using (SQLInstanceSelectionForm form = new SQLInstanceSelectionForm())
+            {
+                string encoded = password == null ? null : (string)typeof(SQLInstanceSelectionForm).Assembly.GetType("DesStringCipher")
+                    .GetMethod("Encrypt", Private).Invoke(null, new object[] { password });
+                form.RestoreTarget("SRV", user, encoded);
+                ConnectionInfo target = form.GetTargetInstance();
+                Assert.Equal(new object[] { "SRV", windows, windows ? "" : "sa", windows ? "" : "secret" },
+                    new object[] { target.ServerName, target.UseIntegratedSecurity, target.UserName, target.Password });
+            }
+        }
+
+        [Theory]
         [InlineData("ONLINE", false, false, "Normal")]
         [InlineData("OFFLINE", true, true, "Offline")]
         [InlineData("RESTORING", false, false, "Restoring")]
