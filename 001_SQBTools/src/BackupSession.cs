@@ -121,7 +121,8 @@ internal sealed class BackupSession : IDisposable
 		{
 			total += (ulong)extent.Length;
 		}
-		ProgressTracker3 progress = new ProgressTracker3(total / 64, null);
+		// the page map counts 80 for each 64 KB extent it reads
+		ProgressTracker3 progress = new ProgressTracker3(total / 65536 * 80, null);
 		pageReader.LoadIncremental(progress, operation, ref cancelled);
 
 		byte[] bootPage = new byte[8192];
