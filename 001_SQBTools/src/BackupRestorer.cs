@@ -223,6 +223,8 @@ internal sealed class BackupRestorer : IDisposable
 				column.Length = ToInt(rows.GetValue("Length"));
 				column.Precision = ToInt(rows.GetValue("Precision"));
 				column.Scale = ToInt(rows.GetValue("Scale"));
+				column.AllowNulls = ToInt(rows.GetValue("AllowNulls")) != 0;
+				column.IsRowGuidCol = ToInt(rows.GetValue("IsRowGuidCol")) != 0;
 				if (ToInt(rows.GetValue("IsIdentity")) != 0)
 				{
 					column.IdentitySeed = ToInt(rows.GetValue("IdentitySeed"));

@@ -9,7 +9,18 @@ internal sealed partial class Column
 	private SqlDataType dataType;
 
 	/// <summary>
-	/// [name] type[(length|precision, scale)] [COLLATE c] [IDENTITY(seed, increment)] [DEFAULT d];
+	/// Whether the column takes NULL.
+	/// </summary>
+	public bool AllowNulls { get; internal set; }
+
+	/// <summary>
+	/// Whether the column is the table's ROWGUIDCOL.
+	/// </summary>
+	public bool IsRowGuidCol { get; internal set; }
+
+	/// <summary>
+	/// [name] type[(length|precision, scale)] [COLLATE c] [IDENTITY(seed, increment)] [ROWGUIDCOL]
+	/// NULL|NOT NULL [DEFAULT d];
 	/// a computed column is [name] AS formula. A length of -1 is max.
 	/// </summary>
 	internal string GetDefinition(DbVersion version)
@@ -67,6 +78,11 @@ internal sealed partial class Column
 		{
 			definition.AppendFormat(CultureInfo.InvariantCulture, " IDENTITY({0}, {1})", IdentitySeed, IdentityIncrement);
 		}
+		if (IsRowGuidCol)
+		{
+			definition.Append(" ROWGUIDCOL");
+		}
+		definition.Append(AllowNulls ? " NULL" : " NOT NULL");
 		if (!string.IsNullOrEmpty(DefaultValue))
 		{
 			definition.Append(" DEFAULT ").Append(DefaultValue);

@@ -91,7 +91,8 @@ namespace Tests.Engine
                 Assert.Contains(TestBackupWriter.ProcedureText.Trim(), restorer.GetObjectScript(objects["[Sales].[GetOrders]"]));
                 string table = restorer.GetObjectScript(objects["[Sales].[Orders]"]);
                 Assert.Contains("CREATE TABLE [Sales].[Orders]", table);
-                Assert.Contains("[Note] [nvarchar](100)", table);
+                Assert.Contains("[OrderId] [int] NOT NULL", table);
+                Assert.Contains("[Note] [nvarchar](100) NULL", table);
 
                 DataTable customers = restorer.GetTableData(objects["[Sales].[Customers]"], 2, new CancellationFlag());
                 Assert.Equal(2, customers.Rows.Count);
