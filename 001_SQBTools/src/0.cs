@@ -343,7 +343,17 @@ internal class EncodingSaveDialog
 		{
 			openFileName.StructSize -= 12;
 		}
-		if (!GetSaveFileName(ref openFileName))
+		bool saved;
+		try
+		{
+			saved = GetSaveFileName(ref openFileName);
+		}
+		catch (TypeLoadException)
+		{
+			// No comdlg32 (Mono off Windows): the managed dialog, with the encodings as its file types.
+			return ShowManagedSaveDialog();
+		}
+		if (!saved)
 		{
 			// A false return with error 0 means the user cancelled.
 			int error = CommDlgExtendedError();
@@ -355,6 +365,37 @@ internal class EncodingSaveDialog
 		}
 		fileName = openFileName.File;
 		return DialogResult.OK;
+	}
+
+	/// <summary>
+	/// A SaveFileDialog offering the encodings of the native dialog's combo box, in EncodingKind
+	/// order, each for the first pattern of the filter.
+	/// </summary>
+	private DialogResult ShowManagedSaveDialog()
+	{
+		string[] parts = filter.Split('|');
+		string pattern = parts.Length > 1 ? parts[1] : "*.*";
+		string types = "";
+		foreach (string name in new string[] { "ENCODING_UTF8", "ENCODING_UTF8PREAMBLE", "ENCODING_UNICODE", "ENCODING_ASCII" })
+		{
+			types += (types.Length == 0 ? "" : "|") + LocalizedText.GetString(name) + " (" + pattern + ")|" + pattern;
+		}
+		using (SaveFileDialog dialog = new SaveFileDialog())
+		{
+			dialog.Title = LocalizedText.GetString("LBL_SAVEAS");
+			dialog.Filter = types;
+			dialog.FilterIndex = (int)selectedEncoding + 1;
+			dialog.FileName = fileName;
+			dialog.InitialDirectory = initialDirectory;
+			dialog.DefaultExt = defaultExtension;
+			if (dialog.ShowDialog(Form.ActiveForm) != DialogResult.OK)
+			{
+				return DialogResult.Cancel;
+			}
+			fileName = dialog.FileName;
+			selectedEncoding = (EncodingKind)(dialog.FilterIndex - 1);
+			return DialogResult.OK;
+		}
 	}
 }
 [ToolboxBitmap(typeof(AnimatedSpinner), "Spinner.png")]

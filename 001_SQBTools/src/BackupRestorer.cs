@@ -330,4 +330,130 @@ internal sealed class BackupRestorer : IDisposable
 	{
 		CloseReader();
 	}
+
+	/// <summary>
+	/// The kinds of object in the order they are recovered, each after the kinds it can depend on:
+	/// schemas, types, XML schema collections, rules and defaults, tables, then views, functions
+	/// and procedures.
+	/// </summary>
+	private static readonly ObjectGroupKey[] recoveryOrder = new ObjectGroupKey[]
+	{
+		ObjectGroupKey.Schema, ObjectGroupKey.UserDefinedType, ObjectGroupKey.XmlSchemaCollection, ObjectGroupKey.Rule, ObjectGroupKey.Default,
+		ObjectGroupKey.Table, ObjectGroupKey.View, ObjectGroupKey.Function, ObjectGroupKey.StoredProcedure
+	};
+
+	/// <summary>
+	/// The objects in recovery order; objects of one kind keep the order they were given in.
+	/// </summary>
+	public static IList<DependencyReference> GetRecoveryOrder(IList<DependencyReference> objects)
+	{
+		List<DependencyReference> ordered = new List<DependencyReference>(objects.Count);
+		foreach (ObjectGroupKey type in recoveryOrder)
+		{
+			foreach (DependencyReference obj in objects)
+			{
+				if (obj.TypeInDatabase == type)
+				{
+					ordered.Add(obj);
+				}
+			}
+		}
+		return ordered;
+	}
+
+	/// <summary>
+	/// The script that recreates the objects of the chosen set in recovery order, ready to be read.
+	/// </summary>
+	public ExecutionBlock GetRecoveryScript(IList<DependencyReference> objects)
+	{
+		ExecutionBlock script = new ExecutionBlock();
+		try
+		{
+			foreach (DependencyReference obj in GetRecoveryOrder(objects))
+			{
+				AddRecoveryScript(script, obj);
+			}
+			script.CompleteWrite();
+		}
+		catch
+		{
+			script.Dispose();
+			throw;
+		}
+		return script;
+	}
+
+	/// <summary>
+	/// Adds one object to a recovery script: its CREATE batches, then for a table an INSERT of each
+	/// of its rows (all of them, read as GetTableData reads them). Every batch ends in a GO marker,
+	/// where SqlScriptExecutor sends it. An object that cannot be scripted adds only a comment.
+	/// </summary>
+	public void AddRecoveryScript(ExecutionBlock script, DependencyReference obj)
+	{
+		if (!obj.IsSchemaAvailable)
+		{
+			script.AddBatch(string.Format("-- {0} cannot be recovered: {1} cannot be scripted from a backup", obj.QualifiedName, ImageCatalog.GetFolderName(obj.TypeInDatabase)));
+			script.AddBatchMarker();
+			return;
+		}
+		StringBuilder batch = new StringBuilder();
+		foreach (string line in GetObjectScript(obj).Replace("\r\n", "\n").Split('\n'))
+		{
+			if (string.Equals(line.Trim(), "GO", StringComparison.OrdinalIgnoreCase))
+			{
+				AddScriptBatch(script, batch);
+			}
+			else
+			{
+				batch.Append(line).Append("\r\n");
+			}
+		}
+		AddScriptBatch(script, batch);
+		if (obj.TypeInDatabase != ObjectGroupKey.Table)
+		{
+			return;
+		}
+		DataTable rows = GetTableData(obj, int.MaxValue, null);
+		if (rows.Rows.Count == 0)
+		{
+			return;
+		}
+		StringBuilder columns = new StringBuilder();
+		foreach (DataColumn column in rows.Columns)
+		{
+			columns.Append(columns.Length == 0 ? "" : ", ").Append(IdentifierCodec.BracketQuote(column.ColumnName));
+		}
+		// Explicit values of an identity column are only taken while IDENTITY_INSERT is on.
+		bool identity = GetTable(GetReader(), obj).Columns.Exists(delegate(Column c) { return c.IdentityIncrement != 0; });
+		if (identity)
+		{
+			script.AddBatch("SET IDENTITY_INSERT " + obj.QualifiedName + " ON");
+		}
+		foreach (DataRow row in rows.Rows)
+		{
+			StringBuilder values = new StringBuilder();
+			foreach (object value in row.ItemArray)
+			{
+				values.Append(values.Length == 0 ? "" : ", ").Append(SqlLiteralFormatter.FormatSqlValue(value is DBNull ? null : value));
+			}
+			// One INSERT a batch entry, so the executor's size split never cuts a statement.
+			script.AddBatch(string.Format("INSERT INTO {0} ({1}) VALUES ({2})", obj.QualifiedName, columns, values));
+		}
+		if (identity)
+		{
+			script.AddBatch("SET IDENTITY_INSERT " + obj.QualifiedName + " OFF");
+		}
+		script.AddBatchMarker();
+	}
+
+	private static void AddScriptBatch(ExecutionBlock script, StringBuilder batch)
+	{
+		string text = batch.ToString().TrimEnd();
+		batch.Length = 0;
+		if (text.Trim().Length > 0)
+		{
+			script.AddBatch(text);
+			script.AddBatchMarker();
+		}
+	}
 }

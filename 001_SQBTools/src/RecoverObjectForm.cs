@@ -53,6 +53,16 @@ internal class RecoverObjectForm : System.Windows.Forms.Form {
         // and the Recover state can still be worked out from it.
         m_selectDatabaseControl.LoadConnectionInfo(Launcher.GetStartupConnection());
     }
+    /// <summary>
+    /// The objects checked in the main window, listed in the grid with their count.
+    /// </summary>
+    public RecoverObjectForm(BackupRestorer restorer, System.Collections.Generic.IList<DependencyReference> objects) : this() {
+        m_restorer = restorer;
+        m_objects = objects;
+        m_gridModel.SetObjects(objects);
+        m_objectsGrid.SetDataSource(m_gridModel);
+        m_lblObjCount.Text = string.Format(objects.Count == 1 ? "{0} object selected for restore" : "{0} objects selected for restore", objects.Count);
+    }
  
     protected override void OnLoad(System.EventArgs e) {
         // The weights only apply once the grid has at least three columns; 33, 20 and 47 add up to
