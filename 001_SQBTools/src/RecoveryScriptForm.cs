@@ -22,13 +22,6 @@ internal class RecoveryScriptForm : System.Windows.Forms.Form {
         m_scriptBox.SQLTextBoxContent = m_script;
         ShowDialog();
     }
-    /// <summary>
-    /// Writes the script to the file in the encoding.
-    /// </summary>
-    public void SaveScript(string fileName, EncodingKind encoding) {
-        m_script.SaveToFileLegacy(fileName, encoding);
-    }
-    //---------------------------------------------
     private void SaveClicked(object sender, System.EventArgs e) {
         EncodingSaveDialog dialog = new EncodingSaveDialog();
         dialog.Filter = "SQL files (*.sql)|*.sql|All files (*.*)|*.*";
@@ -36,7 +29,7 @@ internal class RecoveryScriptForm : System.Windows.Forms.Form {
         dialog.FileName = "RecoveryScript.sql";
         dialog.SelectedEncoding = EncodingKind.UTF8;
         if (dialog.ShowSaveDialog() == System.Windows.Forms.DialogResult.OK) {
-            SaveScript(dialog.FileName, dialog.SelectedEncoding);
+            m_script.SaveToFileLegacy(dialog.FileName, dialog.SelectedEncoding);
         }
     }
     //---------------------------------------------

@@ -55,6 +55,40 @@ namespace Tests.Recover
 
         const string CustomerColumns = "([Id], [Big], [Small], [Tiny], [Flag], [Amount], [Ratio], [Created], [Code], [Name], [NCode], [NName], [Data], [RowGuid])";
 
+        static IEnumerable<Control> All(Control c)
+        {
+            foreach (Control child in c.Controls)
+                foreach (Control d in new[] { child }.Concat(All(child)))
+                    yield return d;
+        }
+
+        /// <summary>Clicks Save As while a timer picks the encoding and the file in the save dialog and saves.</summary>
+        static void SaveAs(Button save, string encoding, string path)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 100;
+            timer.Tick += delegate
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "Save As");
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                ComboBox[] boxes = All(dialog).OfType<ComboBox>().ToArray();
+                boxes.Single(c => c.Items.Contains("UTF-8 with signature (*.sql)")).SelectedItem = encoding + " (*.sql)";
+                boxes.Single(c => c.Text == "RecoveryScript.sql").Text = path;
+                All(dialog).OfType<Button>().Single(b => b.Text == "Save").PerformClick();
+            };
+            timer.Start();
+            try
+            {
+                save.PerformClick();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
         [Fact]
         public void ViewSqlShowsTheScriptAndSavesItAsUtf8AndUnicode()
         {
@@ -63,9 +97,10 @@ namespace Tests.Recover
             {
                 form.Shown += delegate
                 {
-                    shown = form.Controls.OfType<SchemaTextBox>().Single().Controls.OfType<TextBox>().Single().Text;
-                    form.SaveScript(Path.Combine(dir, "utf8.sql"), EncodingKind.UTF8);
-                    form.SaveScript(Path.Combine(dir, "unicode.sql"), EncodingKind.Unicode);
+                    shown = All(form).OfType<SchemaTextBox>().Single().Controls.OfType<TextBox>().Single().Text;
+                    Button save = All(form).OfType<Button>().Single(b => b.Text == "&Save As...");
+                    SaveAs(save, "UTF-8", Path.Combine(dir, "utf8.sql"));
+                    SaveAs(save, "Unicode", Path.Combine(dir, "unicode.sql"));
                     form.Close();
                 };
                 form.ShowScript(restorer, Checked());
