@@ -386,18 +386,20 @@ internal sealed class BackupRestorer : IDisposable
 	/// <summary>
 	/// Adds one object to a recovery script: its CREATE batches, then for a table an INSERT of each
 	/// of its rows (all of them, read as GetTableData reads them). Every batch ends in a GO marker,
-	/// where SqlScriptExecutor sends it. An object that cannot be scripted adds only a comment.
+	/// where SqlScriptExecutor sends it. An object that cannot be scripted (its kind has no script,
+	/// or the backup holds no definition) adds only a comment and gives false.
 	/// </summary>
-	public void AddRecoveryScript(ExecutionBlock script, DependencyReference obj)
+	public bool AddRecoveryScript(ExecutionBlock script, DependencyReference obj)
 	{
-		if (!obj.IsSchemaAvailable)
+		string text = obj.IsSchemaAvailable ? GetObjectScript(obj) : null;
+		if (text == null)
 		{
-			script.AddBatch(string.Format("-- {0} cannot be recovered: {1} cannot be scripted from a backup", obj.QualifiedName, ImageCatalog.GetFolderName(obj.TypeInDatabase)));
+			script.AddBatch(string.Format("-- {0} ({1}) cannot be scripted from the backup", obj.QualifiedName, ImageCatalog.GetFolderName(obj.TypeInDatabase)));
 			script.AddBatchMarker();
-			return;
+			return false;
 		}
 		StringBuilder batch = new StringBuilder();
-		foreach (string line in GetObjectScript(obj).Replace("\r\n", "\n").Split('\n'))
+		foreach (string line in text.Replace("\r\n", "\n").Split('\n'))
 		{
 			if (string.Equals(line.Trim(), "GO", StringComparison.OrdinalIgnoreCase))
 			{
@@ -411,12 +413,12 @@ internal sealed class BackupRestorer : IDisposable
 		AddScriptBatch(script, batch);
 		if (obj.TypeInDatabase != ObjectGroupKey.Table)
 		{
-			return;
+			return true;
 		}
 		DataTable rows = GetTableData(obj, int.MaxValue, null);
 		if (rows.Rows.Count == 0)
 		{
-			return;
+			return true;
 		}
 		StringBuilder columns = new StringBuilder();
 		foreach (DataColumn column in rows.Columns)
@@ -444,6 +446,7 @@ internal sealed class BackupRestorer : IDisposable
 			script.AddBatch("SET IDENTITY_INSERT " + obj.QualifiedName + " OFF");
 		}
 		script.AddBatchMarker();
+		return true;
 	}
 
 	private static void AddScriptBatch(ExecutionBlock script, StringBuilder batch)

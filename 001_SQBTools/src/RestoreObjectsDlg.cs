@@ -53,25 +53,23 @@ internal class RestoreObjectsDlg : System.Windows.Forms.Form {
             if (m_progress.StateOfTasks == TaskState.Cancelling) {
                 return;
             }
-            DependencyReference obj = m_objects[i];
-            if (!obj.IsSchemaAvailable) {
-                ShowResult(i, true, "Objects of this type cannot be recovered from a backup");
-                continue;
-            }
+            bool scripted;
             try {
                 using (ExecutionBlock script = new ExecutionBlock()) {
                     // The same lock the main window holds while it reads the restorer.
                     lock (m_restorer) {
-                        m_restorer.AddRecoveryScript(script, obj);
+                        scripted = m_restorer.AddRecoveryScript(script, m_objects[i]);
                     }
-                    m_executor.ExecuteConnection(script, m_target);
+                    if (scripted) {
+                        m_executor.ExecuteConnection(script, m_target);
+                    }
                 }
             }
             catch (System.Exception ex) {
                 ShowResult(i, true, ex.Message);
                 throw;
             }
-            ShowResult(i, false, "Recovered");
+            ShowResult(i, !scripted, scripted ? "Recovered" : "Cannot be scripted from the backup");
         }
     }
     //---------------------------------------------

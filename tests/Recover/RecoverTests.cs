@@ -233,6 +233,20 @@ namespace Tests.Recover
         }
 
         [Fact]
+        public void AnObjectThatCannotBeScriptedLeavesOnlyAComment()
+        {
+            DependencyReference type = new DependencyReference(1, "Sales", "Phone", ObjectGroupKey.UserDefinedType, false, false);
+            using (ExecutionBlock script = restorer.GetRecoveryScript(new[] { type, objects.Values.Single(o => o.TypeInDatabase == ObjectGroupKey.Schema) }))
+            {
+                Assert.Equal("CREATE SCHEMA [Sales]\r\nGO\r\n-- [Sales].[Phone] (User-Defined Types) cannot be scripted from the backup\r\nGO\r\n", script.ReadAllText());
+            }
+            using (ExecutionBlock script = new ExecutionBlock())
+            {
+                Assert.False(restorer.AddRecoveryScript(script, type));
+            }
+        }
+
+        [Fact]
         public void RowsBecomeInsertsWithALiteralPerTypeAfterTheCreateInTheirOwnGoBatch()
         {
             using (ExecutionBlock script = restorer.GetRecoveryScript(new[] { objects["[Sales].[Orders]"], objects["[Sales].[Customers]"] }))
