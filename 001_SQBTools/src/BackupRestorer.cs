@@ -113,7 +113,7 @@ internal sealed class BackupRestorer : IDisposable
 
 	/// <summary>
 	/// The objects of the chosen set: tables, views, procedures, functions, rules, defaults, types,
-	/// XML schema collections and schemas. Types and XML schema collections have no script here.
+	/// XML schema collections and schemas. Types have no script here.
 	/// </summary>
 	public IList<DependencyReference> GetRestorableObjects()
 	{
@@ -125,7 +125,7 @@ internal sealed class BackupRestorer : IDisposable
 			while (rows.Read())
 			{
 				ObjectGroupKey type = (ObjectGroupKey)Convert.ToInt32(rows.GetValue("type"));
-				bool scripted = type != ObjectGroupKey.UserDefinedType && type != ObjectGroupKey.XmlSchemaCollection;
+				bool scripted = type != ObjectGroupKey.UserDefinedType;
 				objects.Add(new DependencyReference(Convert.ToInt32(rows.GetValue("object_id")), Convert.ToString(rows.GetValue("schema_name")),
 					Convert.ToString(rows.GetValue("name")), type, scripted, false));
 			}
@@ -158,6 +158,8 @@ internal sealed class BackupRestorer : IDisposable
 				return new ModuleDefinition(obj.ObjectId, GetModuleText(backup, obj.ObjectId)).Sql(backup.Version);
 			case ObjectGroupKey.Schema:
 				return new SchemaDefinition(obj.Name).Sql(backup.Version);
+			case ObjectGroupKey.XmlSchemaCollection:
+				return new XmlSchemaCollection(obj.Owner, obj.Name, GetSchemaCollectionText(backup, obj.ObjectId)).Sql(backup.Version);
 			default:
 				throw new BackupReaderException(string.Format("Objects of type {0} cannot be scripted from a backup", obj.TypeInDatabase));
 		}
@@ -207,6 +209,23 @@ internal sealed class BackupRestorer : IDisposable
 		finally
 		{
 			connection.Close();
+		}
+	}
+
+	/// <summary>
+	/// The XSD text of an XML schema collection, written by SchemaCollectionInfo from the
+	/// collection's components; null when the backup does not hold the collection.
+	/// </summary>
+	private static string GetSchemaCollectionText(BackupReader2 backup, int collectionId)
+	{
+		AbstractDataReader rows = backup.QueryById(collectionId);
+		try
+		{
+			return rows.Read() ? Convert.ToString(rows.GetValue("document")) : null;
+		}
+		finally
+		{
+			rows.Close();
 		}
 	}
 

@@ -62,7 +62,7 @@ internal class SchemaComponent
         BaseComponentKey = AbstractDataReader.GetInt32(reader, "base_xml_component_id", false, 0);
         ScopeKey = AbstractDataReader.GetInt32(reader, "scoping_xml_component_id", false, 0);
         NameValue = AbstractDataReader.GetString2(reader, "name", false, (string)null);
-        QualifiedFlag = AbstractDataReader.GetByte(reader, "is_qualified", false, (byte)0) == 1;
+        QualifiedFlag = AbstractDataReader.GetInt32(reader, "is_qualified", false, 0) == 1;
         StatusBits = AbstractDataReader.GetInt32(reader, "status", false, 0);
         NamespaceKey = AbstractDataReader.GetInt32(reader, "xml_namespace_id", false, 1);
         CollectionKey = AbstractDataReader.GetInt32(reader, "xml_collection_id", false, 1);

@@ -17,7 +17,7 @@ internal class SysCatalogBuilder : MetadataProvider
 	/// </summary>
 	private static readonly Dictionary<int, string> tables = new Dictionary<int, string>
 	{
-		{ 1, "sysxmlplacement" },
+		{ 1, "sysqnames" },
 		{ 2, "sysschobjs" },
 		{ 3, "sysclsobjs" },
 		{ 4, "syscolpars" },
@@ -35,6 +35,9 @@ internal class SysCatalogBuilder : MetadataProvider
 		{ 16, "sysnsobjs" },
 		{ 17, "sysprivs" },
 		{ 43, "syssubobjs" },
+		{ 44, "sysxmlcomponent" },
+		{ 45, "sysxmlfacet" },
+		{ 46, "sysxmlplacement" },
 	};
 
 	/// <summary>
@@ -42,10 +45,28 @@ internal class SysCatalogBuilder : MetadataProvider
 	/// </summary>
 	private static readonly Dictionary<int, string[]> views = new Dictionary<int, string[]>
 	{
+		{ 1, new[] { "v_xml_schema_namespaces",
+			"SELECT r.depid AS xml_collection_id, n.name AS name, r.depsubid AS xml_namespace_id FROM sysmultiobjrefs r " +
+			"LEFT JOIN sysqnames n ON n.nid = r.indepid WHERE r.class = 83" } },
+		{ 2, new[] { "v_xml_schema_facets",
+			"SELECT f.compid AS xml_component_id, f.ord AS facet_id, f.kind AS kind, (f.status & 1) AS is_fixed, f.dflt AS value FROM sysxmlfacet f" } },
+		{ 3, new[] { "v_xml_schema_model_groups",
+			"SELECT x.id AS xml_component_id, x.xsdid AS xml_collection_id, x.uriord AS xml_namespace_id, n.name AS name, x.enum AS compositor " +
+			"FROM sysxmlcomponent x LEFT JOIN sysqnames n ON n.nid = x.nameid WHERE x.kind = 'M'" } },
+		{ 4, new[] { "v_xml_schema_component_placements",
+			"SELECT p.placingid AS xml_component_id, p.ordinal AS placement_id, p.placedid AS placed_xml_component_id, (p.status & 1) AS is_default_fixed, " +
+			"p.minoccur AS min_occurences, p.maxoccur AS max_occurences, p.defval AS default_value FROM sysxmlplacement p WHERE p.ordinal > 0" } },
 		{ 5, new[] { "v_xml_schema_collections",
 			"SELECT c.id AS xml_collection_id, c.intprop AS schema_id, c.name AS name FROM sysclsobjs c WHERE c.class = 10" } },
+		{ 6, new[] { "v_xml_schema_components",
+			"SELECT x.id AS xml_component_id, x.xsdid AS xml_collection_id, x.uriord AS xml_namespace_id, x.qual AS is_qualified, n.name AS name, " +
+			"x.symspace AS symbol_space, x.kind AS kind, x.deriv AS derivation, b.placedid AS base_xml_component_id, x.nmscope AS scoping_xml_component_id, " +
+			"x.status AS status, x.enum AS enum, x.defval AS defval FROM sysxmlcomponent x LEFT JOIN sysqnames n ON n.nid = x.nameid " +
+			"LEFT JOIN sysxmlplacement b ON b.placingid = x.id AND b.ordinal = 0" } },
 		{ 7, new[] { "v_schemas",
 			"SELECT c.name AS name, c.id AS schema_id, c.intprop AS principal_id FROM sysclsobjs c WHERE c.class = 50" } },
+		{ 8, new[] { "v_database_principals",
+			"SELECT o.name AS name, o.id AS principal_id, o.type AS type, o.dfltsch AS default_schema_name FROM sysowners o" } },
 		{ 11, new[] { "v_sql_modules",
 			"SELECT v.objid AS object_id, NULL AS definition, v.imageval AS imageval FROM sysobjvalues v WHERE v.valclass = 1 AND v.valnum = 0" } },
 		{ 14, new[] { "v_objects",

@@ -46,8 +46,8 @@ internal sealed class WriteContext
 			// pass of the same node.
 			this.IsClosing = false;
 
-			// indent
-			this.Depth = node.Level;
+			// The number of children that are written: with none, a component closes its tag at once.
+			this.Depth = node.FirstPartitionCount;
 
 			// Writing this component
 			if (node.ComponentRef != null)

@@ -18,10 +18,11 @@ namespace Tests.Fixtures
     /// fixed data, column count, null bitmap, variable column count and end offsets, variable data.</para>
     /// <para>The catalog holds the system tables the 2008 catalog load reads (sysallocunits, sysrowsets,
     /// sysrscols, syscolpars, sysschobjs, sysclsobjs, sysscalartypes, sysfiles1, sysnsobjs,
-    /// systypedsubobjs, sysidxstats, sysiscols, sysowners, sysprivs, syssingleobjrefs, sysobjvalues; also the
-    /// empty sysmultiobjrefs and sysxprops) with
+    /// systypedsubobjs, sysidxstats, sysiscols, sysowners, sysprivs, syssingleobjrefs, sysobjvalues, sysmultiobjrefs,
+    /// the XML schema tables sysqnames, sysxmlcomponent, sysxmlfacet, sysxmlplacement; also the empty sysxprops) with
     /// the rows that describe them and the user objects: schema Sales, the heap Sales.Customers, the
-    /// clustered Sales.Orders, the view Sales.BigCustomers and the procedure Sales.GetOrders.</para>
+    /// clustered Sales.Orders, the view Sales.BigCustomers, the procedure Sales.GetOrders and the XML schema
+    /// collection Sales.OrderSchema.</para>
     /// </summary>
     internal static class TestBackupWriter
     {
@@ -35,6 +36,9 @@ namespace Tests.Fixtures
         public const string PrimaryKeyName = "PK_Orders";
         public const string ViewName = "BigCustomers";
         public const string ProcedureName = "GetOrders";
+        public const string XmlCollectionName = "OrderSchema";
+        public const int XmlCollectionId = 65536;
+        public const string XmlNamespace = "urn:fixture:orders";
         public const int CustomersId = 245575913, OrdersId = 261575970, ViewId = 277576027, ProcedureId = 293576084, PrimaryKeyId = 309576141;
         /// <summary>SQL_Latin1_General_CP1_CI_AS, the database default collation (MQCI offset 216).</summary>
         public const int CollationId = 872468488;
@@ -203,6 +207,14 @@ namespace Tests.Fixtures
             Table singleRefs = Sys("syssingleobjrefs", 49, 1, C("class", TinyInt), C("depid", Int), C("depsubid", Int), C("indepid", Int), C("indepsubid", Int), C("status", Int));
             Table multiRefs = Sys("sysmultiobjrefs", 51, 1, C("class", TinyInt), C("depid", Int), C("depsubid", Int), C("indepid", Int), C("indepsubid", Int), C("status", Int));
             Table xprops = Sys("sysxprops", 71, 1, C("class", TinyInt), C("id", Int), C("subid", Int), SysName("name"), C("value", Variant, nullable: true));
+            // XML schema collections: names and namespace URIs (sysqnames), components, their facets, and
+            // placements (ordinal 0 is a type's base type; from 1 an element's type or a component's content).
+            Table qnames = Sys("sysqnames", 58, 1, C("qid", Int), C("hash", Int), C("nid", Int), C("name", NVarChar, 8000));
+            Table xmlComponents = Sys("sysxmlcomponent", 65, 1, C("id", Int), C("xsdid", Int), C("uriord", Int), C("qual", TinyInt), C("nameid", Int, nullable: true),
+                C("symspace", Char, 1), C("nmscope", Int), C("kind", Char, 1), C("deriv", Char, 1), C("status", Int), C("enum", Char, 1, nullable: true), C("defval", NVarChar, 8000, nullable: true));
+            Table xmlFacets = Sys("sysxmlfacet", 66, 1, C("compid", Int), C("ord", Int), C("kind", Char, 2), C("status", SmallInt), C("dflt", NVarChar, 8000, nullable: true));
+            Table xmlPlacements = Sys("sysxmlplacement", 67, 1, C("placingid", Int), C("ordinal", Int), C("placedid", Int), C("status", Int), C("minoccur", Int), C("maxoccur", Int),
+                C("defval", NVarChar, 8000, nullable: true));
             Table objValues = Sys("sysobjvalues", 60, 1, C("valclass", TinyInt), C("objid", Int), C("subobjid", Int), C("valnum", Int), C("value", Variant, nullable: true),
                 C("imageval", VarBinary, -1, nullable: true));
 
@@ -226,7 +238,8 @@ namespace Tests.Fixtures
             customers.Rows.AddRange(CustomerRows);
             orders.Rows.AddRange(OrderRows);
 
-            List<Table> tables = new List<Table> { allocUnits, rowsets, rscols, colpars, schobjs, clsobjs, scalarTypes, files, nsobjs, typedSubobjs, idxstats, iscols, owners, privs, singleRefs, multiRefs, xprops, objValues, customers, orders };
+            List<Table> tables = new List<Table> { allocUnits, rowsets, rscols, colpars, schobjs, clsobjs, scalarTypes, files, nsobjs, typedSubobjs, idxstats, iscols, owners, privs, singleRefs, multiRefs, xprops, objValues,
+                qnames, xmlComponents, xmlFacets, xmlPlacements, customers, orders };
 
             foreach (Table t in tables)
             {
@@ -302,6 +315,39 @@ namespace Tests.Fixtures
 
             objValues.Rows.Add(new object[] { (byte)1, ViewId, 0, 0, null, Encoding.Unicode.GetBytes(ViewText) });
             objValues.Rows.Add(new object[] { (byte)1, ProcedureId, 0, 0, null, Encoding.Unicode.GetBytes(ProcedureText) });
+
+            // The XML schema collection Sales.OrderSchema (class 10, intprop its schema) in namespace
+            // urn:fixture:orders: the simple type CodeType (a string of at most 10 characters), the
+            // complex type OrderType (a sequence of the elements Id int and an optional Code CodeType),
+            // and the element Order of OrderType. The built-in collection 1 holds anyType, string and int.
+            clsobjs.Rows.Add(new object[] { (byte)10, XmlCollectionId, XmlCollectionName, 0, "XS", SchemaId, CatalogDate, CatalogDate });
+            string[] names = { "http://www.w3.org/2001/XMLSchema", "string", "int", XmlNamespace, "CodeType", "OrderType", "Order", "Id", "Code", "anyType" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                qnames.Rows.Add(new object[] { i + 1, names[i].GetHashCode(), i + 1, names[i] });
+            }
+            multiRefs.Rows.Add(new object[] { (byte)83, 1, 1, 1, 0, 0 });
+            multiRefs.Rows.Add(new object[] { (byte)83, XmlCollectionId, 1, 4, 0, 0 });
+            object[][] components =
+            {
+                new object[] { 1, 1, 1, (byte)1, 10, "T", 0, "N", "N", 0, null, null },
+                new object[] { 16, 1, 1, (byte)1, 2, "T", 0, "P", "N", 0, null, null },
+                new object[] { 30, 1, 1, (byte)1, 3, "T", 0, "P", "N", 0, null, null },
+                new object[] { 65536, XmlCollectionId, 1, (byte)1, 5, "T", 0, "S", "R", 0, null, null },
+                new object[] { 65537, XmlCollectionId, 1, (byte)1, 6, "T", 0, "K", "R", 0, null, null },
+                new object[] { 65538, XmlCollectionId, 1, (byte)0, null, "M", 65537, "M", "N", 0, "S", null },
+                new object[] { 65539, XmlCollectionId, 1, (byte)0, 8, "E", 65538, "E", "N", 0, null, null },
+                new object[] { 65540, XmlCollectionId, 1, (byte)0, 9, "E", 65538, "E", "N", 0, null, null },
+                new object[] { 65541, XmlCollectionId, 1, (byte)1, 7, "E", 0, "E", "N", 0, null, null },
+            };
+            xmlComponents.Rows.AddRange(components);
+            int[,] placements = { { 65536, 0, 16, 1, 1 }, { 65537, 0, 1, 1, 1 }, { 65539, 1, 30, 1, 1 }, { 65540, 1, 65536, 1, 1 }, { 65541, 1, 65537, 1, 1 },
+                { 65537, 1, 65538, 1, 1 }, { 65538, 1, 65539, 1, 1 }, { 65538, 2, 65540, 0, 1 } };
+            for (int i = 0; i < placements.GetLength(0); i++)
+            {
+                xmlPlacements.Rows.Add(new object[] { placements[i, 0], placements[i, 1], placements[i, 2], 0, placements[i, 3], placements[i, 4], null });
+            }
+            xmlFacets.Rows.Add(new object[] { 65536, 1, "LX", (short)0, "10" });
             return tables;
         }
 
