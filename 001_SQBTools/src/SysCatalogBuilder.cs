@@ -45,9 +45,11 @@ internal class SysCatalogBuilder : MetadataProvider
 	/// </summary>
 	private static readonly Dictionary<int, string[]> views = new Dictionary<int, string[]>
 	{
+		// A collection's namespaces are references of class 82 to their names; class 83 (read by
+		// MetadataQueryer.QueryDependencies) lists a wildcard's namespaces the same way.
 		{ 1, new[] { "v_xml_schema_namespaces",
 			"SELECT r.depid AS xml_collection_id, n.name AS name, r.depsubid AS xml_namespace_id FROM sysmultiobjrefs r " +
-			"LEFT JOIN sysqnames n ON n.nid = r.indepid WHERE r.class = 83" } },
+			"LEFT JOIN sysqnames n ON n.nid = r.indepid WHERE r.class = 82" } },
 		{ 2, new[] { "v_xml_schema_facets",
 			"SELECT f.compid AS xml_component_id, f.ord AS facet_id, f.kind AS kind, (f.status & 1) AS is_fixed, f.dflt AS value FROM sysxmlfacet f" } },
 		{ 3, new[] { "v_xml_schema_model_groups",

@@ -320,14 +320,15 @@ namespace Tests.Fixtures
             // urn:fixture:orders: the simple type CodeType (a string of at most 10 characters), the
             // complex type OrderType (a sequence of the elements Id int and an optional Code CodeType),
             // and the element Order of OrderType. The built-in collection 1 holds anyType, string and int.
+            // Each collection's namespace is a sysmultiobjrefs row of class 82 naming its URI.
             clsobjs.Rows.Add(new object[] { (byte)10, XmlCollectionId, XmlCollectionName, 0, "XS", SchemaId, CatalogDate, CatalogDate });
             string[] names = { "http://www.w3.org/2001/XMLSchema", "string", "int", XmlNamespace, "CodeType", "OrderType", "Order", "Id", "Code", "anyType" };
             for (int i = 0; i < names.Length; i++)
             {
                 qnames.Rows.Add(new object[] { i + 1, names[i].GetHashCode(), i + 1, names[i] });
             }
-            multiRefs.Rows.Add(new object[] { (byte)83, 1, 1, 1, 0, 0 });
-            multiRefs.Rows.Add(new object[] { (byte)83, XmlCollectionId, 1, 4, 0, 0 });
+            multiRefs.Rows.Add(new object[] { (byte)82, 1, 1, 1, 0, 0 });
+            multiRefs.Rows.Add(new object[] { (byte)82, XmlCollectionId, 1, 4, 0, 0 });
             object[][] components =
             {
                 new object[] { 1, 1, 1, (byte)1, 10, "T", 0, "N", "N", 0, null, null },
