@@ -53,6 +53,10 @@ internal class RecoverObjectForm : System.Windows.Forms.Form {
         // and the Recover state can still be worked out from it.
         m_selectDatabaseControl.LoadConnectionInfo(Launcher.GetStartupConnection());
     }
+    public RecoverObjectForm(BackupRestorer restorer, System.Collections.Generic.IList<DependencyReference> objects) : this() {
+        m_restorer = restorer;
+        m_objects = objects;
+    }
  
     protected override void OnLoad(System.EventArgs e) {
         // The weights only apply once the grid has at least three columns; 33, 20 and 47 add up to

@@ -197,21 +197,43 @@ internal partial class RecoveryForm : Form
 
     /// <summary>
     /// Highlighting an object previews its schema: the script is read on a pool thread and shown
-    /// by UpdateObjectSchema; an object without a schema shows the warning text at once.
+    /// by UpdateObjectSchema; an object without a schema shows the warning text and link at once.
+    /// A table also shows its first rows in the Data tab; rows still being read for the object
+    /// highlighted before are cancelled.
     /// </summary>
     void m_objectsCheckTreeView_AfterSelect(object sender, TreeViewEventArgs e)
     {
         DependencyReference selected = e.Node == null ? null : e.Node.Tag as DependencyReference;
+        if (_previewCancellation != null)
+        {
+            _previewCancellation.Cancel();
+            _previewCancellation = null;
+        }
         DisableViewSQLBox();
+        m_labelSchemaWarning.Visible = false;
         if (selected == null || _backupInfo == null)
         {
+            m_tabs.TabPages.Remove(m_tabData);
             return;
         }
         m_lblNoObjects.Visible = false;
         m_textPreview.Enabled = true;
+        if (selected.TypeInDatabase == ObjectGroupKey.Table)
+        {
+            if (!m_tabs.TabPages.Contains(m_tabData))
+            {
+                m_tabs.TabPages.Add(m_tabData);
+            }
+            UpdateTableData(selected);
+        }
+        else
+        {
+            m_tabs.TabPages.Remove(m_tabData);
+        }
         if (!selected.IsSchemaAvailable)
         {
             m_textPreview.SQLTextBoxContent = WarningSQLText();
+            m_labelSchemaWarning.Visible = true;
             return;
         }
         m_schemaSpinny.Visible = true;
@@ -227,6 +249,41 @@ internal partial class RecoveryForm : Form
                                              // UpdateObjectSchema has already queued the spinner's reset.
                                              Log.Info(ex, "Error reading the object's schema");
                                          }
+                                     });
+    }
+
+    /// <summary>
+    /// Reads the table's first 100 rows on a pool thread. Only the latest request fills the grid;
+    /// a read cancelled by another selection shows that it was cancelled.
+    /// </summary>
+    private void UpdateTableData(DependencyReference table)
+    {
+        CancellationFlag cancellation = new CancellationFlag();
+        _previewCancellation = cancellation;
+        int requestId = ++_dataRequestId;
+        BackupRestorer restorer = _backupInfo;
+        m_dataErrorLabel.Visible = false;
+        m_tableDataGrid.Visible = false;
+        m_dataTableSpinny.Visible = true;
+        m_dataTableSpinny.Active = true;
+        ThreadPool.QueueUserWorkItem(delegate
+                                     {
+                                         DataTable data = null;
+                                         try
+                                         {
+                                             data = restorer.GetTableData(table, 100, cancellation);
+                                         }
+                                         catch (Exception ex)
+                                         {
+                                             Log.Info(ex, "Error reading the table's data");
+                                         }
+                                         BeginInvoke((MethodInvoker) delegate
+                                                                     {
+                                                                         if (requestId == _dataRequestId)
+                                                                         {
+                                                                             m_tableDataGrid_SetDataTable(cancellation.Cancelled ? null : data, cancellation.Cancelled);
+                                                                         }
+                                                                     });
                                      });
     }
 

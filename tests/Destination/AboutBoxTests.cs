@@ -43,7 +43,7 @@ namespace Tests.Destination
                     {
                         DataGridView grid = Get<DataGridView>(f, "gridView1");
                         seen.Add(string.Join(",", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + " " + r.Cells[4].Value)
-                            .Where(s => s.StartsWith("ZalriLio.ObjectLevelRecovery.dll"))));
+                            .Where(s => s.StartsWith("ZalriLio.ObjectLevelRecovery.exe"))));
                         f.Close();
                     }
                     else if (about != null && seen.Count == 2)
@@ -61,7 +61,7 @@ namespace Tests.Destination
             timer.Dispose();
 
             Version version = typeof(AboutBoxLauncher).Assembly.GetName().Version;
-            Assert.Equal(new[] { "ZalriLio SQL Object Level Recovery " + version.ToString(4) + " / Unlicensed trial", "ZalriLio.ObjectLevelRecovery.dll False" }, seen);
+            Assert.Equal(new[] { "ZalriLio SQL Object Level Recovery " + version.ToString(4) + " / Unlicensed trial", "ZalriLio.ObjectLevelRecovery.exe False" }, seen);
         }
     }
 }
