@@ -46,6 +46,14 @@ internal class ObjectTreeView : TreeView
 
 	protected override void OnDrawNode(DrawTreeNodeEventArgs e)
 	{
+		// Mono draws a selected node's default text in the highlight colour without its
+		// background, so the selected node is drawn here.
+		if ((e.State & TreeNodeStates.Selected) != 0 && !e.Bounds.IsEmpty)
+		{
+			e.Graphics.FillRectangle(System.Drawing.SystemBrushes.Highlight, e.Bounds);
+			TextRenderer.DrawText(e.Graphics, e.Node.Text, e.Node.NodeFont ?? Font, e.Bounds, System.Drawing.SystemColors.HighlightText, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);
+			return;
+		}
 		e.DrawDefault = true;
 		base.OnDrawNode(e);
 	}

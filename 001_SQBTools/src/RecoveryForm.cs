@@ -590,6 +590,13 @@ internal partial class RecoveryForm : Form
             // Sizes each column to its content but caps it at 400 px. AutoSizeMode is then set to
             // None so the user can still resize the column.
             int width = dgvc.GetPreferredWidth(DataGridViewAutoSizeColumnMode.AllCells, true);
+            if (width <= dgvc.MinimumWidth)
+            {
+                // Mono does not measure the cells here (it gives the minimum); the grid's own
+                // sizing does.
+                m_tableDataGrid.AutoResizeColumn(dgvc.Index, DataGridViewAutoSizeColumnMode.AllCells);
+                width = dgvc.Width;
+            }
 
             if (width > 400) width = 400;
             dgvc.Width = width;

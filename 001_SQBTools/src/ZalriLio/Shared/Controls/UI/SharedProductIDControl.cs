@@ -591,8 +591,8 @@ namespace ZalriLio.Shared.Controls.UI
             }
             catch (TypeLoadException)
             {
-                // No user32 (Mono off Windows): paint the pending regions through WinForms.
-                Update();
+                // No user32 (Mono off Windows): WinForms' own queue maps and paints the window.
+                Application.DoEvents();
             }
         }
 
