@@ -218,6 +218,11 @@ internal sealed partial class BackupReader2
 		return this.RunQuery(8, new SqlQueryEnumerable(this.context, new ColumnQuery(this.context, objectId)));
 	}
 
+	public AbstractDataReader QueryKeyColumns(int objectId)
+	{
+		return this.RunQuery(8, new SqlQueryEnumerable(this.context, new KeyColumnQuery(this.context, objectId)));
+	}
+
 	public AbstractDataReader QueryIndexes(int objectId)
 	{
 		return this.RunQuery(8, new SqlQueryEnumerable(this.context, new DefinitionTableDefinition(this.context, objectId)));

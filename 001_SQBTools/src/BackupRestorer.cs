@@ -146,7 +146,13 @@ internal sealed class BackupRestorer : IDisposable
 		switch (obj.TypeInDatabase)
 		{
 			case ObjectGroupKey.Table:
-				return GetTable(backup, obj).Sql(backup.Version);
+				Table table = GetTable(backup, obj);
+				StringBuilder script = new StringBuilder(table.Sql(backup.Version));
+				foreach (TableConstraint key in GetKeyConstraints(backup, table))
+				{
+					script.Append(key.Sql(backup.Version));
+				}
+				return script.ToString();
 			case ObjectGroupKey.View:
 				return new ViewDefinition(obj.ObjectId, GetModuleText(backup, obj.ObjectId)).Sql(backup.Version);
 			case ObjectGroupKey.StoredProcedure:
@@ -223,6 +229,7 @@ internal sealed class BackupRestorer : IDisposable
 				column.Length = ToInt(rows.GetValue("Length"));
 				column.Precision = ToInt(rows.GetValue("Precision"));
 				column.Scale = ToInt(rows.GetValue("Scale"));
+				column.AllowNulls = ToInt(rows.GetValue("AllowNulls")) != 0;
 				if (ToInt(rows.GetValue("IsIdentity")) != 0)
 				{
 					column.IdentitySeed = ToInt(rows.GetValue("IdentitySeed"));
@@ -236,6 +243,39 @@ internal sealed class BackupRestorer : IDisposable
 			rows.Close();
 		}
 		return table;
+	}
+
+	/// <summary>
+	/// The table's PRIMARY KEY and UNIQUE constraints with their key columns.
+	/// </summary>
+	private static List<TableConstraint> GetKeyConstraints(BackupReader2 backup, Table table)
+	{
+		List<TableConstraint> keys = new List<TableConstraint>();
+		TableConstraint key = null;
+		AbstractDataReader rows = backup.QueryKeyColumns(table.ObjectId);
+		try
+		{
+			while (rows.Read())
+			{
+				if (key == null || key.IndexId != ToInt(rows.GetValue("IndexID")))
+				{
+					key = new TableConstraint(table.Owner, Convert.ToString(rows.GetValue("ConstraintName")));
+					key.Table = table;
+					key.IndexId = ToInt(rows.GetValue("IndexID"));
+					key.IsUnique = ToInt(rows.GetValue("IsPrimaryKey")) == 0;
+					key.IsClustered = ToInt(rows.GetValue("IsClustered")) != 0;
+					key.FillFactor = ToInt(rows.GetValue("FillFactor"));
+					keys.Add(key);
+				}
+				string column = "[" + Convert.ToString(rows.GetValue("ColumnName")).Replace("]", "]]") + "]";
+				key.KeyColumns.Add(ToInt(rows.GetValue("IsDescending")) != 0 ? column + " DESC" : column);
+			}
+		}
+		finally
+		{
+			rows.Close();
+		}
+		return keys;
 	}
 
 	private static int ToInt(object value)

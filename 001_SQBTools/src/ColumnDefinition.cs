@@ -7,9 +7,16 @@ using System.Text;
 internal sealed partial class Column
 {
 	private SqlDataType dataType;
+	private bool allowNulls;
+
+	public bool AllowNulls
+	{
+		get { return allowNulls; }
+		internal set { allowNulls = value; }
+	}
 
 	/// <summary>
-	/// [name] type[(length|precision, scale)] [COLLATE c] [IDENTITY(seed, increment)] [DEFAULT d];
+	/// [name] type[(length|precision, scale)] [COLLATE c] [IDENTITY(seed, increment)] NULL|NOT NULL [DEFAULT d];
 	/// a computed column is [name] AS formula. A length of -1 is max.
 	/// </summary>
 	internal string GetDefinition(DbVersion version)
@@ -67,6 +74,7 @@ internal sealed partial class Column
 		{
 			definition.AppendFormat(CultureInfo.InvariantCulture, " IDENTITY({0}, {1})", IdentitySeed, IdentityIncrement);
 		}
+		definition.Append(allowNulls ? " NULL" : " NOT NULL");
 		if (!string.IsNullOrEmpty(DefaultValue))
 		{
 			definition.Append(" DEFAULT ").Append(DefaultValue);

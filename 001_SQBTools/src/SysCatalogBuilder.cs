@@ -55,6 +55,13 @@ internal class SysCatalogBuilder : MetadataProvider
 			"SELECT c.id AS object_id, c.colid AS column_id, c.name AS name, v.imageval AS definition, " +
 			"(CASE WHEN (c.status & 512) = 512 THEN 1 ELSE 0 END) AS is_persisted FROM syscolpars c " +
 			"INNER JOIN sysobjvalues v ON v.valclass = 2 AND v.objid = c.id AND v.subobjid = c.colid WHERE c.number = 0 AND (c.status & 16) = 16" } },
+		{ 22, new[] { "v_key_constraint_columns",
+			"SELECT i.id AS object_id, o.name AS name, i.indid AS index_id, (CASE WHEN (i.status & 32) = 32 THEN 1 ELSE 0 END) AS is_primary_key, " +
+			"(CASE WHEN i.type = 1 THEN 1 ELSE 0 END) AS is_clustered, i.fillfact AS fill_factor, c.name AS column_name, k.intprop AS key_ordinal, " +
+			"(CASE WHEN (k.status & 4) = 4 THEN 1 ELSE 0 END) AS is_descending_key FROM sysidxstats i " +
+			"INNER JOIN sysschobjs o ON o.id = i.intprop AND o.pid = i.id AND o.type IN ('PK', 'UQ') " +
+			"INNER JOIN sysiscols k ON k.idmajor = i.id AND k.idminor = i.indid AND (k.status & 16) = 0 " +
+			"INNER JOIN syscolpars c ON c.id = i.id AND c.colid = k.subid AND c.number = 0" } },
 		{ 29, new[] { "v_types",
 			"SELECT t.name AS name, t.xtype AS system_type_id, t.id AS user_type_id, t.schid AS schema_id, t.length AS max_length, " +
 			"t.prec AS precision, t.scale AS scale, t.collationid AS collation_id, (CASE WHEN (t.status & 1) = 1 THEN 0 ELSE 1 END) AS is_nullable, " +

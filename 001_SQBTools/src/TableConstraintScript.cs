@@ -6,6 +6,15 @@ using System.Globalization;
 internal sealed partial class TableConstraint
 {
 	private SqlDataType dataType;
+	private readonly System.Collections.Generic.List<string> keyColumns = new System.Collections.Generic.List<string>();
+
+	/// <summary>
+	/// The key constraint's columns in key order, each as "[name]" or "[name] DESC".
+	/// </summary>
+	internal System.Collections.Generic.List<string> KeyColumns
+	{
+		get { return keyColumns; }
+	}
 
 	/// <summary>
 	/// A constraint with an expression on a column is a DEFAULT, one with an expression alone a
@@ -28,7 +37,7 @@ internal sealed partial class TableConstraint
 		}
 		else
 		{
-			body = (IsUnique ? "UNIQUE" : "PRIMARY KEY") + (IsClustered ? " CLUSTERED" : " NONCLUSTERED");
+			body = (IsUnique ? "UNIQUE" : "PRIMARY KEY") + (IsClustered ? " CLUSTERED" : " NONCLUSTERED") + " (" + string.Join(", ", keyColumns.ToArray()) + ")";
 			if (FillFactor > 0)
 			{
 				body += string.Format(CultureInfo.InvariantCulture, " WITH FILLFACTOR = {0}", FillFactor);
