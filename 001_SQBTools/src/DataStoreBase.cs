@@ -125,11 +125,14 @@ using ZalriLio.BackupReader;
         private void RemoveOldTempDir()
         {
             // Cleanup.
-            if (sqLiteConnection != null && sqLiteConnection.State != ConnectionState.Closed)
+            if (sqLiteConnection != null)
             {
                 try
                 {
-                    sqLiteConnection.Close();
+                    // From the finalizer at exit the connection may be finalized already, and
+                    // then even State throws.
+                    if (sqLiteConnection.State != ConnectionState.Closed)
+                        sqLiteConnection.Close();
                     sqLiteConnection = null;
                 }
                 catch
