@@ -132,7 +132,7 @@ namespace Tests.Recovery
         {
             TreeNode database = LoadFixture();
             Assert.Equal(TestBackupWriter.DatabaseName, database.Text);
-            Assert.Equal(new[] { "Schemas: [Sales]", "Stored Procedures: [Sales].[GetOrders]", "Tables: [Sales].[Customers],[Sales].[Orders]", "Views: [Sales].[BigCustomers]" },
+            Assert.Equal(new[] { "Schemas: [Sales]", "Stored Procedures: [Sales].[GetOrders]", "Tables: [Sales].[Customers],[Sales].[Orders]", "Views: [Sales].[BigCustomers]", "XML Schema Collections: [Sales].[OrderSchema]" },
                 database.Nodes.Cast<TreeNode>().Select(f => f.Text + ": " + string.Join(",", f.Nodes.Cast<TreeNode>().Select(n => n.Text))));
             Assert.Equal(TestBackupWriter.DatabaseName, Field<LinkLabel>(form, "m_linkBackupSource").Text);
             Assert.True(Field<Label>(form, "m_labelSelectObject").Enabled);
