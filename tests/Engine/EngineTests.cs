@@ -21,6 +21,12 @@ namespace Tests.Engine
             Directory.CreateDirectory(dir);
             bak = Path.Combine(dir, "fixture.bak");
             File.WriteAllBytes(bak, TestBackupWriter.Build());
+            // SQB_FIXTURE_BAK=path also writes the test backup there, to try the programs on it by hand.
+            string copy = Environment.GetEnvironmentVariable("SQB_FIXTURE_BAK");
+            if (!string.IsNullOrEmpty(copy))
+            {
+                TestBackupWriter.WriteTo(copy);
+            }
         }
 
         public void Dispose()
