@@ -398,7 +398,6 @@ internal sealed class ResilientFileStream2 : Stream {
     }
     protected override void Dispose(Boolean disposing) {
         base.Dispose(disposing);
-        this.encryptedFileStream.Dispose();
     }
 }
 namespace ZalriLio.BackupReader.SqbReader {
