@@ -87,6 +87,7 @@ internal sealed class BackupSession : IDisposable
 		BackupSet wanted = connection.CurrentBackupSet;
 		BackupSet3 selected = null;
 		BackupSet3 last = null;
+		List<BackupSet3> all = new List<BackupSet3>();
 		foreach (string file in files)
 		{
 			int index = 0;
@@ -99,6 +100,7 @@ internal sealed class BackupSession : IDisposable
 						selected = set;
 					}
 					last = set;
+					all.Add(set);
 					index++;
 				}
 			}
@@ -112,14 +114,32 @@ internal sealed class BackupSession : IDisposable
 			Dispose();
 			throw new BackupReaderException("The files hold no SQL Server backup set");
 		}
+		// A striped set is read from its first stripe, the other stripes (of every file and device)
+		// joined to it as its members.
+		BackupSet3[] stripes = new BackupSet3[] { selected };
+		if (selected.HasMediaFamily)
+		{
+			stripes = all.FindAll(delegate(BackupSet3 set) { return set.HasMediaFamily && set.BackupFileId == selected.BackupFileId; }).ToArray();
+			selected = Array.Find(stripes, delegate(BackupSet3 set) { return set.MediaInfo.SequenceNumber == 1; }) ?? selected;
+			foreach (BackupSet3 set in stripes)
+			{
+				if (set != selected)
+				{
+					selected.AddRaidMember(set);
+				}
+			}
+		}
 		databaseGuid = selected.DataSource.BindingGuid;
 		formatVersion = ToVersion(selected.DataSource.CompatLevel / 10);
 
 		pageReader = new BackupPageReader(selected);
 		ulong total = 0;
-		foreach (TapeExtent extent in selected.Extents)
+		foreach (BackupSet3 stripe in stripes)
 		{
-			total += (ulong)extent.Length;
+			foreach (TapeExtent extent in stripe.Extents)
+			{
+				total += (ulong)extent.Length;
+			}
 		}
 		// the page map counts 80 for each 64 KB extent it reads
 		ProgressTracker3 progress = new ProgressTracker3(total / 65536 * 80, null);

@@ -582,6 +582,15 @@ namespace Tests.Fixtures
         /// <summary>Builds the whole backup file.</summary>
         public static byte[] Build()
         {
+            return BuildStripes(1)[0];
+        }
+
+        /// <summary>
+        /// Builds the backup striped over the given number of media families, one file each: 64 KB
+        /// extent i of the pages goes to stripe i % stripes.
+        /// </summary>
+        public static byte[][] BuildStripes(int stripes)
+        {
             List<Table> tables = BuildCatalog();
             Table allocUnits = tables[0];
 
@@ -690,7 +699,19 @@ namespace Tests.Fixtures
                 byte[] p = page ?? new byte[PageSize];
                 data.Write(p, 0, p.Length);
             }
-            return WriteTape(data.ToArray());
+            byte[] all = data.ToArray();
+            byte[][] result = new byte[stripes][];
+            for (int stripe = 0; stripe < stripes; stripe++)
+            {
+                MemoryStream part = new MemoryStream();
+                part.Write(all, 0, 2);
+                for (int at = 2 + stripe * 65536; at < all.Length; at += stripes * 65536)
+                {
+                    part.Write(all, at, Math.Min(65536, all.Length - at));
+                }
+                result[stripe] = WriteTape(part.ToArray(), stripe + 1, stripes);
+            }
+            return result;
         }
 
         public static void WriteTo(string path)
@@ -701,8 +722,16 @@ namespace Tests.Fixtures
         #region MTF
 
         /// <summary>Writes the MTF descriptor blocks around the MQDA payload.</summary>
-        static byte[] WriteTape(byte[] mqda)
+        static byte[] WriteTape(byte[] mqda, int sequence, int families)
         {
+            // a striped backup's TAPE block holds its media family: signature, image size, sequence
+            // number, family count and the family's GUID
+            byte[] family = new byte[32];
+            BitConverter.GetBytes(0xF00000ADu).CopyTo(family, 0);
+            BitConverter.GetBytes((uint)mqda.Length).CopyTo(family, 4);
+            BitConverter.GetBytes((uint)sequence).CopyTo(family, 8);
+            BitConverter.GetBytes((uint)families).CopyTo(family, 12);
+            new Guid(sequence, 0, 0, new byte[8]).ToByteArray().CopyTo(family, 16);
             MemoryStream ms = new MemoryStream();
             DateTime when = CatalogDate.AddDays(1);
 
@@ -714,7 +743,7 @@ namespace Tests.Fixtures
                 BitConverter.GetBytes((ushort)Flb).CopyTo(b, 84);
                 MtfDate(when).CopyTo(b, 88);
                 b[93] = 1;
-            });
+            }, families > 1 ? new[] { Stream("MQTF", family) } : new byte[0][]);
 
             // SSET: data set number at 62, name/description/password/user at 64-76, the set's GUID at 100
             Block(ms, "SSET", new[] { BackupName, "Full backup of " + DatabaseName, "", "FIXTURESRV\\tester" }, new[] { 64, 68, 72, 76 }, b =>

@@ -14,7 +14,8 @@ namespace Tests.Sqb
     /// The recovery program's .sqb job, through step 2's BackupSelectionForm as RecoveryForm opens
     /// it: a plain and an encrypted .sqb wrapping the fixture backup give the .bak's objects,
     /// table script and rows; the encrypted one's password is asked for and a wrong one refused. A
-    /// device's stream must outlive the finalizing of another device's unused MTF reader.
+    /// device's stream outlives the finalizing of another device's unused MTF reader, and a set
+    /// striped over the devices is read from all its stripes.
     /// </summary>
     [Collection("Forms")]
     public class SqbRecoveryTests : IDisposable
@@ -44,9 +45,11 @@ namespace Tests.Sqb
             byte[] bak = TestBackupWriter.Build();
             string bakPath = Path.Combine(dir, "fixture.bak"), plain = Path.Combine(dir, "plain.sqb"), secret = Path.Combine(dir, "secret.sqb");
             File.WriteAllBytes(bakPath, bak);
-            File.WriteAllBytes(plain, SqbFileWriter.Write(EncryptionMode.None, "", bak));
-            // The encrypted file has two devices; the set is read from the second.
-            File.WriteAllBytes(secret, SqbFileWriter.Write(EncryptionMode.SaltedStrongPassword, "pässword", 60, 65536, bak, bak));
+            // Two devices each: the plain file's each hold the whole backup, the encrypted file's
+            // are the two stripes of the backup striped over two media families. Each set is read
+            // from the second device.
+            File.WriteAllBytes(plain, SqbFileWriter.Write(EncryptionMode.None, "", 60, 65536, bak, bak));
+            File.WriteAllBytes(secret, SqbFileWriter.Write(EncryptionMode.SaltedStrongPassword, "pässword", 60, 65536, TestBackupWriter.BuildStripes(2)));
             IList<BackupSet> sets;
             BackupRestorer.CheckFile(bakPath, new string[0], out sets);
             string[] expected;
@@ -90,15 +93,15 @@ namespace Tests.Sqb
 
                 ListView files = (ListView)typeof(BackupSelectionForm).GetField("m_listFiles", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 ListView setList = (ListView)typeof(BackupSelectionForm).GetField("m_listSets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                Assert.Equal(new[] { "1 backup set", "2 backup sets" }, files.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
-                Assert.Equal(3, setList.Items.Count);
-                foreach (int i in new[] { 0, 2 })
+                Assert.Equal(new[] { "2 backup sets", "2 backup sets" }, files.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+                Assert.Equal(4, setList.Items.Count);
+                foreach (int i in new[] { 1, 3 })
                 {
                     setList.Items[i].Selected = true;
                     form.OKClicked(null, EventArgs.Empty);
                     Assert.Equal(TestBackupWriter.DatabaseName, form.SelectedBackupSet.DatabaseName);
-                    Assert.Equal(i == 0 ? plain : secret, form.SelectedBackupSet.FileName);
-                    Assert.Equal(i / 2, form.SelectedBackupSet.Index);
+                    Assert.Equal(i == 1 ? plain : secret, form.SelectedBackupSet.FileName);
+                    Assert.Equal(1, form.SelectedBackupSet.Index);
                     using (BackupRestorer restorer = form.BackupInfo)
                         Assert.Equal(expected, Read(restorer, form.SelectedBackupSet));
                 }
