@@ -83,6 +83,8 @@ internal class SQLInstanceSelectionForm : System.Windows.Forms.Form {
         m_btnCancel.UseVisualStyleBackColor = true;
         // SQLInstanceSelectionForm
         AcceptButton = m_btnOK;
+        AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
+        AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
         CancelButton = m_btnCancel;
         ClientSize = new System.Drawing.Size(374, 205);
         Controls.Add(m_selectDatabaseControl);
