@@ -21,6 +21,7 @@ namespace Tests.Recover
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "recover-" + Guid.NewGuid().ToString("N"));
         readonly BackupRestorer restorer;
+        readonly BackupSet set;
         readonly Dictionary<string, DependencyReference> objects = new Dictionary<string, DependencyReference>();
 
         public RecoverTests()
@@ -31,7 +32,7 @@ namespace Tests.Recover
             IList<BackupSet> sets;
             BackupRestorer.CheckFile(bak, new string[0], out sets);
             restorer = new BackupRestorer(new[] { bak }, new string[0]);
-            restorer.SelectBackupSet(sets[0]);
+            restorer.SelectBackupSet(set = sets[0]);
             foreach (DependencyReference o in restorer.GetRestorableObjects())
                 objects[o.QualifiedName] = o;
         }
@@ -114,6 +115,64 @@ namespace Tests.Recover
             Assert.Equal(shown, new UTF8Encoding(false, true).GetString(utf8));
             Assert.Equal(new byte[] { 0xFF, 0xFE }, unicode.Take(2));
             Assert.Equal(shown, Encoding.Unicode.GetString(unicode, 2, unicode.Length - 2));
+        }
+
+        /// <summary>Calls a handler of the main window while a timer reads the modal dialog it opens, then cancels it.</summary>
+        static void Click<T>(RecoveryForm main, string handler, Action<T> read) where T : Form
+        {
+            Timer timer = new Timer();
+            timer.Interval = 100;
+            timer.Tick += delegate
+            {
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                read(dialog);
+                dialog.DialogResult = DialogResult.Cancel;
+            };
+            timer.Start();
+            try
+            {
+                main.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { null, EventArgs.Empty });
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        [Fact]
+        public void TheMainWindowsButtonsWaitForACheckedObjectAndHandTheCheckedOnesOn()
+        {
+            Launcher.SetStartupArgs(new string[0]);
+            using (RecoveryForm main = new RecoveryForm())
+            {
+                IntPtr handle = main.Handle;
+                main.GetType().GetField("_backupInfo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(main, restorer);
+                main.GetType().GetField("_backupFile", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(main, set);
+                main.GetType().GetMethod("FillBackupObjectsIntree", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { restorer.GetRestorableObjects() });
+                Button viewSql = Get<Button>(main, "m_viewSqlBtn"), recover = Get<Button>(main, "m_restoreButton");
+                Assert.False(viewSql.Enabled || recover.Enabled);
+
+                List<TreeNode> nodes = new List<TreeNode>();
+                ObjectTreeView.Traverse(Get<ObjectTreeView>(main, "m_objectsCheckTreeView").Nodes[0], n => { if (n.Text == "[Sales].[Customers]" || n.Text == "[Sales].[BigCustomers]") nodes.Add(n); });
+                nodes.ForEach(n => n.Checked = true);
+                Assert.True(viewSql.Enabled && recover.Enabled);
+
+                string script = null;
+                Click<RecoveryScriptForm>(main, "m_viewSqlBtn_Click", f => script = All(f).OfType<SchemaTextBox>().Single().Controls.OfType<TextBox>().Single().Text);
+                Assert.Contains("CREATE TABLE [Sales].[Customers]", script);
+                Assert.Contains("CREATE VIEW [Sales].[BigCustomers]", script);
+                Assert.DoesNotContain("[Sales].[Orders]", script);
+
+                string[] listed = null;
+                Click<RecoverObjectForm>(main, "m_restoreButton_Click", f => listed = Get<ObjectsGrid>(f, "m_objectsGrid").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value.ToString()).ToArray());
+                Assert.Equal(new[] { "[Sales].[BigCustomers]", "[Sales].[Customers]" }, listed);
+
+                nodes.ForEach(n => n.Checked = false);
+                Assert.False(viewSql.Enabled || recover.Enabled);
+            }
         }
 
         /// <summary>Shows the dialog; closes the progress dialog once its run has ended, then the dialog.</summary>
