@@ -2,7 +2,7 @@
 /// The columns of a table's PRIMARY KEY and UNIQUE constraints, in key order, from the backed up
 /// database's catalog.
 /// </summary>
-internal sealed class KeyColumnQuery : QueryBase
+internal sealed class KeyColumnQuery : QueryBase, IObjectIdQuery
 {
     private readonly DatabaseContext backupViews;
     private readonly int objectId;
@@ -18,18 +18,20 @@ internal sealed class KeyColumnQuery : QueryBase
     {
         get
         {
-            // The object id is an int supplied by this code, so it is formatted into the text as
-            // the other catalog queries do.
             return string.Format(
                 @"SELECT k.name AS ConstraintName, k.index_id AS IndexID, k.is_primary_key AS IsPrimaryKey,
                          k.is_clustered AS IsClustered, k.fill_factor AS FillFactor, k.column_name AS ColumnName,
                          k.is_descending_key AS IsDescending
                   FROM {0} k
-                  WHERE k.object_id = {1}
+                  WHERE k.object_id = @objectId
                   ORDER BY k.index_id, k.key_ordinal"
-                , backupViews.GetView(22).GetName()
-                , objectId);
+                , backupViews.GetView(22).GetName());
         }
+    }
+
+    int IObjectIdQuery.ObjectId
+    {
+        get { return objectId; }
     }
 
     TableDefinition2 QueryBase.TableDefinition

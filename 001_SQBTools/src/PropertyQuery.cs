@@ -3,7 +3,7 @@ using System.Data;
 /// <summary>
 /// The extended properties (sysxprops) of an object: name and value of each.
 /// </summary>
-internal sealed class PropertyQuery : QueryBase
+internal sealed class PropertyQuery : QueryBase, IObjectIdQuery
 {
     private readonly DatabaseContext backupViews;
     private readonly int objectId;
@@ -20,9 +20,14 @@ internal sealed class PropertyQuery : QueryBase
         get
         {
             backupViews.EnsureTableLoaded(13);
-            return string.Format("SELECT p.name AS name, p.value AS value, p.subid AS minor_id FROM {0} p WHERE p.class = 1 AND p.id = {1} ORDER BY p.subid",
-                backupViews.GetTable(13).Name, objectId);
+            return string.Format("SELECT p.name AS name, p.value AS value, p.subid AS minor_id FROM {0} p WHERE p.class = 1 AND p.id = @objectId ORDER BY p.subid",
+                backupViews.GetTable(13).Name);
         }
+    }
+
+    int IObjectIdQuery.ObjectId
+    {
+        get { return objectId; }
     }
 
     TableDefinition2 QueryBase.TableDefinition

@@ -7,3 +7,11 @@ internal interface QueryBase
 
 	TableDefinition2 TableDefinition { get; }
 }
+
+/// <summary>
+/// A query of one object's rows: its SQL takes the object id as the parameter @objectId.
+/// </summary>
+internal interface IObjectIdQuery
+{
+	int ObjectId { get; }
+}

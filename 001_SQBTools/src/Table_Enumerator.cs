@@ -761,6 +761,14 @@ internal class SqlQueryEnumerable : ObjectSource
 		IDbCommand command = this.backupViews.CreateCommand();
 
 		command.CommandText = this.queryer.Sql;
+		IObjectIdQuery byId = this.queryer as IObjectIdQuery;
+		if (byId != null)
+		{
+			IDbDataParameter parameter = command.CreateParameter();
+			parameter.ParameterName = "@objectId";
+			parameter.Value = byId.ObjectId;
+			command.Parameters.Add(parameter);
+		}
 		// The timeout value is passed to CommandTimeout, which counts seconds.
 		command.CommandTimeout = DefaultTimeoutMs;
 

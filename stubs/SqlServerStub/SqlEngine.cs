@@ -3,6 +3,7 @@
 // the built-in functions the programs use), USE, SET, PRINT and EXEC of sp_executesql and the
 // compression test procedures in master. Batches sent to a user database that are not plain queries
 // (a recovery script) are appended to <data>/<database>.log. Anything else gets an ERROR token.
+// Every database is online; one whose .mdf file is read-only is a read-only database.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

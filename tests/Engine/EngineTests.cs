@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using Tests.Fixtures;
 using Xunit;
 
@@ -163,7 +164,7 @@ namespace Tests.Engine
                         {
                             actual = ((string)actual).TrimEnd(' ');
                         }
-                        Assert.True(Equals(expected, actual) || (expected is byte[] && actual is byte[] && ((byte[])expected).Length == ((byte[])actual).Length),
+                        Assert.True(Equals(expected, actual) || (expected is byte[] && actual is byte[] && ((byte[])expected).SequenceEqual((byte[])actual)),
                             TestBackupWriter.CustomerColumns[c] + " of row " + r + ": " + expected + " <> " + actual);
                     }
                 }

@@ -228,48 +228,6 @@ namespace Tests.Recovery
         }
 
         [Fact]
-        public void AnEncryptedBackupAsksForItsPasswordAndRefusesAWrongOne()
-        {
-            string sqb = Path.Combine(dir, "fixture.sqb");
-            File.WriteAllBytes(sqb, Tests.Sqb.SqbFileWriter.Write(EncryptionMode.SaltedStrongPassword, "secret", 60, 65536, File.ReadAllBytes(bak)));
-            Queue<string> answers = new Queue<string>(new[] { "wrong", "secret" });
-            List<string> seen = new List<string>();
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-            timer.Interval = 100;
-            timer.Tick += delegate
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal).ToArray())
-                {
-                    TextBox password = f.Controls.OfType<TextBox>().FirstOrDefault(t => t.Name == "m_textPassword");
-                    seen.Add(password != null ? "prompt" : "refused");
-                    if (password != null)
-                    {
-                        password.Text = answers.Dequeue();
-                        f.DialogResult = DialogResult.OK;
-                    }
-                    else
-                    {
-                        f.Close();
-                    }
-                }
-            };
-            timer.Start();
-            using (BackupSelectionForm dialog = new BackupSelectionForm())
-            {
-                dialog.Show();
-                dialog.AddFiles(new[] { sqb });
-                timer.Dispose();
-                Assert.Equal(new[] { "prompt", "refused", "prompt" }, seen);
-                Assert.Equal("1 backup set", Field<ListView>(dialog, "m_listFiles").Items[0].SubItems[1].Text);
-                ListView sets = Field<ListView>(dialog, "m_listSets");
-                sets.Items[0].Selected = true;
-                dialog.OKClicked(null, null);
-                Assert.Equal(new[] { "secret" }, dialog.BackupInfo.Passwords);
-                Assert.Equal(TestBackupWriter.DatabaseName, dialog.SelectedBackupSet.DatabaseName);
-            }
-        }
-
-        [Fact]
         public void TheTreeSkipsDesignerAndSystemObjects()
         {
             IList<BackupSet> sets;

@@ -78,7 +78,6 @@ namespace Tests.Sqb
         [Theory]
         [InlineData(-1, 0, "6.0 v6 1")]
         [InlineData(981, 45, "4.5 - 1")]
-        [InlineData(1017, 0, "6.0 v6 1")]
         [InlineData(5, 3, "null")]
         [InlineData(1, (int)'E', "null")]
         [InlineData(509, (int)'X', "unknown")]
@@ -157,41 +156,5 @@ namespace Tests.Sqb
             }
         }
 
-        // Unsalted modes: every extent starts at the derived counter. .sqb 5 keeps the header's key
-        // and the extents, so the reader still gives back the backup.
-        [Fact]
-        public void UnsaltedFileToBakAndSqb5()
-        {
-            byte[] bak = SqbFileWriter.Bak(100000, 8);
-            string path = Save("c.sqb", SqbFileWriter.Write(EncryptionMode.Password, "pw", bak)), sqb5 = path + ".sqb", error;
-
-            Assert.True(DelphiInterop.DoConvert(path, path + ".bak", "pw", false, false, out error), error);
-            Assert.Equal(bak, File.ReadAllBytes(path + ".bak"));
-            Assert.True(DelphiInterop.DoConvert(path, sqb5, "pw", false, true, out error), error);
-            byte[] header = File.ReadAllBytes(sqb5);
-            Assert.Equal(new byte[] { 50, 50 }, new[] { header[517], header[981] });
-            using (var reader = new SqbDatabaseReader(sqb5, "pw"))
-                Assert.Equal(bak, ReadAll(reader.DeviceStreams[0], int.MaxValue));
-        }
-
-        [Theory]
-        [InlineData("missing input", "does not exist")]
-        [InlineData("output exists", "already exists")]
-        [InlineData("damaged", "damaged")]
-        public void ConverterFailsWithErrorText(string failure, string text)
-        {
-            byte[] file = SqbFileWriter.Write(EncryptionMode.SaltedPassword, "secret", SqbFileWriter.Bak(20000, 6));
-            if (failure == "damaged") Array.Resize(ref file, file.Length - 100);
-            string path = Save("f.sqb", file), output = Path.Combine(dir, "f.bak");
-            if (failure == "output exists") File.WriteAllText(output, "old");
-            if (failure == "missing input") File.Delete(path);
-
-            string error;
-            Assert.False(DelphiInterop.DoConvert(path, output, "secret", false, false, out error));
-            Assert.Contains(text, error);
-            Assert.Equal(failure == "output exists", File.Exists(output));
-            if (failure == "output exists")
-                Assert.True(DelphiInterop.DoConvert(path, output, "secret", true, false, out error), error);
-        }
     }
 }

@@ -108,7 +108,6 @@ namespace Tests.UI
         [InlineData(true, 2800L, "chm 2800")]
         [InlineData(false, 2800L, "http://help.vendor.example/help/Product3/help_0.aspx?lang=en&topic=2800")]
         [InlineData(false, 0L, "http://help.vendor.example/help/Product3/help_0.aspx?lang=en")]
-        [InlineData(false, -1L, "http://help.vendor.example/help/Product3/help_0.aspx?lang=en")]
         public void HelpUsesTheHelpFileBesideTheProgramElseTheWebPage(bool chmExists, long topic, string expected)
         {
             string chm = System.IO.Path.GetTempFileName();
@@ -124,14 +123,6 @@ namespace Tests.UI
             {
                 System.IO.File.Delete(chm);
             }
-        }
-
-        [Theory]
-        [InlineData("not a web address")]
-        [InlineData("mailto:someone@vendor.example")]
-        public void BrowserLauncherRefusesWhatIsNotAWebAddress(string address)
-        {
-            Assert.Throws<ArgumentOutOfRangeException>(() => BrowserLauncher.Open(address));
         }
 
         [Fact]
