@@ -119,6 +119,7 @@ internal sealed class BackupRestorer : IDisposable
 	{
 		BackupReader2 backup = GetReader();
 		List<DependencyReference> objects = new List<DependencyReference>();
+		ICollection<int> referencing = backup.QueryReferencingObjectIds();
 		AbstractDataReader rows = backup.QueryAll();
 		try
 		{
@@ -126,8 +127,9 @@ internal sealed class BackupRestorer : IDisposable
 			{
 				ObjectGroupKey type = (ObjectGroupKey)Convert.ToInt32(rows.GetValue("type"));
 				bool scripted = type != ObjectGroupKey.UserDefinedType;
-				objects.Add(new DependencyReference(Convert.ToInt32(rows.GetValue("object_id")), Convert.ToString(rows.GetValue("schema_name")),
-					Convert.ToString(rows.GetValue("name")), type, scripted, false));
+				int id = Convert.ToInt32(rows.GetValue("object_id"));
+				objects.Add(new DependencyReference(id, Convert.ToString(rows.GetValue("schema_name")),
+					Convert.ToString(rows.GetValue("name")), type, scripted, referencing.Contains(id)));
 			}
 		}
 		finally

@@ -5,6 +5,7 @@ using Microsoft.Win32;
 /// The product's licence record: the serial number stored for the current user when the product
 /// was activated. Activation itself needs the vendor's licensing service, which this program does
 /// not contain, so no record is ever written here and a serial number typed in is not accepted.
+/// This record is a stand-in for that service: it always refuses, whatever the registry holds.
 /// </summary>
 internal class Licence
 {
@@ -39,10 +40,11 @@ internal class Licence
 	}
 
 	/// <summary>
-	/// True when the product has been activated on this machine.
+	/// True when the product has been activated on this machine; no serial number can be
+	/// confirmed without the licensing service, so never.
 	/// </summary>
 	public bool Exists()
 	{
-		return !string.IsNullOrEmpty(SerialNumber);
+		return false;
 	}
 }

@@ -141,12 +141,19 @@ internal partial class RecoveryForm : Form
                                             m_panelServer.Location = new Point(m_panelServer.Location.X, m_panelServer.Location.Y - adjust);
                                             m_panelSelectObject.Location = new Point(m_panelSelectObject.Location.X, m_panelSelectObject.Location.Y - adjust);
                                         });
-            if (!String.IsNullOrEmpty(Launcher.InstanceName))
-            {
-                // Given a startup instance name, the destination dialog opens at once and is
-                // pre-filled from the startup arguments.
-                BeginInvoke((MethodInvoker) SelectSourceNoSQLInstance);
-            }
+            // The trial dialog comes first. Given a startup instance name, the destination dialog
+            // then opens and is pre-filled from the startup arguments.
+            BeginInvoke((MethodInvoker) delegate
+                                        {
+                                            if (!Launcher.Version.Exists())
+                                            {
+                                                ShowStartupDialog();
+                                            }
+                                            if (!IsDisposed && !String.IsNullOrEmpty(Launcher.InstanceName))
+                                            {
+                                                SelectSourceNoSQLInstance();
+                                            }
+                                        });
         }
         SetupMenu();
         Launcher.CloseSplash();
@@ -272,6 +279,17 @@ internal partial class RecoveryForm : Form
                                          try
                                          {
                                              data = restorer.GetTableData(table, 100, cancellation);
+                                             // A binary value shows as the script writes it, 0x and its hex digits.
+                                             foreach (DataRow row in data.Rows)
+                                             {
+                                                 for (int i = 0; i < data.Columns.Count; i++)
+                                                 {
+                                                     if (row[i] is byte[])
+                                                     {
+                                                         row[i] = SqlLiteralFormatter.FormatBinary((byte[])row[i]);
+                                                     }
+                                                 }
+                                             }
                                          }
                                          catch (Exception ex)
                                          {

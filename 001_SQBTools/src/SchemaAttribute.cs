@@ -65,8 +65,8 @@ internal sealed class SchemaAttribute : SchemaComponent
                 writeInformation.Writer.AppendText(" form=\"qualified\"");
             }
 
-            // Status bit 1 marks fixed. A default taken from the scope uses the opposite test,
-            // writing fixed when the bit is clear.
+            // Status bit 1 marks fixed, for the attribute's own default and for one taken from the
+            // scope alike.
             if ((DefaultText != null) && (!this.IsReferenced))
             {
                 if ((StatusBits & 1) == 1)
@@ -78,7 +78,7 @@ internal sealed class SchemaAttribute : SchemaComponent
             {
                 if ((Scope != null) && (Scope.GetDefaultValue() != null))
                 {
-                    if ((StatusBits & 1) == 0)
+                    if ((StatusBits & 1) == 1)
                     {
                         writeInformation.Writer.AppendText(" fixed=\"" + Scope.GetDefaultValue() + "\"");
                     }

@@ -121,6 +121,15 @@ internal static class SqlLiteralFormatter
 			{
 				return FormatDateTime((System.DateTime)value);
 			}
+			if (value is System.TimeSpan)
+			{
+				// time and datetimeoffset are quoted in layouts SQL Server reads whatever the culture.
+				return string.Format("'{0}'", ((System.TimeSpan)value).ToString("hh\\:mm\\:ss\\.fffffff", usCulture));
+			}
+			if (value is System.DateTimeOffset)
+			{
+				return string.Format("'{0}'", ((System.DateTimeOffset)value).ToString("o", usCulture));
+			}
 			if (value is byte[])
 			{
 				return FormatBinary((byte[])value);
@@ -139,12 +148,13 @@ internal static class SqlLiteralFormatter
 				if (value is double)
 				{
 					// Numbers are written with en-US formatting so the decimal separator is always
-					// '.', whatever the machine culture.
-					return ((double)value).ToString(usCulture.NumberFormat);
+					// '.', whatever the machine culture; floats in the round-trip format, so every
+					// digit comes back.
+					return ((double)value).ToString("R", usCulture.NumberFormat);
 				}
 				if (value is float)
 				{
-					return ((float)value).ToString(usCulture.NumberFormat);
+					return ((float)value).ToString("R", usCulture.NumberFormat);
 				}
 				if (value is decimal)
 				{

@@ -126,8 +126,8 @@ namespace SQBConverterGUI
 
         #region adding and removing rows
         /// <summary>
-        /// A file already in the list is replaced in place, with no row count event and no re-sort;
-        /// only a new file is appended.
+        /// A file already in the list is replaced in place; a new file is appended. Either way the
+        /// row count event fires, after a re-sort.
         /// </summary>
         public void AddFile(FileRow row)
         {
@@ -136,6 +136,7 @@ namespace SQBConverterGUI
                 if(m_files[i].FileName == row.FileName)
                 {
                     m_files[i] = row;
+                    FireRowCountChanged();
                     return; 
                 }
             }
@@ -160,9 +161,9 @@ namespace SQBConverterGUI
 
             Comparison<FileRow> comparer;
 
-            // With ascending false the comparers put l before r, and with ascending true they put
-            // r before l. The grid's direction flag is mapped the other way round here.
-            if (!ascending)
+            // With ascending true the comparers put l before r, and with ascending false they put
+            // r before l.
+            if (ascending)
             {
                 switch (col)
                 {

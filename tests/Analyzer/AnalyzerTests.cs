@@ -233,8 +233,11 @@ namespace Tests.Analyzer
             Assert.True(Get<Button>(form, "btnStart").Enabled);
         }
 
-        [Fact]
-        public void CancelStopsRunningTest()
+        // Cancelled by the window's Cancel button, or by another client of the server.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void CancelStopsRunningTest(bool cancelButton)
         {
             FrmMain form = Connected();
             Get<ComboBox>(form, "cbDatabases").SelectedItem = "Big";
@@ -242,7 +245,10 @@ namespace Tests.Analyzer
 
             Click(form, "btnStart_Click");
             WaitUntil(() => Get<CompressionDetails>(form, "m_details").ProcessedSize > 0);
-            Click(form, "btnCancel_Click");
+            if (cancelButton)
+                Click(form, "btnCancel_Click");
+            else
+                Assert.True(Helper.CancelTest("Big"));
             WaitUntil(() => Get<Button>(form, "btnStart").Enabled);
 
             Assert.Equal(2, Get<int>(form, "m_status"));

@@ -110,6 +110,21 @@ namespace Tests.Converter
         }
 
         [Fact]
+        public void AConvertedFileAddedAgainIsPendingAndConvertible()
+        {
+            string path = Valid("a.sqb");
+            Add(path);
+            Model.GetRow(0).Status = FileStatus.Success;
+            Call("UpdateConvertButton");
+            Assert.False(ConvertEnabled);
+
+            Add(path);
+            Assert.Equal(1, Grid.RowCount);
+            Assert.Equal("Pending", Grid.Rows[0].Cells[1].Value);
+            Assert.True(ConvertEnabled);
+        }
+
+        [Fact]
         public void RemoveSelected()
         {
             Add(Valid("a.sqb"), Valid("b.sqb"), Valid("c.sqb"));
@@ -165,11 +180,12 @@ namespace Tests.Converter
             MethodInfo click = typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
             MouseEventArgs mouse = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
 
-            // The model maps the grid's first (ascending) click to Z-A, as FilesTableModel says.
-            click.Invoke(Grid, new object[] { new DataGridViewCellMouseEventArgs(2, -1, 5, 5, mouse) });
-            Assert.Equal(new[] { "c.sqb", "b.sqb", "a.sqb" }, Names());
+            // The order is the one the header's arrow shows: A-Z first, then Z-A.
             click.Invoke(Grid, new object[] { new DataGridViewCellMouseEventArgs(2, -1, 5, 5, mouse) });
             Assert.Equal(new[] { "a.sqb", "b.sqb", "c.sqb" }, Names());
+            Assert.Equal(SortOrder.Ascending, Grid.Columns[2].HeaderCell.SortGlyphDirection);
+            click.Invoke(Grid, new object[] { new DataGridViewCellMouseEventArgs(2, -1, 5, 5, mouse) });
+            Assert.Equal(new[] { "c.sqb", "b.sqb", "a.sqb" }, Names());
             Assert.Equal(SortOrder.Descending, Grid.Columns[2].HeaderCell.SortGlyphDirection);
         }
     }

@@ -93,6 +93,8 @@ namespace Tests.Engine
                 Assert.Equal(ObjectGroupKey.StoredProcedure, objects["[Sales].[GetOrders]"].TypeInDatabase);
                 Assert.Contains(restorer.GetRestorableObjects(), o => o.Name == "Sales" && o.TypeInDatabase == ObjectGroupKey.Schema);
                 Assert.False(objects.ContainsKey("[sys].[sysschobjs]"));
+                // The view and the procedure reference a table; the tables reference nothing.
+                Assert.Equal(new[] { "[Sales].[BigCustomers]", "[Sales].[GetOrders]" }, objects.Values.Where(o => o.HasDependencies).Select(o => o.QualifiedName).OrderBy(n => n));
 
                 Assert.Contains(TestBackupWriter.ViewText.Trim(), restorer.GetObjectScript(objects["[Sales].[BigCustomers]"]));
                 Assert.Contains(TestBackupWriter.ProcedureText.Trim(), restorer.GetObjectScript(objects["[Sales].[GetOrders]"]));

@@ -63,6 +63,12 @@ namespace Tests.Engine
                 XmlSchemaElement id = (XmlSchemaElement)sequence.Items[0], codeElement = (XmlSchemaElement)sequence.Items[1];
                 Assert.Equal("Id:int:1", id.Name + ":" + id.SchemaTypeName.Name + ":" + id.MinOccurs);
                 Assert.Equal("Code:CodeType:0", codeElement.Name + ":" + codeElement.SchemaTypeName.Name + ":" + codeElement.MinOccurs);
+
+                // The attributes: Currency with the default its placement gives, Version fixed.
+                XmlSchemaAttribute currency = (XmlSchemaAttribute)orderType.AttributeUses[new XmlQualifiedName("Currency")];
+                XmlSchemaAttribute version = (XmlSchemaAttribute)orderType.AttributeUses[new XmlQualifiedName("Version")];
+                Assert.Equal("default EUR, fixed ", "default " + currency.DefaultValue + ", fixed " + currency.FixedValue);
+                Assert.Equal("default , fixed 1", "default " + version.DefaultValue + ", fixed " + version.FixedValue);
             }
         }
     }

@@ -310,19 +310,21 @@ namespace Tests.Fixtures
             idxstats.Rows.Add(new object[] { OrdersId, 1, PrimaryKeyName, 0x28, PrimaryKeyId, (byte)0, (byte)1, (byte)0, 1, 0, (long)orders.RowsetId });
             iscols.Rows.Add(new object[] { OrdersId, 1, 1, 2, 1, (byte)0, (byte)0, (byte)0, (byte)0 });
 
-            singleRefs.Rows.Add(new object[] { (byte)0, ViewId, 0, CustomersId, 0, 0 });
-            singleRefs.Rows.Add(new object[] { (byte)0, ProcedureId, 0, OrdersId, 0, 0 });
+            // The view's reference to Customers and the procedure's to Orders (class 0, as sys.sql_dependencies shows them).
+            multiRefs.Rows.Add(new object[] { (byte)0, ViewId, 0, CustomersId, 0, 0 });
+            multiRefs.Rows.Add(new object[] { (byte)0, ProcedureId, 0, OrdersId, 0, 0 });
 
             objValues.Rows.Add(new object[] { (byte)1, ViewId, 0, 0, null, Encoding.Unicode.GetBytes(ViewText) });
             objValues.Rows.Add(new object[] { (byte)1, ProcedureId, 0, 0, null, Encoding.Unicode.GetBytes(ProcedureText) });
 
             // The XML schema collection Sales.OrderSchema (class 10, intprop its schema) in namespace
             // urn:fixture:orders: the simple type CodeType (a string of at most 10 characters), the
-            // complex type OrderType (a sequence of the elements Id int and an optional Code CodeType),
-            // and the element Order of OrderType. The built-in collection 1 holds anyType, string and int.
+            // complex type OrderType (a sequence of the elements Id int and an optional Code CodeType, the
+            // attribute Currency string with the default EUR from its placement and Version int fixed to 1
+            // by its status bit 1), and the element Order of OrderType. The built-in collection 1 holds anyType, string and int.
             // Each collection's namespace is a sysmultiobjrefs row of class 82 naming its URI.
             clsobjs.Rows.Add(new object[] { (byte)10, XmlCollectionId, XmlCollectionName, 0, "XS", SchemaId, CatalogDate, CatalogDate });
-            string[] names = { "http://www.w3.org/2001/XMLSchema", "string", "int", XmlNamespace, "CodeType", "OrderType", "Order", "Id", "Code", "anyType" };
+            string[] names = { "http://www.w3.org/2001/XMLSchema", "string", "int", XmlNamespace, "CodeType", "OrderType", "Order", "Id", "Code", "anyType", "Currency", "Version" };
             for (int i = 0; i < names.Length; i++)
             {
                 qnames.Rows.Add(new object[] { i + 1, names[i].GetHashCode(), i + 1, names[i] });
@@ -340,6 +342,8 @@ namespace Tests.Fixtures
                 new object[] { 65539, XmlCollectionId, 1, (byte)0, 8, "E", 65538, "E", "N", 0, null, null },
                 new object[] { 65540, XmlCollectionId, 1, (byte)0, 9, "E", 65538, "E", "N", 0, null, null },
                 new object[] { 65541, XmlCollectionId, 1, (byte)1, 7, "E", 0, "E", "N", 0, null, null },
+                new object[] { 65542, XmlCollectionId, 1, (byte)0, 11, "A", 65537, "A", "N", 0, null, null },
+                new object[] { 65543, XmlCollectionId, 1, (byte)0, 12, "A", 65537, "A", "N", 1, null, null },
             };
             xmlComponents.Rows.AddRange(components);
             int[,] placements = { { 65536, 0, 16, 1, 1 }, { 65537, 0, 1, 1, 1 }, { 65539, 1, 30, 1, 1 }, { 65540, 1, 65536, 1, 1 }, { 65541, 1, 65537, 1, 1 },
@@ -348,6 +352,10 @@ namespace Tests.Fixtures
             {
                 xmlPlacements.Rows.Add(new object[] { placements[i, 0], placements[i, 1], placements[i, 2], 0, placements[i, 3], placements[i, 4], null });
             }
+            xmlPlacements.Rows.Add(new object[] { 65542, 1, 16, 0, 1, 1, null });
+            xmlPlacements.Rows.Add(new object[] { 65543, 1, 30, 0, 1, 1, null });
+            xmlPlacements.Rows.Add(new object[] { 65537, 2, 65542, 0, 0, 1, "EUR" });
+            xmlPlacements.Rows.Add(new object[] { 65537, 3, 65543, 0, 0, 1, "1" });
             xmlFacets.Rows.Add(new object[] { 65536, 1, "LX", (short)0, "10" });
             return tables;
         }

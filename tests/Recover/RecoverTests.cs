@@ -306,6 +306,25 @@ namespace Tests.Recover
         }
 
         [Fact]
+        public void TimeOffsetAndFloatLiteralsComeBackAsTheyWere()
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("'14:30:00.1234567'", SqlLiteralFormatter.FormatQuoted(new TimeSpan(0, 14, 30, 0) + TimeSpan.FromTicks(1234567)));
+                Assert.Equal("'2009-05-17T14:30:00.0000000+02:00'", SqlLiteralFormatter.FormatQuoted(new DateTimeOffset(2009, 5, 17, 14, 30, 0, TimeSpan.FromHours(2))));
+                Assert.Equal("0.30000000000000004", SqlLiteralFormatter.FormatQuoted(0.1 + 0.2));
+                Assert.Equal("123456789.12345679", SqlLiteralFormatter.FormatQuoted(123456789.123456789));
+                Assert.Equal("0.1", SqlLiteralFormatter.FormatQuoted(0.1f));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void RowsBecomeInsertsWithALiteralPerTypeAfterTheCreateInTheirOwnGoBatch()
         {
             using (ExecutionBlock script = restorer.GetRecoveryScript(new[] { objects["[Sales].[Orders]"], objects["[Sales].[Customers]"] }))

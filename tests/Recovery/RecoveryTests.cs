@@ -209,6 +209,7 @@ namespace Tests.Recovery
             Assert.Equal(TestBackupWriter.CustomerRows.Length, customers.Rows.Count);
             Assert.Equal("Alice Smith", customers.Rows[0]["Name"]);
             Assert.Equal(DBNull.Value, customers.Rows[2]["Big"]);
+            Assert.Equal("0x010203ff", customers.Rows[0]["Data"]);
 
             // Another object chosen while the rows load: the first read is cancelled.
             ObjectTreeView tree = Field<ObjectTreeView>(form, "m_objectsCheckTreeView");

@@ -22,9 +22,9 @@ namespace Tests.UI
 
         /// <summary>
         /// Shows the main window and pumps its messages for a while; each dialog it opens is
-        /// recorded and then closed with the given result.
+        /// recorded and then closed with the next of the given results (the last one for the rest).
         /// </summary>
-        static List<Form> Start(RecoveryForm form, DialogResult answer)
+        static List<Form> Start(RecoveryForm form, params DialogResult[] answers)
         {
             List<Form> dialogs = new List<Form>();
             bool stop = false;
@@ -39,6 +39,7 @@ namespace Tests.UI
                     {
                         if (f != form && f.Modal && f.IsHandleCreated && !dialogs.Contains(f))
                         {
+                            DialogResult answer = answers[Math.Min(dialogs.Count, answers.Length - 1)];
                             dialogs.Add(f);
                             f.BeginInvoke(new MethodInvoker(delegate { f.DialogResult = answer; }));
                         }
@@ -64,30 +65,42 @@ namespace Tests.UI
         public void NativeProductShowsTheTrialFirstThenTwoRenumberedSteps()
         {
             Launcher.SetStartupArgs(new string[0]);
-            using (RecoveryForm form = new RecoveryForm())
+            // A serial number written by hand in the registry is no licence.
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\ZalriLio\ObjectLevelRecovery"))
+                key.SetValue("SerialNumber", "ABCDE-12345-FGHIJ");
+            try
             {
-                List<Form> dialogs = Start(form, DialogResult.OK);
-                // No licence exists here, so the trial dialog comes before anything else.
-                TrialForm trial = Assert.IsType<TrialForm>(Assert.Single(dialogs));
-                Assert.Same(form, trial.Owner);
-                Assert.Equal(ZalriLio.ObjectLevelRecovery.Properties.Resources.OlrNativeProductSlogan, trial.Slogan);
-                Assert.False(Field<Panel>(form, "m_panelServer").Visible);
-                Assert.Equal("1", Field<Label>(form, "m_labelSource").Text.Substring(0, 1));
-                Assert.Equal("2", Field<Label>(form, "m_labelSelectObject").Text.Substring(0, 1));
-                Assert.True(Field<Label>(form, "m_labelSource").Enabled);
+                using (RecoveryForm form = new RecoveryForm())
+                {
+                    List<Form> dialogs = Start(form, DialogResult.OK);
+                    // No licence exists here, so the trial dialog comes before anything else.
+                    TrialForm trial = Assert.IsType<TrialForm>(Assert.Single(dialogs));
+                    Assert.Same(form, trial.Owner);
+                    Assert.Equal(ZalriLio.ObjectLevelRecovery.Properties.Resources.OlrNativeProductSlogan, trial.Slogan);
+                    Assert.False(Field<Panel>(form, "m_panelServer").Visible);
+                    Assert.Equal("1", Field<Label>(form, "m_labelSource").Text.Substring(0, 1));
+                    Assert.Equal("2", Field<Label>(form, "m_labelSelectObject").Text.Substring(0, 1));
+                    Assert.True(Field<Label>(form, "m_labelSource").Enabled);
+                }
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\ZalriLio\ObjectLevelRecovery", false);
             }
         }
 
         [Fact]
-        public void RestrictedProductOpensTheDestinationAtOnceAndUsesTheArgumentsOnce()
+        public void RestrictedProductShowsTheTrialThenTheDestinationAndUsesTheArgumentsOnce()
         {
             Launcher.SetStartupArgs(new[] { "SRV", "two", "three" });
             try
             {
                 using (RecoveryForm form = new RecoveryForm())
                 {
-                    List<Form> dialogs = Start(form, DialogResult.Cancel);
-                    Assert.IsType<SQLInstanceSelectionForm>(Assert.Single(dialogs));
+                    List<Form> dialogs = Start(form, DialogResult.OK, DialogResult.Cancel);
+                    Assert.Equal(2, dialogs.Count);
+                    Assert.Equal(ZalriLio.ObjectLevelRecovery.Properties.Resources.OlrSqbProductSlogan, Assert.IsType<TrialForm>(dialogs[0]).Slogan);
+                    Assert.IsType<SQLInstanceSelectionForm>(dialogs[1]);
                     Assert.Null(Launcher.InstanceName);
                     Assert.Null(Launcher.StartupArgTwo);
                     Assert.False(form.Controls.Contains(Field<MenuStrip>(form, "m_menu")));

@@ -185,7 +185,7 @@ namespace CompressionAnalyzer
 
 		/// <summary>
 		/// Shows the latest figures. When the test has ended, the buttons are reset and a completed
-		/// test is marked as such (a cancelled one was marked by Cancel).
+		/// or cancelled test is marked as such.
 		/// </summary>
 		private void UpdateUI(bool completed)
 		{
@@ -196,6 +196,8 @@ namespace CompressionAnalyzer
 			{
 				if (m_status == 1)
 					ucCompressionResults1.SetCompleted();
+				else if (m_status == 2)
+					ucCompressionResults1.SetCancelled();
 				else if (m_status < 0 && m_error != null)
 					MessageBox.Show("The compression test failed: " + m_error, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
