@@ -63,10 +63,9 @@ internal static class CommandLineParser {
                 // With no arguments, fail early only when the spec declares minimum requirements.
                 // Otherwise the parser still runs so that defaults and required checks apply.
                 if (null == args || args.Length == 0) {
-                    if (spec.IsRequireOneOfDefined) {
-                        spec.PrintProductTitleLineToConsole(false);
+                    if (null != spec.GetRequireOneOfArgs) {
                         ProcessExitCode.SetExitCode(ExitCode.InvalidCommandLine);
-                        throw new CommandLineException2(string.Format(Strings.ERR_MISSINGREQUIRED, TextFormatter.Join<string>(spec.RequiredWithoutExclusionArgs, ", ")));
+                        throw new CommandLineException2(string.Format(Strings.ERR_MISSINGREQUIRED, TextFormatter.Join<string>(spec.GetRequireOneOfArgs, ", ")));
                     }
                 }
 

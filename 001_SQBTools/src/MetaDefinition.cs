@@ -492,9 +492,11 @@ internal sealed class CommandLineSpec : DefinitionBase
             textReader.XmlResolver = null;
             if (schema != null)
             {
-                // These settings add no schemas and no validation type, so this reader does not
-                // validate against the schema that was read.
+                // The reader validates against the schema that was read; a violation throws an
+                // XmlSchemaException.
                 settings = new XmlReaderSettings();
+                settings.Schemas.Add(schema);
+                settings.ValidationType = ValidationType.Schema;
                 schemaReader = XmlReader.Create(textReader, settings);
             }
             xmlDoc.Load(schema == null ? textReader : schemaReader);
@@ -717,17 +719,17 @@ internal sealed class CommandLineSpec : DefinitionBase
     #endregion MergeDefinitionsWithInheritanceSupport
 
     /// <summary>
-    /// Defaults drawn from the assembly win over values in the spec file; the spec's text is used
-    /// only when no default was recorded.
+    /// Values in the spec file win over defaults drawn from the assembly; a default is used only
+    /// when the spec has no such element.
     /// </summary>
     private string GetAttributeOrDefault(string key)
     {
-        string value;
-        if (_defaultAttributes.TryGetValue(key, out value))
+        string value = GetChildText(key);
+        if (value == null)
         {
-            return value;
+            _defaultAttributes.TryGetValue(key, out value);
         }
-        return GetChildText(key);
+        return value;
     }
 
     #endregion
@@ -891,7 +893,7 @@ internal sealed class CommandLineSpec : DefinitionBase
             IList<string> ret = new List<string>();
             foreach (ArgDefinition definition in _argumentDefinitions.Values)
             {
-                if (definition.IsRequired)
+                if (definition.IsRequired && !ret.Contains(definition.Name))
                 {
                     ret.Add(definition.Name);
                 }

@@ -11,7 +11,7 @@ internal partial class RuleSet : ICloneable {
     public RuleSet( RuleSet original ) {
         ruleFactory = original.ruleFactory;
         matcherFactory = original.matcherFactory;
-        rulesByType = new Dictionary<string, TargetRules>();
+        rulesByType = new Dictionary<string, TargetRules>( StringComparer.InvariantCultureIgnoreCase );
         foreach ( var keyValuePair in original.rulesByType ) {
             rulesByType[keyValuePair.Key] = (TargetRules)keyValuePair.Value.Clone();
         }

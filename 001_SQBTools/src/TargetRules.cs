@@ -15,8 +15,8 @@ internal partial class TargetRules : System.ICloneable {
         targetType = original.targetType;
         rules = new List<TargetRule>( original.rules );
         globalRules = new List<TargetRule>( original.globalRules );
-        rulesByTarget = new Dictionary<string, IList<TargetRule>>( original.rulesByTarget );
-        globalRulesByTarget = new Dictionary<string, IList<TargetRule>>( original.globalRulesByTarget );
+        rulesByTarget = new Dictionary<string, IList<TargetRule>>( original.rulesByTarget, System.StringComparer.InvariantCultureIgnoreCase );
+        globalRulesByTarget = new Dictionary<string, IList<TargetRule>>( original.globalRulesByTarget, System.StringComparer.InvariantCultureIgnoreCase );
     }
 
     internal TargetRules( string targetType ) {

@@ -58,7 +58,12 @@ namespace Tests.Libs
 
         internal static ArgumentParser Parse(params string[] args)
         {
-            return CommandLineParser.Parse(new MemoryStream(Encoding.UTF8.GetBytes(Spec)), args);
+            return ParseSpec(Spec, args);
+        }
+
+        private static ArgumentParser ParseSpec(string spec, params string[] args)
+        {
+            return CommandLineParser.Parse(new MemoryStream(Encoding.UTF8.GetBytes(spec)), args);
         }
 
         [Fact]
@@ -89,6 +94,30 @@ namespace Tests.Libs
             Assert.Contains(message, Output.ToString());
         }
 
+        // The spec's requireOneOf list is checked first; without it the parser reports what is
+        // missing. A required argument may exclude all others.
+        [Theory]
+        [InlineData("name='restore'", "name='restore'", "Missing required argument(s): /database.")]
+        [InlineData("name='restore'", "name='restore' requireOneOf='database, threads'", "Missing required argument(s): database, threads.")]
+        [InlineData("alias='d'", "alias='d' excludes='*'", "Missing required argument(s): /database.")]
+        public void NoArgumentsReportTheMinimumRequirementsUnderOneTitle(string from, string to, string message)
+        {
+            Assert.Null(ParseSpec(Spec.Replace(from, to)));
+            Assert.Equal((int)ExitCode.InvalidCommandLine, Environment.ExitCode);
+            string output = Output.ToString();
+            Assert.Contains(message, output);
+            Assert.Equal(output.IndexOf("Object Restore V1.0"), output.LastIndexOf("Object Restore V1.0"));
+        }
+
+        [Theory]
+        [InlineData("type='int' values='single' min", "type='integer' values='single' min")]
+        [InlineData("<enum name='modes'>", "<unknown /><enum name='modes'>")]
+        public void SpecsOutsideTheSchemaAreRefused(string from, string to)
+        {
+            Assert.Null(ParseSpec(Spec.Replace(from, to), "/d:x"));
+            Assert.Equal((int)ExitCode.InvalidMetaDefinition, Environment.ExitCode);
+        }
+
         [Fact]
         public void PlainHelpListsTheOptions()
         {
@@ -102,6 +131,35 @@ namespace Tests.Libs
             Assert.Contains("/outputwidth:<columns>", help);
             Assert.Contains("/help (Alias: /?)", help);
             Assert.Equal(0, Environment.ExitCode);
+        }
+
+        // A tool runs as the entry assembly, whose name and version are only defaults for the
+        // spec's; the stand-in SQL Server (without arguments it prints its usage) plays the tool.
+        [Fact]
+        public void HelpTitleIsTheSpecsOwnUnderAnEntryAssembly()
+        {
+            AppDomain tool = AppDomain.CreateDomain("tool", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                tool.ExecuteAssembly(typeof(SqlServerStub.StubServer).Assembly.Location);
+                tool.DoCallBack(PrintHelp);
+
+                string help = (string)tool.GetData("help");
+                Assert.StartsWith("Object Restore V1.0" + Environment.NewLine, help);
+                Assert.Contains(Environment.NewLine + "restore.exe -", help);
+            }
+            finally
+            {
+                AppDomain.Unload(tool);
+            }
+        }
+
+        private static void PrintHelp()
+        {
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            Parse("/?");
+            AppDomain.CurrentDomain.SetData("help", output.ToString());
         }
 
         [Fact]

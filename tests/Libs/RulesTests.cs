@@ -22,6 +22,7 @@ namespace Tests.Libs
         [InlineData("type", "type", "table", true)]
         [InlineData("type", "type", "View", true)]
         [InlineData("type", "type", "Procedure", false)]
+        [InlineData("TYPE", "TYPE", "Procedure", false)]
         [InlineData("Table", "dbo.Orders", null, true)]
         [InlineData("Table", "DBO.TEMP_1", null, false)]
         [InlineData("View", "dbo.Temp", null, true)]
@@ -30,6 +31,7 @@ namespace Tests.Libs
             RuleSet rules = Rules("/d:x", "/include:Table,View", "/exclude:table:dbo.Temp*");
 
             Assert.Equal(permitted, rules.Permits(targetType, target, objectType));
+            Assert.Equal(permitted, ((RuleSet)rules.Clone()).Permits(targetType, target, objectType));
         }
 
         [Fact]
