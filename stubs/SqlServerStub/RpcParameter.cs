@@ -3,17 +3,11 @@ namespace SqlServerStub
 {
 	internal class RpcParameter
 	{
-		public RpcParameter(string name, bool output, SqlType type, object value)
+		public RpcParameter(object value)
 		{
-			Name = name;
-			Output = output;
-			Type = type;
 			Value = value;
 		}
 
-		public string Name { get; private set; }
-		public bool Output { get; private set; }
-		public SqlType Type { get; private set; }
 		public object Value { get; private set; }
 	}
 }

@@ -1,7 +1,6 @@
 // A stand-in for SQL Server for this project's programs and tests: the state of one client session
-// (login, login database, current database).
+// (login database, current database).
 using System;
-using System.Collections.Generic;
 
 namespace SqlServerStub
 {
@@ -17,24 +16,11 @@ namespace SqlServerStub
 		public StubServer Server { get; private set; }
 		public int Spid { get; private set; }
 		public string ServerName { get; private set; }
-		public string User { get; private set; }
 		public string LoginDatabase { get; private set; }
 		public string Database { get; set; }
-		/// <summary>SET options of the session, e.g. NOCOUNT = ON.</summary>
-		public Dictionary<string, string> Options { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-		public bool NoCount
+		public void Login(string database)
 		{
-			get
-			{
-				string value;
-				return Options.TryGetValue("NOCOUNT", out value) && value == "ON";
-			}
-		}
-
-		public void Login(string user, string database)
-		{
-			User = user;
 			LoginDatabase = Database = database;
 		}
 
@@ -42,7 +28,6 @@ namespace SqlServerStub
 		public void Reset()
 		{
 			Database = LoginDatabase;
-			Options.Clear();
 		}
 	}
 }

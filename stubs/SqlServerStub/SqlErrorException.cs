@@ -17,7 +17,6 @@ namespace SqlServerStub
 		public int Number { get; private set; }
 		public int Severity { get; private set; }
 		public int State { get; private set; }
-		public string Procedure { get; set; }
 
 		public static SqlErrorException Syntax(string near)
 		{

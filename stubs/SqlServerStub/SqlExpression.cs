@@ -20,7 +20,7 @@ namespace SqlServerStub
 		public Func<Dictionary<string, object>, List<Dictionary<string, object>>, object> Eval { get; private set; }
 		/// <summary>The column name a select item gets without an alias (a column's own name).</summary>
 		public string Name { get; set; }
-		/// <summary>Holds SUM or COUNT, so it is evaluated over the group.</summary>
+		/// <summary>Holds SUM, so it is evaluated over the group.</summary>
 		public bool Aggregate { get; set; }
 	}
 }

@@ -5,10 +5,7 @@ namespace SqlServerStub
 	{
 		Int,
 		BigInt,
-		SmallInt,
-		TinyInt,
 		NVarChar,
-		VarBinary,
 		Bit
 	}
 }

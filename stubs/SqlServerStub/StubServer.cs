@@ -36,11 +36,6 @@ namespace SqlServerStub
 		public int BlockDelayMs { get; set; }
 		public TextWriter Log { get; set; }
 
-		public string ConnectionString
-		{
-			get { return "Data Source=127.0.0.1," + Port + ";Initial Catalog=master;User ID=" + Login + ";Password=" + Password; }
-		}
-
 		/// <summary>Starts listening and returns the port.</summary>
 		public int Start()
 		{
@@ -152,7 +147,7 @@ namespace SqlServerStub
 			return File.Exists(file) && (File.GetAttributes(file) & FileAttributes.ReadOnly) != 0;
 		}
 
-		/// <summary>The rows of the database's sysfiles: its data file and, if present, its log file.</summary>
+		/// <summary>The rows of the database's sysfiles, each with its size: its data file and, if present, its log file.</summary>
 		internal List<Dictionary<string, object>> Files(string database)
 		{
 			List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
@@ -164,14 +159,7 @@ namespace SqlServerStub
 					continue;
 				long length = exists ? new FileInfo(paths[i]).Length : 0;
 				Dictionary<string, object> row = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-				row["fileid"] = (short)(i + 1);
-				row["groupid"] = (short)(i == 0 ? 1 : 0);
 				row["size"] = (int)((length + 8191) / 8192);
-				row["maxsize"] = -1;
-				row["growth"] = 10;
-				row["status"] = i == 0 ? 0x2 : 0x42;
-				row["name"] = i == 0 ? database : database + "_log";
-				row["filename"] = paths[i];
 				rows.Add(row);
 			}
 			return rows;

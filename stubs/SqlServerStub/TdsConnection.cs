@@ -11,7 +11,7 @@ namespace SqlServerStub
 {
 	internal class TdsConnection
 	{
-		private const byte PacketBatch = 1, PacketRpc = 3, PacketReply = 4, PacketAttention = 6, PacketTransaction = 14, PacketLogin = 16, PacketPrelogin = 18;
+		private const byte PacketBatch = 1, PacketRpc = 3, PacketReply = 4, PacketAttention = 6, PacketLogin = 16, PacketPrelogin = 18;
 		private const byte StatusEndOfMessage = 0x01, StatusResetConnection = 0x08, StatusResetConnectionSkipTran = 0x10;
 		/// <summary>The version the stand-in reports: 11.00.3000.</summary>
 		internal const int VersionMajor = 11, VersionMinor = 0, VersionBuild = 3000;
@@ -90,16 +90,14 @@ namespace SqlServerStub
 						writer.EnvChange(18, new byte[0], new byte[0]);
 					}
 					SqlEngine engine = new SqlEngine(session, writer, CheckAttention);
-					if (type != PacketBatch && type != PacketRpc && type != PacketTransaction)
+					if (type != PacketBatch && type != PacketRpc)
 						break;
 					try
 					{
 						if (type == PacketBatch)
 							engine.ExecuteBatch(Encoding.Unicode.GetString(message, HeadersLength(message), message.Length - HeadersLength(message)));
-						else if (type == PacketRpc)
-							Rpc(message, engine);
 						else
-							engine.Fail(new SqlErrorException(3902, 16, 1, "Transactions are not supported by this server."));
+							Rpc(message, engine);
 					}
 					catch (Exception ex) when (!(ex is IOException || ex is SocketException || ex is ObjectDisposedException))
 					{
@@ -276,7 +274,6 @@ namespace SqlServerStub
 		{
 			uint tdsVersion = BitConverter.ToUInt32(login, 4);
 			int requestedSize = BitConverter.ToInt32(login, 8);
-			bool integrated = (login[25] & 0x80) != 0;
 			string user = LoginString(login, 40);
 			byte[] password = new byte[UShortAt(login, 46) * 2];
 			Buffer.BlockCopy(login, UShortAt(login, 44), password, 0, password.Length);
@@ -290,9 +287,7 @@ namespace SqlServerStub
 			string program = LoginString(login, 48);
 			TdsWriter writer = new TdsWriter();
 			string error = null;
-			if (integrated)
-				error = "Login failed. The login is from an untrusted domain and cannot be used with Windows authentication.";
-			else if (user != server.Login || Encoding.Unicode.GetString(password) != server.Password)
+			if (user != server.Login || Encoding.Unicode.GetString(password) != server.Password)
 				error = string.Format("Login failed for user '{0}'.", user);
 			else if (database.Length > 0 && server.FindDatabase(database) == null)
 			{
@@ -302,13 +297,13 @@ namespace SqlServerStub
 			server.WriteLog("spid {0}: login '{1}' from '{2}' to '{3}': {4}", Spid, user, program, database, error ?? "ok");
 			if (error != null)
 			{
-				writer.Error(new SqlErrorException(integrated ? 18452 : 18456, 14, 1, error), session.ServerName);
+				writer.Error(new SqlErrorException(18456, 14, 1, error), session.ServerName);
 				writer.Done(TdsWriter.DoneToken, 0, 0, 0);
 				writer.Finish();
 				Send(writer.ToArray());
 				return false;
 			}
-			session.Login(user, database.Length > 0 ? server.FindDatabase(database) : "master");
+			session.Login(database.Length > 0 ? server.FindDatabase(database) : "master");
 			writer.EnvChange(1, session.Database, "");
 			writer.Info(5701, 2, 0, string.Format("Changed database context to '{0}'.", session.Database), session.ServerName, "", 1);
 			writer.EnvChange(7, TdsWriter.Collation, new byte[0]);
@@ -330,27 +325,21 @@ namespace SqlServerStub
 			return message.Length >= 4 ? BitConverter.ToInt32(message, 0) : 0;
 		}
 
-		/// <summary>Reads the RPC request(s) of the message and runs each.</summary>
+		/// <summary>Reads the RPC request of the message and runs it.</summary>
 		private void Rpc(byte[] message, SqlEngine engine)
 		{
-			RpcReader reader = new RpcReader(message, HeadersLength(message));
-			while (!reader.AtEnd)
+			string name;
+			List<RpcParameter> parameters;
+			try
 			{
-				string name;
-				List<RpcParameter> parameters;
-				try
-				{
-					parameters = reader.ReadRequest(out name);
-				}
-				catch (SqlErrorException ex)
-				{
-					engine.Fail(ex);
-					return;
-				}
-				engine.ExecuteRpc(name, parameters);
-				if (engine.Interrupted())
-					return;
+				parameters = new RpcReader(message, HeadersLength(message)).ReadRequest(out name);
 			}
+			catch (SqlErrorException ex)
+			{
+				engine.Fail(ex);
+				return;
+			}
+			engine.ExecuteRpc(name, parameters);
 		}
 	}
 }

@@ -17,8 +17,6 @@ namespace SqlServerStub
 		private long lastDone = -1;
 		private bool statementError;
 
-		public bool HasError { get; private set; }
-
 		public byte[] ToArray()
 		{
 			return buffer.ToArray();
@@ -28,7 +26,7 @@ namespace SqlServerStub
 		{
 			buffer.SetLength(0);
 			lastDone = -1;
-			HasError = statementError = false;
+			statementError = false;
 		}
 
 		/// <summary>Clears the "more" bit of the last DONE token, making it the final one of the response.</summary>
@@ -110,8 +108,8 @@ namespace SqlServerStub
 
 		public void Error(SqlErrorException error, string server)
 		{
-			HasError = statementError = true;
-			Sized(0xAA, () => Message(error.Number, error.State, error.Severity, error.Message, server, error.Procedure ?? "", 1));
+			statementError = true;
+			Sized(0xAA, () => Message(error.Number, error.State, error.Severity, error.Message, server, "", 1));
 		}
 
 		private void Message(int number, int state, int severity, string message, string server, string procedure, int line)
@@ -173,10 +171,6 @@ namespace SqlServerStub
 						UShort(column.Length * 2);
 						Bytes(Collation);
 						break;
-					case SqlType.VarBinary:
-						Byte(0xA5);
-						UShort(column.Length);
-						break;
 					default:
 						Byte(0x26);
 						Byte(IntSize(column.Type));
@@ -204,15 +198,6 @@ namespace SqlServerStub
 							Bytes(text);
 						}
 						break;
-					case SqlType.VarBinary:
-						if (value == null)
-							UShort(0xFFFF);
-						else
-						{
-							UShort(((byte[])value).Length);
-							Bytes((byte[])value);
-						}
-						break;
 					default:
 						if (value == null)
 							Byte(0);
@@ -231,13 +216,7 @@ namespace SqlServerStub
 
 		private static int IntSize(SqlType type)
 		{
-			switch (type)
-			{
-				case SqlType.TinyInt: return 1;
-				case SqlType.SmallInt: return 2;
-				case SqlType.BigInt: return 8;
-				default: return 4;
-			}
+			return type == SqlType.BigInt ? 8 : 4;
 		}
 	}
 }
