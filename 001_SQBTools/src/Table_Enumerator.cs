@@ -954,16 +954,16 @@ internal sealed partial class ObjectsTableDefinition : QueryBase
 	}
 
 	/// <summary>
-	/// collection of table component objects, for this query type
-	/// </summary>
-	/// <summary>
 	/// The query for the backup's catalog version.
 	/// </summary>
 	string QueryBase.Sql
 	{
-	    get { return backupViews.Version == DbVersion.Sql2000 ? LegacySql : CatalogSql; }
+		get { return backupViews.Version == DbVersion.Sql2000 ? LegacySql : CatalogSql; }
 	}
 
+	/// <summary>
+	/// collection of table component objects, for this query type
+	/// </summary>
 	TableDefinition2 QueryBase.TableDefinition
 	{
 		get
@@ -1038,18 +1038,18 @@ internal sealed partial class DefinitionTableDefinition : QueryBase
         }
     }
 
-    /// <summary>
-    /// collection of table component objects, for this query type
-    /// </summary>
-    /// <summary>
-    /// The query for the backup's catalog version.
-    /// </summary>
-    string QueryBase.Sql
-    {
-        get { return backupViews.Version == DbVersion.Sql2000 ? LegacySql : CatalogSql; }
-    }
+	/// <summary>
+	/// The query for the backup's catalog version.
+	/// </summary>
+	string QueryBase.Sql
+	{
+		get { return backupViews.Version == DbVersion.Sql2000 ? LegacySql : CatalogSql; }
+	}
 
-    TableDefinition2 QueryBase.TableDefinition
+	/// <summary>
+	/// collection of table component objects, for this query type
+	/// </summary>
+	TableDefinition2 QueryBase.TableDefinition
 	{ get { if (tableDefinition == null) {tableDefinition = new TableDefinition2(); tableDefinition.Add (new ColumnDefinition2 ("Definition", DataType.Text, 1000, "Definition"));}; return tableDefinition;}
 	}
 
