@@ -40,8 +40,8 @@ internal sealed partial class BackupReader2
 		using (IDbCommand command = this.context.CreateCommand())
 		{
 			command.CommandText = "SELECT DISTINCT depid FROM " + this.context.GetTable(14).Name + " WHERE class IN (@objectClass, @schemaBoundClass)";
-			AddParameter(command, "@objectClass", 0);
-			AddParameter(command, "@schemaBoundClass", 1);
+			DataStoreBase.AddParameter(command, "@objectClass", 0);
+			DataStoreBase.AddParameter(command, "@schemaBoundClass", 1);
 			using (IDataReader reader = command.ExecuteReader())
 			{
 				while (reader.Read())
@@ -51,14 +51,6 @@ internal sealed partial class BackupReader2
 			}
 		}
 		return ids;
-	}
-
-	private static void AddParameter(IDbCommand command, string name, object value)
-	{
-		IDbDataParameter parameter = command.CreateParameter();
-		parameter.ParameterName = name;
-		parameter.Value = value;
-		command.Parameters.Add(parameter);
 	}
 
 	private AbstractDataReader RunQuery(int queryKind, ObjectSource source)

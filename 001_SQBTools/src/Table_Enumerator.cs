@@ -764,10 +764,7 @@ internal class SqlQueryEnumerable : ObjectSource
 		IObjectIdQuery byId = this.queryer as IObjectIdQuery;
 		if (byId != null)
 		{
-			IDbDataParameter parameter = command.CreateParameter();
-			parameter.ParameterName = "@objectId";
-			parameter.Value = byId.ObjectId;
-			command.Parameters.Add(parameter);
+			DataStoreBase.AddParameter(command, "@objectId", byId.ObjectId);
 		}
 		// The timeout value is passed to CommandTimeout, which counts seconds.
 		command.CommandTimeout = DefaultTimeoutMs;
