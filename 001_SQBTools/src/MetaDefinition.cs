@@ -764,7 +764,10 @@ internal sealed class CommandLineSpec : DefinitionBase
         get
         {
             string copyright = GetAttributeOrDefault("copyright");
-            // GetAttributeOrDefault may return null, and the Replace call would then throw.
+            if (copyright == null)
+            {
+                return String.Empty;
+            }
             copyright = copyright.Replace("(c)", "©");
             return copyright;
         }

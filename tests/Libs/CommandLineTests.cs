@@ -138,15 +138,31 @@ namespace Tests.Libs
         [Fact]
         public void HelpTitleIsTheSpecsOwnUnderAnEntryAssembly()
         {
+            string help = HelpUnderAnEntryAssembly(PrintHelp);
+
+            Assert.StartsWith("Object Restore V1.0" + Environment.NewLine, help);
+            Assert.Contains(Environment.NewLine + "restore.exe -", help);
+        }
+
+        // The stand-in's assembly carries no copyright either, so neither source gives one.
+        [Fact]
+        public void SpecWithoutCopyrightPrintsItsHelpUnderAnEntryAssembly()
+        {
+            string help = HelpUnderAnEntryAssembly(PrintHelpWithoutCopyright);
+
+            Assert.StartsWith("Object Restore V1.0" + Environment.NewLine, help);
+            Assert.DoesNotContain("Copyright", help);
+            Assert.Contains("/database:<database> (Alias: /d) REQUIRED", help);
+        }
+
+        private static string HelpUnderAnEntryAssembly(CrossAppDomainDelegate print)
+        {
             AppDomain tool = AppDomain.CreateDomain("tool", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
                 tool.ExecuteAssembly(typeof(SqlServerStub.StubServer).Assembly.Location);
-                tool.DoCallBack(PrintHelp);
-
-                string help = (string)tool.GetData("help");
-                Assert.StartsWith("Object Restore V1.0" + Environment.NewLine, help);
-                Assert.Contains(Environment.NewLine + "restore.exe -", help);
+                tool.DoCallBack(print);
+                return (string)tool.GetData("help");
             }
             finally
             {
@@ -156,9 +172,19 @@ namespace Tests.Libs
 
         private static void PrintHelp()
         {
+            PrintHelpOf(Spec);
+        }
+
+        private static void PrintHelpWithoutCopyright()
+        {
+            PrintHelpOf(Spec.Replace("<copyright>(c) Example</copyright>", ""));
+        }
+
+        private static void PrintHelpOf(string spec)
+        {
             StringWriter output = new StringWriter();
             Console.SetOut(output);
-            Parse("/?");
+            ParseSpec(spec, "/?");
             AppDomain.CurrentDomain.SetData("help", output.ToString());
         }
 
