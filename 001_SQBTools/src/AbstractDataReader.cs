@@ -31,7 +31,7 @@ internal abstract class AbstractDataReader
 	}
 	/// <summary>
 	/// A value whose runtime type is not exactly one of allowableType falls back to the default
-	/// just as null does; subclasses do not match.
+	/// just as null does; subclasses do not match, except that typeof (object) accepts any value.
 	/// </summary>
 	private static object Get(AbstractDataReader dr, string fieldName, bool required, object defaultValue, Type [] allowableType, out Type actType)
 	{
@@ -51,7 +51,7 @@ internal abstract class AbstractDataReader
 			bool passed = false;
 			foreach (Type t in allowableType)
 			{
-				if (returnValue.GetType () == t)
+				if (returnValue.GetType () == t || t == typeof (object))
 				{
 					passed = true;
 					break;
@@ -90,7 +90,7 @@ internal abstract class AbstractDataReader
 		if (t == typeof (Int32))
 			return (int)o;
 		if (t == typeof (Int64))
-			return (int)((long)o & 0x7FFFFFFF);
+			return checked ((int)(long)o);
 		else if (t == typeof (Int16))
 			return (Int16)o;
 		return defaultValue;
