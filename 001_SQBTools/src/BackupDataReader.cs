@@ -395,12 +395,20 @@ internal sealed class BackupDataReader : DataReaderBase, IDataReader
 
     public string GetSqlDate(int i)
     {
-        return currentRow.Values[valueIndexes[i]].GetDateString();
+        if (!nullFlags[i])
+        {
+            return currentRow.Values[valueIndexes[i]].GetDateString();
+        }
+        return null;
     }
 
     public string GetSqlDateTime2(int i)
     {
-        return currentRow.Values[valueIndexes[i]].GetDateTime2String();
+        if (!nullFlags[i])
+        {
+            return currentRow.Values[valueIndexes[i]].GetDateTime2String();
+        }
+        return null;
     }
 
     public string GetSqlDateTimeOffset(int i)
