@@ -83,9 +83,14 @@ internal sealed class BiDictionary<T0, T1> : IDictionary<T0, T1>
 			{
 				reverseMap.Remove(oldValue);
 			}
+			T0 otherKey;
+			if (reverseMap.TryGetValue(value, out otherKey))
+			{
+				forwardMap.Remove(otherKey);
+			}
 			forwardMap[key] = value;
-			// Indexer assignment here overwrites: if the value already belonged to another key,
-			// that key stays in the forward map but is no longer found by value.
+			// If the value already belonged to another key, that key was dropped from the forward
+			// map above, so the value maps back to this key alone.
 			reverseMap[value] = key;
 		}
 	}
@@ -208,6 +213,7 @@ internal sealed class BiDictionary<T0, T1> : IDictionary<T0, T1>
 
 	public bool Remove(KeyValuePair<T0, T1> item)
 	{
+		if (!Contains(item)) return false;
 		bool result = forwardMap.Remove(item.Key);
 		reverseMap.Remove(item.Value);
 	
