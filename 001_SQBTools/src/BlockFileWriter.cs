@@ -182,8 +182,13 @@ partial class BlockFileWriter : OperationBase
 		StreamWriter strWriter = null;
 		StreamReader strReader = null;
 		bool ReverseWork = false;
+		long originalLength = -1;
 		try
 		{
+			if (this.AppendToFile && File.Exists(_filename))
+			{
+				originalLength = new FileInfo(_filename).Length;
+			}
 			strSQLP = m_ExecutionBlock.GetTextStream();
 			// In append mode OpenOrCreate keeps the existing bytes and the seek moves to the end.
 			// Create truncates the file instead.
@@ -257,11 +262,21 @@ partial class BlockFileWriter : OperationBase
 			{
 				strFile.Close();
 			}
-			// On any failure, including cancellation, the whole output file is deleted, even in
-			// append mode where it held earlier content.
+			// On any failure, including cancellation, the output file is deleted, or in append
+			// mode over an existing file it is cut back to its earlier length.
 			if (ReverseWork) // the operation failed, so lets erase any data that we have written
 			{
-				File.Delete(_filename);
+				if (originalLength >= 0)
+				{
+					using (FileStream restore = new FileStream(_filename, FileMode.Open))
+					{
+						restore.SetLength(originalLength);
+					}
+				}
+				else
+				{
+					File.Delete(_filename);
+				}
 			}
 		}
 	}
