@@ -120,6 +120,9 @@ internal sealed class ClusteredIndex : IndexBase2 {
 
     public Record FindIndexKeyRow(IndexKey key, PageCache cache) {
         foreach (IndexBase page in partitions) {
+            if (page == null) {
+                continue;
+            }
             Record row = page.FindIndexKey(key, hobtSchema, tableSchema, cache);
             if (row != null) {
                 return row;
