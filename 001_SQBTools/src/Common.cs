@@ -34,7 +34,7 @@ internal struct RecordId
         RecordId rID = (RecordId)obj;
         if (Page.GetFileId() == rID.Page.GetFileId())
         {
-            return Page.GetFileId() == rID.Page.GetFileId() && Slot == rID.Slot;
+            return Page.Equals(rID.Page) && Slot == rID.Slot;
         }
         return false;
     }
@@ -450,7 +450,12 @@ internal sealed class ConcatenatedStream : Stream
         byte[] buffer = new byte[remaining];
         while (remaining > 0 && remaining != -1)
         {
-            remaining -= Read(buffer, 0, remaining);
+            int read = Read(buffer, 0, remaining);
+            if (read <= 0)
+            {
+                break;
+            }
+            remaining -= read;
         }
         return position;
     }
