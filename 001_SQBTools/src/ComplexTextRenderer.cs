@@ -17,6 +17,9 @@ internal sealed class ComplexTextRenderer
 	[DllImport("Gdi32.dll", CharSet = CharSet.Auto)]
 	internal static extern short ExtTextOut(IntPtr hdc, int x, int y, UniscribeNative.TextOutOptions options, ref UniscribeNative.NativeRect rect, [MarshalAs(UnmanagedType.LPWStr)] string text, uint count, int[] dx);
 
+	[DllImport("Gdi32.dll")]
+	private static extern bool DeleteObject(IntPtr hObject);
+
 	public Font RenderFont
 	{
 		get
@@ -26,9 +29,14 @@ internal sealed class ComplexTextRenderer
 		set
 		{
 			font = value;
-			// ToHfont creates a GDI font handle that is never deleted here, so every assignment
-			// allocates a new handle.
-			fontHandle = value.ToHfont();
+			// ToHfont creates a GDI font handle; the previous handle is deleted once the new one
+			// exists.
+			IntPtr newHandle = value.ToHfont();
+			if (fontHandle != IntPtr.Zero)
+			{
+				DeleteObject(fontHandle);
+			}
+			fontHandle = newHandle;
 			using (Image image = new Bitmap(1, 1))
 			{
 				using (Graphics graphics = Graphics.FromImage(image))
@@ -99,6 +107,10 @@ internal sealed class ComplexTextRenderer
 			for (int i = 0; i < runs.Count; i++)
 			{
 				FormatRun run = runs[i];
+				if (run.length <= 0)
+				{
+					continue;
+				}
 				long width;
 				DrawRun(hdc, clip, left, y, text.Substring(run.start, run.length), run, x, tabWidth, out width);
 				left += (int)width;
@@ -427,11 +439,11 @@ internal sealed class ComplexTextRenderer
 				}
 				int cp = charIndex;
 				bool isTrailing = trailing != 0;
-				// A trailing-edge hit means the caret sits after the character; stepping back one
-				// and keeping the trailing flag gives the same boundary.
+				// A trailing-edge hit means the caret sits after the character; the index moves past
+				// it while cp and the trailing flag measure that same boundary.
 				if (isTrailing)
 				{
-					cp--;
+					charIndex++;
 				}
 				// A hit beyond the text snaps to the trailing edge of the last character.
 				if (charIndex >= text.Length)
