@@ -23,7 +23,7 @@ internal sealed class ComponentPlacement {
 
 	public override int GetHashCode()
 	{
-		return base.GetHashCode();
+		return min_occurances ^ (max_occurances * 397) ^ (def_value == null ? 0 : def_value.GetHashCode());
 	}
 
 	/// <summary>
