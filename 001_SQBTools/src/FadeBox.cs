@@ -32,7 +32,7 @@ internal class FadeBox : UserControl
         this.fadeCompleted = (EventHandler) Delegate.Remove(this.fadeCompleted, value);
     }
 
-    private float opacity = 1.0f;
+    private float opacity = 255.0f;
 
     public FadeBox()
     {
@@ -102,25 +102,30 @@ internal class FadeBox : UserControl
         Graphics memoryGraphics = Graphics.FromImage(memoryBitmap);
         memoryGraphics.TranslateTransform(-e.ClipRectangle.X, -e.ClipRectangle.Y);
         memoryGraphics.SetClip(e.ClipRectangle);
-        memoryGraphics.FillRectangle(new SolidBrush(this.BackColor), this.ClientRectangle);
+        using (var backBrush = new SolidBrush(this.BackColor))
+        {
+            memoryGraphics.FillRectangle(backBrush, this.ClientRectangle);
+        }
 
         var attributes = new ImageAttributes();
         var colorMatrix = new ColorMatrix();
         colorMatrix.Matrix00 = 1.0f;
         colorMatrix.Matrix11 = 1.0f;
         colorMatrix.Matrix22 = 1.0f;
-        // The alpha multiplier is opacity, which the timer drives from 1 to 255, so any value
-        // above 1 draws the image fully opaque. Only the very start of a fade-in shows the change.
-        colorMatrix.Matrix33 = this.opacity;
+        // The alpha multiplier is opacity, which the timer drives from 1 to 255, scaled into
+        // the 0..1 range the matrix expects.
+        colorMatrix.Matrix33 = this.opacity / 255.0f;
         colorMatrix.Matrix44 = 1.0f;
         attributes.SetColorMatrix(colorMatrix);
         memoryGraphics.DrawImage(this.image, new Rectangle(0, 0, this.image.Width, this.image.Height), 0, 0, this.image.Width,
                               this.image.Height, GraphicsUnit.Pixel, attributes);
 
-        // Drawing the off-screen bitmap in one call avoids flicker; the bitmap and brush are never
-        // disposed.
+        // Drawing the off-screen bitmap in one call avoids flicker; the bitmap and attributes are
+        // disposed afterwards.
         e.Graphics.DrawImageUnscaled(memoryBitmap, e.ClipRectangle.X, e.ClipRectangle.Y);
         memoryGraphics.Dispose();
+        memoryBitmap.Dispose();
+        attributes.Dispose();
     }
 
     /// <summary>
