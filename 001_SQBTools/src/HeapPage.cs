@@ -78,6 +78,8 @@ internal sealed class HeapPage : IndexPage2
         var pageBuffer = new byte[8192];
         foreach (var record in leafPages)
         {
+            if (record == null)
+                continue;
             // pointerColumnIndex is 1-based and Values is 0-based, hence the minus one.
             var childPageId = new PageId(record.Values[pointerColumnIndex - 1].GetBytes(), 0);
             // Records whose child pointer equals PageId.Empty are skipped and no page is read for
