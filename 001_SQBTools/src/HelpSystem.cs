@@ -126,7 +126,7 @@ internal class HelpSystem
 			NativeMethods.SetWindowPos(viewer.Handle, -1, 0, 0, 0, 0, 1u | 2u);
 			viewer.LoadRequest(request);
 			lock (this.syncRoot) {
-				this.openViewers.Add(resourceId, viewer);
+				this.openViewers[resourceId] = viewer;
 			}
 			// ShowDialog runs a message loop on this pool thread; the viewer is removed from the
 			// map through Closed or Disposed.
