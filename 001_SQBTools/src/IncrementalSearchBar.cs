@@ -568,7 +568,14 @@ internal class IncrementalSearchBar : System.Windows.Forms.UserControl
 
 		// BeginInvoke brings the colour change back to the UI thread, because controls must not be
 		// touched from the worker thread.
-		BeginInvoke( new MethodInvoker( InvokeBlipSearchTextBackColourFlash ) );
+		try
+		{
+			BeginInvoke( new MethodInvoker( InvokeBlipSearchTextBackColourFlash ) );
+		}
+		catch ( InvalidOperationException )
+		{
+			// The control's handle is gone, so there is no box left to restore.
+		}
 	}
 
 	private void InvokeBlipSearchTextBackColourFlash()
