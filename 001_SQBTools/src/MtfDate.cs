@@ -34,14 +34,14 @@ internal class MtfDate
 
         // x2d-x2e
         ushort hour = (ushort)((buffer[offset + 3] & 0xF0) >> 4);
-        hour = (ushort)(hour + ((buffer[offset + 2] & 1) << 5));
+        hour = (ushort)(hour + ((buffer[offset + 2] & 1) << 4));
 
         // x2e-x2f
         ushort minute = (ushort)(buffer[offset + 4] >> 6);
         minute = (ushort)(minute + ((buffer[offset + 3] & 0xF) << 2));
 
         // rest
-        ushort second = (ushort)(buffer[offset + 4] & 0x1F);
+        ushort second = (ushort)(buffer[offset + 4] & 0x3F);
 
         // An out-of-range field, such as month 0 from an empty date, throws
         // ArgumentOutOfRangeException.
