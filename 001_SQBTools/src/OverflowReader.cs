@@ -76,7 +76,7 @@ internal sealed class OverflowReader {
     }
 
     internal byte[] GetColumnSlice(int i, int offset, int length) {
-        if (headerRecord == null || headerRecord.Values.Count <= i) {
+        if (headerRecord == null || headerRecord.Values.Count <= i || headerRecord.Values[i] == null) {
             return null;
         }
         byte[] source = headerRecord.Values[i].a();
