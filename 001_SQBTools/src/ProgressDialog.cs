@@ -13,16 +13,16 @@ internal partial class ProgressDialog : Form, IDialogOptions, ICancellable
     #region Windows API
 
     /// <summary>
-    /// Field order and 32-bit widths follow the Win32 MSG layout, because PeekMessage writes
-    /// straight into this struct by reference.
+    /// Field order and pointer-sized handle fields follow the Win32 MSG layout, because PeekMessage
+    /// writes straight into this struct by reference.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     private struct NativeMessage
     {
-        public int Hwnd;
+        public IntPtr Hwnd;
         public int Message;
-        public int WParam;
-        public int LParam;
+        public IntPtr WParam;
+        public IntPtr LParam;
         public int Time;
         public int PointX;
         public int PointY;
