@@ -236,6 +236,13 @@ internal sealed class ProgressTracker
     private static void handleStatusCallback(IAsyncResult ar)
     {
         var result = (StatusHandler)ar.AsyncState;
-        result.EndInvoke(ar);
+        try
+        {
+            result.EndInvoke(ar);
+        }
+        catch (Exception)
+        {
+            // A failing status handler must not bring down the process.
+        }
     }
 }
