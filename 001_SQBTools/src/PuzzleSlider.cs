@@ -139,8 +139,8 @@ internal class PuzzleSlider : UserControl
 		int TileWidth = Width / 4;
 		int TileHeight = Height / 4;
 
-		int x = mousePositionInControl.X / TileWidth;
-		int y = mousePositionInControl.Y / TileHeight;
+		int x = Math.Min(mousePositionInControl.X / TileWidth, 3);
+		int y = Math.Min(mousePositionInControl.Y / TileHeight, 3);
 
 		int toX = -1;
 		int toY = -1;
@@ -241,19 +241,26 @@ internal class PuzzleSlider : UserControl
 	private void ShufflePictures()
 	{
 		Random generator = new Random();
-		// The 50 random swaps include the blank and can swap a cell with itself, so the result
-		// need not be solvable or actually shuffled.
+		// The 50 random moves slide the blank into a neighbouring cell, so the result stays
+		// solvable but need not be far from solved.
+		int blankX = 3;
+		int blankY = 3;
 		for (int repeatShuffle = 0 ; repeatShuffle < 50 ; repeatShuffle ++)
 		{
 		
-			int x = generator.Next(0, 4);
-			int y = generator.Next(0, 4);
+			int step = generator.Next(0, 2) * 2 - 1;
+			int toX = blankX;
+			int toY = blankY;
 
-			int toX = generator.Next(0, 4);
-			int toY = generator.Next(0, 4);
+			if (generator.Next(0, 2) == 0)
+				toX = (blankX + step < 0 || blankX + step > 3) ? blankX - step : blankX + step;
+			else
+				toY = (blankY + step < 0 || blankY + step > 3) ? blankY - step : blankY + step;
 
 		
-			MoveTilePictures(x, y, toX, toY);
+			MoveTilePictures(blankX, blankY, toX, toY);
+			blankX = toX;
+			blankY = toY;
 		}
 		
 	}
@@ -301,7 +308,8 @@ internal class PuzzleSlider : UserControl
 
 	private void OnSizeChanged(object sender, EventArgs e)
 	{
-		BuildTiles();
+		if (_PuzzleImage != null)
+			BuildTiles();
 	}
 
 	private class TileInfo
