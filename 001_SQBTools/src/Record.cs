@@ -651,6 +651,7 @@ internal partial class Record
 						length--;
 					} else if (bytes[dataPos] == 0 && length == 1 && pageCompressionInfo.GetColumnBytes(col) != null) {
 						prefix = pageCompressionInfo.GetColumnBytes(col);
+						dataPos++;
 						length = prefix.Length;
 					} else if (bytes[dataPos] != 0 && pageCompressionInfo.GetColumnBytes(col) != null) {
 						prefix = pageCompressionInfo.GetColumnSlice(col, 0, bytes[dataPos++]);
@@ -823,7 +824,7 @@ internal partial class Record
 
 	public override string ToString() {
 		StringBuilder result = new StringBuilder();
-		foreach (ColumnValue field in Values) {
+		foreach (ColumnValue field in Values ?? new ColumnValue[0]) {
 			result.Append(String.Format("{0} | ", field));
 		}
 		return result.ToString();
