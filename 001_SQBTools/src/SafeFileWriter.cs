@@ -123,9 +123,8 @@ internal class SafeFileWriter: ConnectionBase
                 FileStream filestream = File.OpenWrite(_filename);
                 filestream.SetLength(0);
                 filestream.Seek(0, SeekOrigin.Begin);
-                // This writer uses StreamWriter's default UTF-8, not the encoding given to the
-                // constructor.
-                _filestream = new StreamWriter(filestream);
+                // This writer uses the encoding given to the constructor.
+                _filestream = new StreamWriter(filestream, _encoding);
             }
             finally
             {
