@@ -42,9 +42,8 @@ internal sealed class SchemaAttribute : SchemaComponent
     {
         if (!writeInformation.IsClosing)
         {
-            // TypeInfo is dereferenced here before the null check on the next line, so a null
-            // TypeInfo throws at this point.
-            string targetType = this.TypeInfo.GetQualifiedName();
+            // A null TypeInfo yields no target type.
+            string targetType = (this.TypeInfo != null) ? this.TypeInfo.GetQualifiedName() : null;
             bool forceWriteOfType = (TypeInfo != null) && (!this.IsReferenced);
 
             writeInformation.Writer.AppendText("<xsd:attribute " + this.ReferenceAttributeName() + "=\"" + this.QualifiedName(forceWriteOfType, cache) + "\"");
