@@ -188,7 +188,8 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		}
 		
 		// Write the document
-		rootNode.ApplyVisitor(writeInformation);
+		if (rootNode != null)
+			rootNode.ApplyVisitor(writeInformation);
 	}
 
 	internal void Load(SchemaComponentCollection collection)	
@@ -225,7 +226,7 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 		if (componentIds.Count == 0)
 		{
 			// An empty namespace still counts as converted, but rootNode stays null, so
-			// WriteDocument would get a null tree.
+			// WriteDocument writes nothing for it.
 			converted = true;
 			return;
 		}
@@ -344,6 +345,13 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 				converted = false;
 				return;
 			}
+		}
+
+		// Nothing was loaded, so there is no tree to resolve or sort.
+		if (schema == null)
+		{
+			converted = true;
+			return;
 		}
 
 		// REFERENCES
