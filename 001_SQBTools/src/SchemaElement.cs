@@ -34,6 +34,7 @@ internal sealed class SchemaElement : SchemaComponent
         : base(se)
     {
         _type = se._type;
+        _derivationType = se._derivationType;
         this.cache = se.cache;
     }
 
