@@ -138,7 +138,7 @@ internal sealed class SchemaNamespaceContext : NamespaceContextBase {
 		}
 		else
 		{
-			AddNamespaceDeclaration(prefix: "xmlns:ns{0}", schema: defaultSchema, nsid: namespaceId, countingNamespace: true, include: true, includeOnly: attribute);
+			AddNamespaceDeclaration(prefix: "xmlns:ns{0}", schema: schemaId, nsid: namespaceId, countingNamespace: true, include: true, includeOnly: attribute);
 		}
 	}
 
