@@ -96,6 +96,7 @@ static class ScriptPrinter
 				writer.WriteLine(line);
 				line = reader.ReadLine();
 			}
+			writer.Flush();
 		}
 		finally
 		{
