@@ -16,6 +16,7 @@ internal class ScrollingLabel : System.Windows.Forms.UserControl {
         // allowed to grow without limit, so long text wraps and grows downward.
         m_Label.MinimumSize = new System.Drawing.Size(Width - m_Scrollbar.Width, Font.Height);
         m_Label.MaximumSize = new System.Drawing.Size(Width - m_Scrollbar.Width, int.MaxValue);
+        m_Scrollbar.Maximum = System.Math.Max(0, m_Label.Height - Font.Height);
         // If the label got shorter than the scroll offset, the offset is pulled back to one line
         // above the bottom of the label.
         if (m_Scrollbar.Value > m_Label.Height) {
