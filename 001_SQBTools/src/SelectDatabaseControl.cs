@@ -572,12 +572,16 @@ internal class SelectDatabaseControl : UserControl
 			if (DatabaseBox.SelectedItem == null)
 				return DatabaseBox.Text.Trim();
 
-			// Unlike ServerName, any edited text is ignored once an item is selected; the selected
-			// item's text is returned.
 			if (((ImageItem)DatabaseBox.SelectedItem).Value is RefreshItem)
 				return null; // the user has selected the "Action: refresh" item
 
-			return DatabaseBox.SelectedItem.ToString().Trim();
+			// Like ServerName, edited text takes precedence over the selected item's text.
+			string sSelectedText = DatabaseBox.SelectedItem.ToString().Trim();
+			string sDisplayedText = DatabaseBox.Text.Trim();
+			if (sSelectedText != sDisplayedText)
+				return sDisplayedText;
+			else
+				return sSelectedText;
 		}
 	}
 
