@@ -727,14 +727,19 @@ using ZalriLio.ObjectLevelRecovery.Properties;
                 // The refresh entry is placed first so it sits at the top of the network group.
                 list.Insert(0, refresh);
 
-                populatingServers = true;
-                // BeginInvoke only queues the update, so the flag is cleared again here before the
-                // GUI thread has applied it.
+                // The flag is set and cleared on the GUI thread around the update itself.
                 this.SyncControlOnGuiThread(delegate
                 {
-                    ServerComboBox.m_AddComboItem(Resources.NetworkServers, list);
+                    populatingServers = true;
+                    try
+                    {
+                        ServerComboBox.m_AddComboItem(Resources.NetworkServers, list);
+                    }
+                    finally
+                    {
+                        populatingServers = false;
+                    }
                 } );
-                populatingServers = false;
 
                 // Written from the pool thread; the GUI thread reads it to decide whether to
                 // rescan.
@@ -935,12 +940,12 @@ using ZalriLio.ObjectLevelRecovery.Properties;
         #endregion
         #region Control overrides
         /// <summary>
-        /// Does not call the base method, so the EnabledChanged event itself is not raised for this
-        /// control.
+        /// Updates the child controls and then lets the base method raise the EnabledChanged event.
         /// </summary>
         protected override void OnEnabledChanged(EventArgs e)
         {
             UpdateEditableControls();
+            base.OnEnabledChanged(e);
         }
         #endregion
 
