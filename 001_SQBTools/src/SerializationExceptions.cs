@@ -60,10 +60,15 @@ internal class SerializationInvalidFileTypeException : SerializationInvalidFileE
     }
 
     /// <summary>
-    /// Hides the base FileName and returns the stored type name, so reading FileName through this
-    /// type and through the base type gives different values.
+    /// Hides the base FileName and returns the same stored file name, so reading FileName through
+    /// this type and through the base type gives the same value.
     /// </summary>
     public new string FileName
+    {
+        get { return base.FileName; }
+    }
+
+    public string TypeName
     {
         get { return (string)Data["ZalriLio.Shared.Utils.IO.Serialization.SerializationInvalidFileTypeException.TypeName"]; }
     }
