@@ -62,8 +62,8 @@ internal class ServerConnection : ConnectionBase
   }
 
   /// <summary>
-  /// Doubles every quote character. Used only when a value holds both quote kinds, e.g. a'b"c
-  /// becomes a''b""c.
+  /// Doubles every double quote character. Used only when a value holds both quote kinds, e.g.
+  /// a'b"c becomes a'b""c.
   /// </summary>
   private static string EscapeQuotes(string value)
   {
@@ -71,7 +71,7 @@ internal class ServerConnection : ConnectionBase
     foreach (char ch in value)
     {
       stringBuilder.Append(ch);
-      if ('\'' == ch || '"' == ch)
+      if ('"' == ch)
         stringBuilder.Append(ch);
     }
     return stringBuilder.ToString();
@@ -79,7 +79,7 @@ internal class ServerConnection : ConnectionBase
 
   /// <summary>
   /// Leaves plain values as they are, wraps a value holding a double quote or semicolon in the
-  /// other quote kind, and doubles the quotes when both kinds occur.
+  /// other quote kind, and wraps it in double quotes with those doubled when both kinds occur.
   /// </summary>
   private static string QuoteValue(string value)
   {
@@ -89,7 +89,7 @@ internal class ServerConnection : ConnectionBase
     if (!hasSingleQuote && !hasDoubleQuote && !hasSemicolon)
       return value;
     if (hasSingleQuote && hasDoubleQuote)
-      return ServerConnection.EscapeQuotes(value);
+      return "\"" + ServerConnection.EscapeQuotes(value) + "\"";
     if (hasDoubleQuote)
       return "'" + value + "'";
     return "\"" + value + "\"";
@@ -144,9 +144,9 @@ internal class ServerConnection : ConnectionBase
       // Building or assigning the string throws ArgumentException for malformed keywords; that is
       // reported as a bad server name.
       if (this.connection == null)
-        this.connection = new SqlConnection(ServerConnection.BuildConnectionString(this.server, (string) null, this.username, this.password));
+        this.connection = new SqlConnection(ServerConnection.BuildConnectionString(this.server, (string) null, this.integratedSecurity ? (string) null : this.username, this.password));
       else
-        this.connection.ConnectionString = ServerConnection.BuildConnectionString(this.server, (string) null, this.username, this.password);
+        this.connection.ConnectionString = ServerConnection.BuildConnectionString(this.server, (string) null, this.integratedSecurity ? (string) null : this.username, this.password);
     }
     catch (ArgumentException ex)
     {
