@@ -262,9 +262,10 @@ using System.Data.SqlClient;
                         string dbName = dataTable.Rows[i]["name"] as string;
 
                         string stat = dataTable.Rows[i]["stat"] as string;
-                        // DATABASEPROPERTY returns int here; a NULL would make this cast throw.
-                        bool isInStandBy = 0 != ((int)dataTable.Rows[i]["standby"]);
-                        bool isReadOnly = 0 != ((int)dataTable.Rows[i]["readonly"]);
+                        // DATABASEPROPERTY returns int here, or NULL when the database is not
+                        // accessible.
+                        bool isInStandBy = 0 != ((dataTable.Rows[i]["standby"] as int?) ?? 0);
+                        bool isReadOnly = 0 != ((dataTable.Rows[i]["readonly"] as int?) ?? 0);
                         databases.Add(new DatabaseInfo(dbName, GetCurrentStatus(stat, isInStandBy, isReadOnly)));
                     }
                     return databases;
