@@ -16,6 +16,7 @@ internal class StyleSet : EnumerableBase<TextStyle>
 	private TextStyle selected;
 	private TextStyle checkedStyle;
 	private EventHandler changed;
+	private readonly HashSet<TextStyle> subscribed = new HashSet<TextStyle>();
 
 	[MethodImpl(MethodImplOptions.Synchronized)]
 	public void AddChanged(EventHandler handler)
@@ -64,16 +65,33 @@ internal class StyleSet : EnumerableBase<TextStyle>
 		focused.AddChanged(new EventHandler(OnStyleChanged));
 		selected.AddChanged(new EventHandler(OnStyleChanged));
 		checkedStyle.AddChanged(new EventHandler(OnStyleChanged));
+		subscribed.UnionWith(this);
 	}
 
 	private void OnStyleChanged(object sender, EventArgs e)
 	{
-		OnChanged();
+		foreach (TextStyle style in this)
+		{
+			if (ReferenceEquals(style, sender))
+			{
+				OnChanged();
+				return;
+			}
+		}
+	}
+
+	private TextStyle Subscribe(TextStyle style)
+	{
+		if (style != null && subscribed.Add(style))
+		{
+			style.AddChanged(new EventHandler(OnStyleChanged));
+		}
+		return style;
 	}
 
 	/// <summary>
-	/// Setters replace the instance without moving the change subscription or raising Changed, so
-	/// edits to an assigned style are not reported.
+	/// Setters subscribe to the assigned instance without raising Changed, so edits to an
+	/// assigned style are reported.
 	/// </summary>
 	public TextStyle Normal
 	{
@@ -83,7 +101,7 @@ internal class StyleSet : EnumerableBase<TextStyle>
 		}
 		set
 		{
-			normal = value;
+			normal = Subscribe(value);
 		}
 	}
 
@@ -95,7 +113,7 @@ internal class StyleSet : EnumerableBase<TextStyle>
 		}
 		set
 		{
-			hover = value;
+			hover = Subscribe(value);
 		}
 	}
 
@@ -107,7 +125,7 @@ internal class StyleSet : EnumerableBase<TextStyle>
 		}
 		set
 		{
-			pressed = value;
+			pressed = Subscribe(value);
 		}
 	}
 
@@ -119,7 +137,7 @@ internal class StyleSet : EnumerableBase<TextStyle>
 		}
 		set
 		{
-			disabled = value;
+			disabled = Subscribe(value);
 		}
 	}
 
@@ -131,7 +149,7 @@ internal class StyleSet : EnumerableBase<TextStyle>
 		}
 		set
 		{
-			focused = value;
+			focused = Subscribe(value);
 		}
 	}
 
@@ -143,7 +161,7 @@ internal class StyleSet : EnumerableBase<TextStyle>
 		}
 		set
 		{
-			selected = value;
+			selected = Subscribe(value);
 		}
 	}
 
@@ -155,7 +173,7 @@ internal class StyleSet : EnumerableBase<TextStyle>
 		}
 		set
 		{
-			checkedStyle = value;
+			checkedStyle = Subscribe(value);
 		}
 	}
 
