@@ -24,11 +24,11 @@ internal sealed class Table : SqlObject
 	{
 		get
 		{
-			// Reads DefaultValue, not the data type, and throws if any column's DefaultValue is
-			// null.
+			// Reads each column's scripted definition, which includes its data type.
 			foreach (Column current in Columns)
 			{
-				if (current.DefaultValue.Contains("(max)"))
+				string definition = current.GetDefinition(DbVersion.Sql2008);
+				if (definition != null && definition.Contains("(max)"))
 				{
 					return true;
 				}
