@@ -753,9 +753,8 @@ internal class SqlQueryEnumerable : ObjectSource
 	{
         if (this.backupViews.State != ConnectionState.Open)
         {
-            // With a closed connection a null row is yielded and execution then continues to the
-            // query anyway.
-            yield return null;
+            // With a closed connection no rows are produced and the query is not run.
+            yield break;
         }
 
 		IDbCommand command = this.backupViews.CreateCommand();
