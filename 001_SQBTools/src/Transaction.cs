@@ -191,7 +191,7 @@ internal sealed class TypeQuery : QueryBase
                             t.is_nullable AS allownulls,
                             t.is_table_type AS IsTableType,
                             basetypes.name AS BaseType,
-                            (CASE WHEN basetypes.name IN ('nchar', 'nvarchar') THEN t.max_length/2 ELSE t.max_length END) AS Length,
+                            (CASE WHEN t.max_length>=0 AND basetypes.name IN ('nchar', 'nvarchar') THEN t.max_length/2 ELSE t.max_length END) AS Length,
                             t.precision AS prec,
                             t.scale AS scale
                         FROM {0} t 
@@ -339,16 +339,15 @@ internal sealed class TableTypeIdQuery : QueryBase
         {
             var systabletypesView = backupViews.GetView(78);
             var sysschemaView = backupViews.GetView(7);
-            // The schema name sits in the join condition rather than the WHERE clause, so with a
-            // left join a type of the same name in another schema still returns a row; the result
-            // can hold more than one id when names repeat across schemas.
+            // The schema name is matched in the WHERE clause, so only a type in the requested
+            // schema returns a row.
             return string.Format(
                     @"SELECT
                                 tt.type_table_object_id AS TableTypeTableID
                           FROM
                                 {0} tt 
-                          LEFT JOIN {1} s ON tt.schema_id = s.schema_id AND s.name = '{2}'
-                          WHERE tt.name = '{3}'
+                          LEFT JOIN {1} s ON tt.schema_id = s.schema_id
+                          WHERE tt.name = '{3}' AND s.name = '{2}'
                         "
                     , systabletypesView.GetName()
                     , sysschemaView.GetName()
@@ -625,7 +624,7 @@ internal sealed class SqlClrTypeMapper : TypeMapperBase
             case 167: return typeof(System.String);
 
             //binary
-            case 173: return typeof(System.String);
+            case 173: return typeof(System.Byte[]);
 
             //char
             case 175: return typeof(string);
