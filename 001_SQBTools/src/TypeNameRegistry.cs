@@ -20,9 +20,10 @@ internal sealed class TypeNameRegistry : ITypeBinder
         {
             _aliasType.Add(name, type);
             _typeAlias.Add(type, name);
+            addedType = true;
         }
 
-        // Always false, whether or not the pair was added.
+        // True only when the pair was added.
         return addedType;
     }
 
