@@ -841,11 +841,13 @@ internal sealed class ProgressReporter : IProgressTracker
 	public ProgressReporter()
 	{
 		Status = new StatusHandler(IgnoreStatus);
+		upperBound = 100;
 	}
 
 	public ProgressReporter(StatusHandler handler)
 	{
 		Status = handler;
+		upperBound = 100;
 	}
 
 	public StatusHandler Status
