@@ -110,6 +110,7 @@ namespace SQBConverterGUI
       // columns.
       ColumnCount = 0;
       RowCount = 0;
+      m_sortCol = -1;
       if (m_model == null)
         return;
       int cols = m_model.GetColumnCount();
