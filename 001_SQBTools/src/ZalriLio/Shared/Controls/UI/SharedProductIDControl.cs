@@ -20,10 +20,10 @@ namespace ZalriLio.Shared.Controls.UI
         [StructLayout(LayoutKind.Sequential)]
         private struct NativeMessage
         {
-            public int Hwnd;
+            public IntPtr Hwnd;
             public int Message;
-            public int WParam;
-            public int LParam;
+            public IntPtr WParam;
+            public IntPtr LParam;
             public int Time;
             public int X;
             public int Y;
