@@ -90,15 +90,17 @@ namespace Tests.Destination
             return databases;
         }
 
-        [Fact]
-        public void TypedServerAndLoginListDatabasesWithStateAndGiveTheChosenOne()
+        [Theory]
+        [InlineData("secret")]
+        [InlineData("it's \"ok\"")]
+        public void TypedServerAndLoginListDatabasesWithStateAndGiveTheChosenOne(string password)
         {
             string folder = Path.Combine(Path.GetTempPath(), "dest-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             File.WriteAllBytes(Path.Combine(folder, "Sales.mdf"), new byte[8192]);
             File.WriteAllBytes(Path.Combine(folder, "Archive.mdf"), new byte[8192]);
             File.SetAttributes(Path.Combine(folder, "Archive.mdf"), FileAttributes.ReadOnly);
-            SqlServerStub.StubServer stub = new SqlServerStub.StubServer(folder, "sa", "secret");
+            SqlServerStub.StubServer stub = new SqlServerStub.StubServer(folder, "sa", password);
             string server = "127.0.0.1," + stub.Start();
             try
             {
@@ -112,7 +114,7 @@ namespace Tests.Destination
                     Assert.Empty(databases.Items.OfType<ImageListItem>());
 
                     messages.Clear();
-                    databases = ListDatabases(form, server, "secret", messages);
+                    databases = ListDatabases(form, server, password, messages);
                     Assert.Empty(messages);
                     ImageListItem[] items = databases.Items.OfType<ImageListItem>().ToArray();
                     Assert.Equal("Archive:ReadOnly master:Normal model:Normal msdb:Normal Sales:Normal tempdb:Normal",
@@ -125,7 +127,7 @@ namespace Tests.Destination
                     ConnectionInfo target = form.GetTargetInstance();
                     // What the main window's step 1 link shows.
                     Assert.Equal("Sales on " + server, target.DatabaseName + " on " + target.ServerName);
-                    Assert.Equal(new[] { false.ToString(), "sa", "secret" }, new[] { target.UseIntegratedSecurity.ToString(), target.UserName, target.Password });
+                    Assert.Equal(new[] { false.ToString(), "sa", password }, new[] { target.UseIntegratedSecurity.ToString(), target.UserName, target.Password });
                 }
             }
             finally
