@@ -82,14 +82,6 @@ internal class ColumnValue : IComparable<ColumnValue>
 		get { return RawBytes; }
 	}
 
-	/// <summary>
-	/// The stored bytes (the compressed-record reader's name for RawBytes).
-	/// </summary>
-	public byte[] a()
-	{
-		return RawBytes;
-	}
-
 	public byte[] GetBytes()
 	{
 		return RawBytes;

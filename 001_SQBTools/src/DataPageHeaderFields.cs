@@ -9,18 +9,8 @@ internal partial struct DataPageHeader
 	public byte Type;
 	[FieldOffset(1)]
 	public byte PageType;
-	[FieldOffset(1)]
-	public byte b;
-	[FieldOffset(2)]
-	public byte c;
-	[FieldOffset(22)]
-	public ushort dwd;
-	[FieldOffset(30)]
-	public ushort e;
 	[FieldOffset(32)]
 	public PageId CurrentPage;
-	[FieldOffset(32)]
-	public PageId dwf;
 	[FieldOffset(3)]
 	public byte Depth;
 	[FieldOffset(22)]

@@ -154,7 +154,7 @@ internal struct AllocationUnitId
 		RawValue = ((ulong)indexID) << 48 | ((ulong)objectID) << 16;
 	}
 
-	public static bool a(AllocationUnitId left, AllocationUnitId right)
+	public static bool IsEqual(AllocationUnitId left, AllocationUnitId right)
 	{
 		return left == right;
 	}

@@ -26,7 +26,7 @@ internal sealed class IndexPage : IndexBase {
     public IndexPage(byte[] bytes, RowsetSchemaBase schema, IEnumerable<IColumn> columns, IPageProvider pageProvider) {
         base.ParseHeader(bytes);
         this.pageProvider = pageProvider;
-        if (header.b == 1) {
+        if (header.PageType == 1) {
             pageData = bytes;
             this.schema = schema;
             ReadSlotArray();
@@ -38,7 +38,7 @@ internal sealed class IndexPage : IndexBase {
 
     private void ReadSlotArray() {
         byte[] data = pageData;
-        int slotCount = header.dwd;
+        int slotCount = header.RecordCount;
         rows = new Record[slotCount];
         slotOffsets = new int[slotCount + 1];
         int slotArrayEnd = data.Length - 2;
@@ -47,9 +47,9 @@ internal sealed class IndexPage : IndexBase {
             slotOffsets[i] = slotOffset;
         }
         if (slotCount > 0) {
-            slotOffsets[slotCount] = header.e;
+            slotOffsets[slotCount] = header.FreeDataOffset;
         }
-        if ((header.c & 0x80) > 0) {
+        if ((header.TypeFlagBits & 0x80) > 0) {
             overflow = new OverflowReader(schema, data, 96, pageProvider);
         }
     }
@@ -69,7 +69,7 @@ internal sealed class IndexPage : IndexBase {
                 return null;
             }
             try {
-                Record row = new Record(new RecordId(header.dwf, (ushort)i), overflow, schema, pageData, slotOffsets[i], pageProvider);
+                Record row = new Record(new RecordId(header.CurrentPage, (ushort)i), overflow, schema, pageData, slotOffsets[i], pageProvider);
                 if (!row.IsBlob) {
                     rows[i] = row;
                 }
@@ -84,7 +84,7 @@ internal sealed class IndexPage : IndexBase {
     public int SlotCount => slotOffsets.Length - 1;
 
     public override IEnumerable<PageId> GetClusteredLeafPages() {
-        yield return header.dwf;
+        yield return header.CurrentPage;
     }
 
     private SlotReference[] GetValidSlots() {

@@ -39,7 +39,7 @@ internal abstract partial class IndexReaderBase : IndexFinder {
     /// </summary>
     protected ColumnBase[] GetKeysForIndex(uint objectID, ushort indexID, ulong rowsetID) {
         if (indexID >= 2) {
-            return this.b(objectID, indexID, rowsetID);
+            return this.GetRowsetKeyColumns(objectID, indexID, rowsetID);
         }
         return this.GetFullKeysForClusteredIndex(objectID, rowsetID);
     }
@@ -160,7 +160,7 @@ internal abstract partial class IndexReaderBase : IndexFinder {
         for (int i = 0; i < list.Count; i++)
         {
             // An entry whose root page is empty is left null in array2.
-            if (!PageId.a(list2[i], PageId.Empty))
+            if (!PageId.IsEqual(list2[i], PageId.Empty))
             {
                 // One buffer per root page, sized to the 8192-byte page.
                 byte[] array3 = new byte[8192];
@@ -179,7 +179,7 @@ internal abstract partial class IndexReaderBase : IndexFinder {
                             break;
 
                         default:
-                            Logger2.a().a("Unexpected page type ({0}) returned for index root ({1})", new object[]
+                            Logger2.Instance.Log("Unexpected page type ({0}) returned for index root ({1})", new object[]
 					{
 						header.GetPageType(),
 						header.PageIdC

@@ -8,7 +8,7 @@ internal abstract partial class IndexReaderBase
     /// <summary>
     /// The full keys of a nonclustered index rowset: every column the rowset stores.
     /// </summary>
-    protected ColumnBase[] b(uint objectID, ushort indexID, ulong rowsetID)
+    protected ColumnBase[] GetRowsetKeyColumns(uint objectID, ushort indexID, ulong rowsetID)
     {
         return ToKeyColumns(GetColumnsForIndex(rowsetID, false));
     }

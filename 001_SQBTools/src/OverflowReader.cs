@@ -25,7 +25,7 @@ internal sealed class OverflowReader {
         }
         if (hasRecord) {
             headerRecord = new Record(default(RecordId), null, schema, bytes, offset, pageProvider, true);
-            offset += headerRecord.a();
+            offset += headerRecord.RecordSize;
         }
         int segmentStart = offset;
         if (!hasSegments || offset < 0 || offset + 2 > bytes.Length) {
@@ -72,14 +72,14 @@ internal sealed class OverflowReader {
         if (headerRecord == null || headerRecord.Values.Count <= i || headerRecord.Values[i] == null) {
             return null;
         }
-        return headerRecord.Values[i].a();
+        return headerRecord.Values[i].GetBytes();
     }
 
     internal byte[] GetColumnSlice(int i, int offset, int length) {
         if (headerRecord == null || headerRecord.Values.Count <= i || headerRecord.Values[i] == null) {
             return null;
         }
-        byte[] source = headerRecord.Values[i].a();
+        byte[] source = headerRecord.Values[i].GetBytes();
         if (source == null || offset < 0 || length < 0 || offset > source.Length - length) {
             return null;
         }

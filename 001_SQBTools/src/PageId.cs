@@ -72,11 +72,6 @@ internal struct PageId
         return left == right;
     }
 
-    public static bool a(PageId left, PageId right)
-    {
-        return left == right;
-    }
-
     public static bool NotEqual(PageId left, PageId right)
     {
         return left != right;

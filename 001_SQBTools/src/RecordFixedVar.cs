@@ -130,12 +130,4 @@ internal partial class Record
 				return null;
 		}
 	}
-
-	/// <summary>
-	/// The record's length in bytes (the compressed-record reader's name for RecordSize).
-	/// </summary>
-	internal int a()
-	{
-		return recordSize;
-	}
 }

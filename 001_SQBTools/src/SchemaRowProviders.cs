@@ -294,7 +294,7 @@ internal class IndexRecord
     /// fills. Offsets, bit positions and null bits hold the leaf value in the low and the internal
     /// value in the high half; the type info holds the type and its length, precision or scale.
     /// </summary>
-    internal static IndexRecord a(IDataRecord record, DefaultTypeInfo[] defaultTypeInformation)
+    internal static IndexRecord FromRowsetColumn(IDataRecord record, DefaultTypeInfo[] defaultTypeInformation)
     {
         IndexRecord column = new IndexRecord();
         column.hobtId = (ulong)record.GetInt64(0);

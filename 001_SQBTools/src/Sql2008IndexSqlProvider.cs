@@ -65,6 +65,6 @@ internal sealed class Sql2008IndexSqlProvider : IIndexSqlProvider2008 {
     }
 
     public IndexRecord GetHobtColumn(System.Data.IDataReader reader, DefaultTypeInfo[] defaultTypeInformation) {
-        return IndexRecord.a(reader, defaultTypeInformation);
+        return IndexRecord.FromRowsetColumn(reader, defaultTypeInformation);
     }
 }

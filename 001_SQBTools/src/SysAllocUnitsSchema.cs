@@ -15,13 +15,13 @@ internal class SysAllocUnitsSchema : RowsetSchemaBase {
             {
                 AllocationUnitId objectID;
                 DataPageHeader header = PageReaderBase.ReadHeader(array, out objectID);
-                if (AllocationUnitId.a(objectID, SysAllocUnitsRowsetId) && header.b == 10)
+                if (AllocationUnitId.IsEqual(objectID, SysAllocUnitsRowsetId) && header.PageType == 10)
                 {
                     return pageId;
                 }
             }
         }
-        Logger2.a().a("sysallocunits first IAM not found in first 1000 pages", new object[0]);
+        Logger2.Instance.Log("sysallocunits first IAM not found in first 1000 pages", new object[0]);
         throw new BackupReaderException(ZalriLio.BackupReader.Strings.ErrorGenericInitFatalError());
     }
 
