@@ -146,7 +146,7 @@ internal abstract class BackupCommandBase : IDbCommand
         {
             // Every failure is logged once here, and the bare throw preserves the original stack
             // trace for the caller.
-            Logger2.a().a((object)ex);
+            Logger2.Instance.LogError(ex);
             throw;
         }
     }

@@ -241,7 +241,7 @@ internal sealed partial class BackupConnection2 : BackupConnection, IDbConnectio
         }
         catch (Exception ex)
         {
-            Logger2.a().a((object)ex);
+            Logger2.Instance.LogError(ex);
             throw;
         }
     }
@@ -379,7 +379,7 @@ internal sealed partial class BackupConnection2 : BackupConnection, IDbConnectio
         }
         catch (Exception ex)
         {
-            Logger2.a().a((object)ex);
+            Logger2.Instance.LogError(ex);
             throw;
         }
     }
@@ -419,7 +419,7 @@ internal sealed partial class BackupConnection2 : BackupConnection, IDbConnectio
         }
         catch (Exception ex)
         {
-            Logger2.a().a((object)ex);
+            Logger2.Instance.LogError(ex);
         }
     }
 
@@ -605,13 +605,13 @@ internal sealed partial class BackupConnection2 : BackupConnection, IDbConnectio
         // a log entry.
         if (e.Message != this.lastStatusMessage && !string.IsNullOrEmpty(e.Message))
         {
-            Logger2.a().a("Status message: {0}", e.Message);
+            Logger2.Instance.Log("Status message: {0}", e.Message);
             this.lastStatusMessage = e.Message;
         }
 
         if (e.Percentage != this.lastPercentComplete)
         {
-            Logger2.a().a("Status: {0}% complete", e.Percentage);
+            Logger2.Instance.Log("Status: {0}% complete", e.Percentage);
             this.lastPercentComplete = e.Percentage;
         }
     }

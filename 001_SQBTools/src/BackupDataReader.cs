@@ -34,7 +34,7 @@ internal sealed class BackupDataReader : DataReaderBase, IDataReader
 
         if (schema == null)
         {
-            Logger2.a().a("Null schema passed to BackupDataReader ctor");
+            Logger2.Instance.Log("Null schema passed to BackupDataReader ctor");
             throw new System.ArgumentException("Schema cannot be null");
         }
 
@@ -116,7 +116,7 @@ internal sealed class BackupDataReader : DataReaderBase, IDataReader
         }
         catch (System.Exception ex)
         {
-            Logger2.a().a((object)ex);
+            Logger2.Instance.LogError(ex);
             throw;
         }
     }

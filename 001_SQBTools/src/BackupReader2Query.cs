@@ -59,7 +59,7 @@ internal sealed partial class BackupReader2
 		{
 			throw new InvalidOperationException("The backup must be opened before it is queried");
 		}
-		Logger2.a().a("Running metadata query (kind {0})", queryKind);
+		Logger2.Instance.Log("Running metadata query (kind {0})", queryKind);
 		return source.GetSpecialReader(BindingDataReader.Create(source));
 	}
 }

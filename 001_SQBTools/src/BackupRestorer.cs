@@ -96,7 +96,7 @@ internal sealed class BackupRestorer : IDisposable
 		}
 		catch (Exception ex)
 		{
-			Logger2.a().a((object)ex);
+			Logger2.Instance.LogError(ex);
 			return BackupFileState.ErrorOpening;
 		}
 		return sets.Count == 0 ? BackupFileState.NoSqlBackupSets : BackupFileState.Ok;

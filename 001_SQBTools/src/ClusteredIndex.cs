@@ -113,7 +113,7 @@ internal sealed class ClusteredIndex : IndexBase2 {
         if (result.IsValid) {
             return result;
         }
-        Logger2.a().a("Unexpected non-data page traversing index. Page: '{0}', was read: {1}",
+        Logger2.Instance.Log("Unexpected non-data page traversing index. Page: '{0}', was read: {1}",
             fileId, page);
         return null;
     }
@@ -128,7 +128,7 @@ internal sealed class ClusteredIndex : IndexBase2 {
                 return row;
             }
         }
-        Logger2.a().a("Missing result from index key", key);
+        Logger2.Instance.Log("Missing result from index key", key);
         throw new BackupReaderException(ZalriLio.BackupReader.Strings.IntErrMissingClusteredIndexKey());
     }
 }

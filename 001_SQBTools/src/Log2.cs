@@ -22,20 +22,18 @@ internal static class Log2
 	}
 
 	// Names the log and sets its level
-	internal static void a(string productName, LogCategory logLevel)
+	internal static void Configure(string productName, LogCategory logLevel)
 	{
 		name = productName;
 		level = logLevel;
 	}
 
-	// The appenders
-	internal static List<ILogAppender> a()
+	internal static List<ILogAppender> GetAppenders()
 	{
 		return appenders;
 	}
 
-	// Sets the level
-	internal static void a(LogCategory logLevel)
+	internal static void SetLevel(LogCategory logLevel)
 	{
 		level = logLevel;
 	}

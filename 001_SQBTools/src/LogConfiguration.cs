@@ -46,13 +46,13 @@ internal class LogConfiguration
 	// Starts logging
 	internal void Start()
 	{
-		Log2.a(ProductName, 0);
+		Log2.Configure(ProductName, 0);
 		// Create appender
 		_fileAppender = new ListLogAppender(127);
 		// The list appender is kept in a static field so that flushing, shutdown and the name and
 		// id properties can reach it later.
-		Log2.a().Add((ILogAppender)_fileAppender);
-		Log2.a().Add((ILogAppender)(new FileLogAppender(0x60)));
+		Log2.GetAppenders().Add((ILogAppender)_fileAppender);
+		Log2.GetAppenders().Add((ILogAppender)(new FileLogAppender(0x60)));
 	}
 
 	// Stores the current log level in the registry
@@ -76,7 +76,7 @@ internal class LogConfiguration
 	{
 		// Resets the level before reading so that a missing key or an unreadable value leaves it
 		// at 0 rather than at an earlier setting.
-		Log2.a(0);
+		Log2.SetLevel(0);
 		try {
 			if (!string.IsNullOrEmpty(RegistryKeyPath))
 			{
@@ -87,7 +87,7 @@ internal class LogConfiguration
 					// swallows that, and the key is then never closed.
 					int val = (int)config.GetValue("LogLevel");
 					var logLevel = (LogCategory)((byte)val);
-					Log2.a(logLevel);
+					Log2.SetLevel(logLevel);
 					config.Close();
 				}
 			}
@@ -97,7 +97,7 @@ internal class LogConfiguration
 
 	internal void SetLogLevel(LogCategory logLevel)
 	{
-		Log2.a(logLevel);
+		Log2.SetLevel(logLevel);
 	}
 
 
@@ -118,10 +118,10 @@ internal class LogConfiguration
 		// Flush before the appenders are cleared and disposed, or buffered messages are lost.
 		FlushAppender();
 
-		Log2.a("", 0);
+		Log2.Configure("", 0);
 
 		// Clear appenders
-		Log2.a().Clear();
+		Log2.GetAppenders().Clear();
 		if (_fileAppender != null)
 		{
 			// Destroy the appender
@@ -132,12 +132,12 @@ internal class LogConfiguration
 	internal string AppenderName
 	{
 		// Throws if Start has not run, because the field is still null.
-		get { return ((NamedLogAppender)_fileAppender).b(); }
+		get { return ((NamedLogAppender)_fileAppender).GetName(); }
 	}
 
 	internal string AppenderId
 	{
-		get { return ((NamedLogAppender)_fileAppender).a(); }
+		get { return ((NamedLogAppender)_fileAppender).GetId(); }
 	}
 
 

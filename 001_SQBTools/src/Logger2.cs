@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// The engine's shared Logger, reached as Instance, GetInstance(), a() or b(). Log is an
-/// information entry, ErrorFormat an error entry, a(...) the short forms of both.
+/// The engine's shared Logger, reached as Instance or GetInstance(). Log is an information
+/// entry, ErrorFormat an error entry, LogError an error entry for an exception or a value.
 /// </summary>
 internal sealed class Logger2 : Logger
 {
@@ -23,16 +23,6 @@ internal sealed class Logger2 : Logger
 		return instance;
 	}
 
-	public static Logger2 a()
-	{
-		return instance;
-	}
-
-	public static Logger2 b()
-	{
-		return instance;
-	}
-
 	public void Log(string format, params object[] args)
 	{
 		Info(format, args);
@@ -43,12 +33,7 @@ internal sealed class Logger2 : Logger
 		Error(format, args);
 	}
 
-	public void a(string format, params object[] args)
-	{
-		Info(format, args);
-	}
-
-	public void a(object value)
+	public void LogError(object value)
 	{
 		Exception ex = value as Exception;
 		if (ex != null)

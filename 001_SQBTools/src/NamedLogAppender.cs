@@ -17,14 +17,12 @@ internal abstract class NamedLogAppender : ILogAppender
 		id = string.Format("{0}-{1}", name, Process.GetCurrentProcess().Id);
 	}
 
-	// Id
-	internal string a()
+	internal string GetId()
 	{
 		return id;
 	}
 
-	// Name
-	internal string b()
+	internal string GetName()
 	{
 		return name;
 	}

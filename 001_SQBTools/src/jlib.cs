@@ -366,7 +366,7 @@ internal static class BinaryXmlConverter
 					continue;
 				}
 				default:
-					Logger2.b().a("Unexpected opcode '{0}' in XML stream", new object[]
+					Logger2.Instance.Log("Unexpected opcode '{0}' in XML stream", new object[]
 					{
 						opcode
 					});
@@ -378,7 +378,7 @@ internal static class BinaryXmlConverter
 			writer.Flush();
 			if (openNames.Count > 0)
 			{
-				Logger2.b().a("XML tree appears to be unbalanced: {0} elements remain open", new object[]
+				Logger2.Instance.Log("XML tree appears to be unbalanced: {0} elements remain open", new object[]
 				{
 					openNames.Count
 				});
@@ -386,8 +386,8 @@ internal static class BinaryXmlConverter
 		}
 		catch (Exception ex)
 		{
-			Logger2.b().a(ex);
-			Logger2.b().a("Dumping content so far if possible...", new object[0]);
+			Logger2.Instance.LogError(ex);
+			Logger2.Instance.Log("Dumping content so far if possible...", new object[0]);
 			try
 			{
 				// The dump rewinds the destination, so it only works when that stream can seek.
@@ -395,13 +395,13 @@ internal static class BinaryXmlConverter
 				destination.Seek(0L, SeekOrigin.Begin);
 				using (StreamReader streamReader = new StreamReader(destination))
 				{
-					Logger2.b().a(streamReader.ReadToEnd(), new object[0]);
+					Logger2.Instance.Log(streamReader.ReadToEnd(), new object[0]);
 				}
 			}
 			catch (Exception ex2)
 			{
-				Logger2.b().a("Stream dump failed", new object[0]);
-				Logger2.b().a(ex2);
+				Logger2.Instance.Log("Stream dump failed", new object[0]);
+				Logger2.Instance.LogError(ex2);
 			}
 			throw;
 		}

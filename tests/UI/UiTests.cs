@@ -131,10 +131,10 @@ namespace Tests.UI
             // As LogConfiguration sets them up: the last lines of every kind in memory, errors in
             // a file.
             ListLogAppender recent = new ListLogAppender(2);
-            Log2.a("UiTests" + Guid.NewGuid().ToString("N"), LogCategory.Info);
+            Log2.Configure("UiTests" + Guid.NewGuid().ToString("N"), LogCategory.Info);
             FileLogAppender errors = new FileLogAppender(0x60);
-            Log2.a().Add(recent);
-            Log2.a().Add(errors);
+            Log2.GetAppenders().Add(recent);
+            Log2.GetAppenders().Add(errors);
             try
             {
                 Log.Verbose("hidden");
@@ -150,8 +150,8 @@ namespace Tests.UI
             }
             finally
             {
-                Log2.a().Clear();
-                Log2.a("", LogCategory.None);
+                Log2.GetAppenders().Clear();
+                Log2.Configure("", LogCategory.None);
                 System.IO.File.Delete(errors.FilePath);
             }
         }
