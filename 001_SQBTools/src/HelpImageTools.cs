@@ -29,7 +29,7 @@ internal static class HelpImageTools
 	}
 
 	// Attributes for drawing an image disabled
-	public static ImageAttributes a()
+	public static ImageAttributes GetDisabledAttributes()
 	{
 		ImageAttributes attributes = new ImageAttributes();
 		attributes.SetColorMatrix(GetDisabledMatrix());

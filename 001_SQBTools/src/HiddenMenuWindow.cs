@@ -36,7 +36,7 @@ internal class HiddenMenuWindow : Form
         if (m.Msg == WM_ENTERMENULOOP)
         {
             // Post WM_CLOSE to this window.
-            NativeMethods.a(m.HWnd, 0x10u, IntPtr.Zero, IntPtr.Zero);
+            NativeMethods.PostMessage(m.HWnd, 0x10u, IntPtr.Zero, IntPtr.Zero);
             // The message is swallowed and never reaches the base form.
             return;
         }

@@ -41,7 +41,7 @@ internal class ImageGroupBox : GroupBox
     {
         if (Image != null)
         {
-            Size imageSize = cM.a(Image);
+            Size imageSize = DpiScaler.ScaleSize(Image);
             // Centres the image vertically on the caption midline, clamped at 0 so that it is
             // never drawn above the control.
             Rectangle bounds = new Rectangle(x, Math.Max(0, middle - (imageSize.Height + 1) / 2), imageSize.Width, imageSize.Height);
@@ -51,11 +51,11 @@ internal class ImageGroupBox : GroupBox
             }
             else
             {
-                e.Graphics.DrawImage(Image, bounds, 0, 0, Image.Width, Image.Height, GraphicsUnit.Pixel, HelpImageTools.a());
+                e.Graphics.DrawImage(Image, bounds, 0, 0, Image.Width, Image.Height, GraphicsUnit.Pixel, HelpImageTools.GetDisabledAttributes());
             }
             // Returns the x position just past the image plus a gap, which is where the next text
             // or line starts.
-            x += bounds.Width + cM.a(3);
+            x += bounds.Width + DpiScaler.ScaleLength(3);
         }
         return x;
     }

@@ -8,9 +8,8 @@ internal static class NativeMethods
 {
 	// GetSystemMenu: the window's system menu; revert restores the default menu
 	[DllImport("user32.dll", EntryPoint = "GetSystemMenu")]
-	public static extern IntPtr a(IntPtr hWnd, bool revert);
+	public static extern IntPtr GetSystemMenu(IntPtr hWnd, bool revert);
 
-	// PostMessage
 	[DllImport("user32.dll", EntryPoint = "PostMessage")]
-	public static extern bool a(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
+	public static extern bool PostMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
 }

@@ -35,7 +35,7 @@ internal class WindowMenu : ContextMenu
     {
         // The menu handle comes from the owner window rather than a new popup menu, so the items
         // act on that window.
-        return (IntPtr)NativeMethods.a(this._win.Handle, false);
+        return (IntPtr)NativeMethods.GetSystemMenu(this._win.Handle, false);
     }
 
     // Public Methods (1) 

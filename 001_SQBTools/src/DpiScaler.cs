@@ -3,7 +3,7 @@ using System.Drawing;
 /// <summary>
 /// Scales sizes designed at 96 dpi to the screen's dpi.
 /// </summary>
-internal static class cM
+internal static class DpiScaler
 {
 	private static float scale;
 
@@ -22,15 +22,13 @@ internal static class cM
 		}
 	}
 
-	// Scales a length
-	public static int a(int value)
+	public static int ScaleLength(int value)
 	{
 		return (int)(value * Scale + 0.5f);
 	}
 
-	// The image's size, scaled
-	public static Size a(Image image)
+	public static Size ScaleSize(Image image)
 	{
-		return new Size(a(image.Width), a(image.Height));
+		return new Size(ScaleLength(image.Width), ScaleLength(image.Height));
 	}
 }
