@@ -26,7 +26,7 @@ internal sealed class CompoundArgumentDefinition : DefinitionBase
         {
             // A compound element with no child nodes at all is rejected before the sub-types are
             // read.
-            throw new MetaDefinitionException(ArgDefinitionStrings.o());
+            throw new MetaDefinitionException(ArgDefinitionStrings.E_NoSubTypes());
         }
 
         foreach (XmlNode node in compoundMetaDef.ChildNodes)
@@ -45,7 +45,7 @@ internal sealed class CompoundArgumentDefinition : DefinitionBase
         // comment counts as one, and is rejected.
         if (_subTypes.Count < 2)
         {
-            throw new MetaDefinitionException(ArgDefinitionStrings.q());
+            throw new MetaDefinitionException(ArgDefinitionStrings.E_TooFewSubTypes());
         }
     }
 

@@ -25,8 +25,8 @@ internal partial class RuleSet : ICloneable {
 
     internal RuleSet( ArgumentParser parms, IExtensionHost ruleFactory, IExtensionLoader matcherFactory )
         : this( ruleFactory, matcherFactory ) {
-        this.a( parms, 0 );
-        this.a( parms, 1 );
+        this.AddRules( parms, 0 );
+        this.AddRules( parms, 1 );
     }
 
     public void AddRule( TargetRule rule ) {
@@ -36,7 +36,7 @@ internal partial class RuleSet : ICloneable {
             rulesByType[rule.TargetType] = rules;
         }
 
-        rules.a( rule );
+        rules.AddRule( rule );
     }
 
     public IExtensionHost RuleFactory {
@@ -65,13 +65,13 @@ internal partial class RuleSet : ICloneable {
 
     public bool Allows( bool defaultValue, string targetType, string target, params object[] args ) {
         TargetRules rules = this.GetTargetRules( targetType );
-        return rules == null || rules.b( defaultValue, target, args );
+        return rules == null || rules.IsIncluded( defaultValue, target, args );
     }
 
     public bool Enables( bool defaultValue, string targetType, string target, params object[] args ) {
         TargetRules rules = this.GetTargetRules( targetType );
         if ( rules != null ) {
-            return rules.b( defaultValue, target, args );
+            return rules.IsIncluded( defaultValue, target, args );
         }
 
         return defaultValue;
@@ -79,13 +79,13 @@ internal partial class RuleSet : ICloneable {
 
     public bool Requires( bool defaultValue, string targetType, string target, params object[] args ) {
         TargetRules rules = this.GetTargetRules( targetType );
-        return rules != null && rules.c( defaultValue, target, args );
+        return rules != null && rules.IsExcluded( defaultValue, target, args );
     }
 
     public bool Excludes( bool defaultValue, string targetType, string target, params object[] args ) {
         TargetRules rules = this.GetTargetRules( targetType );
         if ( rules != null ) {
-            return rules.c( !defaultValue, target, args );
+            return rules.IsExcluded( !defaultValue, target, args );
         }
 
         return !defaultValue;
@@ -100,7 +100,7 @@ internal partial class RuleSet : ICloneable {
     /// (kind 1) argument. Each value, or each part list of a compound value, is one rule
     /// definition; each rule gets its matcher from the matcher factory.
     /// </summary>
-    private void a( ArgumentParser parms, int kind ) {
+    private void AddRules( ArgumentParser parms, int kind ) {
         object value = parms.GetValue( kind == 0 ? "include" : "exclude" );
         if ( value == null ) {
             return;

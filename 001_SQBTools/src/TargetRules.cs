@@ -35,15 +35,15 @@ internal partial class TargetRules : System.ICloneable {
                            string target,
                            params object[] args ) {
         if ( !defaultValue ) {
-            return this.b( false, target, args ) && !this.c( false, target, args );
+            return this.IsIncluded( false, target, args ) && !this.IsExcluded( false, target, args );
         }
 
-        return !this.c( false, target, args );
+        return !this.IsExcluded( false, target, args );
     }
 
     public bool Matches( string target,
                          params object[] args ) {
-        return this.b( true, target, args ) && !this.c( false, target, args );
+        return this.IsIncluded( true, target, args ) && !this.IsExcluded( false, target, args );
     }
 
     public object Clone() {
@@ -54,7 +54,7 @@ internal partial class TargetRules : System.ICloneable {
     /// Files the rule by whether it is global and whether it names one target; a rule without a
     /// target applies to every target of the type.
     /// </summary>
-    internal void a( TargetRule rule ) {
+    internal void AddRule( TargetRule rule ) {
         if ( rule.Target == null ) {
             ( rule.IsGlobal ? globalRules : rules ).Add( rule );
             return;
@@ -72,7 +72,7 @@ internal partial class TargetRules : System.ICloneable {
     /// Whether an include rule that applies to target matches it; defaultValue when no include
     /// rule applies.
     /// </summary>
-    internal bool b( bool defaultValue, string target, params object[] args ) {
+    internal bool IsIncluded( bool defaultValue, string target, params object[] args ) {
         return AnyMatch( RuleKind.Include, defaultValue, target, args );
     }
 
@@ -80,7 +80,7 @@ internal partial class TargetRules : System.ICloneable {
     /// Whether an exclude rule that applies to target matches it; defaultValue when no exclude
     /// rule applies.
     /// </summary>
-    internal bool c( bool defaultValue, string target, params object[] args ) {
+    internal bool IsExcluded( bool defaultValue, string target, params object[] args ) {
         return AnyMatch( RuleKind.Exclude, defaultValue, target, args );
     }
 

@@ -110,12 +110,12 @@ namespace ZalriLio.Shared.Utils.CommandLine
             return ResourceManager.GetString("ERR_DEFINITIONALREADYSET", Culture);
         }
 
-        internal static string o()
+        internal static string E_NoSubTypes()
         {
             return ResourceManager.GetString("ERR_NOSUBTYPES", Culture);
         }
 
-        internal static string q()
+        internal static string E_TooFewSubTypes()
         {
             return ResourceManager.GetString("ERR_TOOFEWSUBTYPES", Culture);
         }
