@@ -96,7 +96,7 @@ internal sealed class CollationLookup
                         // A name found in neither table gets a single comparer from ic.a, stored
                         // in both slots, so useAlternate has no effect for it. currentCollation
                         // stays null here, so the CompareInfo path below cannot be taken.
-                        ic comparer = ic.a(CollationLookup.currentCollationName);
+                        FallbackCollationComparer comparer = FallbackCollationComparer.ForCollation(CollationLookup.currentCollationName);
                         CollationLookup.currentAlternateComparer = comparer;
                         CollationLookup.currentComparer = comparer;
                     }
