@@ -75,20 +75,20 @@ internal sealed class CollationLookup
                     if (CollationLookup.currentCollation != null)
                     {
                         // EndsWith("BIN") matches names like Latin1_General_BIN but not
-                        // Latin1_General_BIN2. BIN2 names therefore take the ia branch. The
-                        // overload used here is culture-sensitive, which gives the same result for
-                        // these ASCII suffixes.
+                        // Latin1_General_BIN2. BIN2 names therefore take the Bin2CollationComparer
+                        // branch. The overload used here is culture-sensitive, which gives the same
+                        // result for these ASCII suffixes.
                         if (CollationLookup.currentCollationName.EndsWith("BIN"))
                         {
                             // Two comparers are built for the same LCID, differing only in the
                             // boolean flag. useAlternate chooses between them at compare time.
-                            CollationLookup.currentComparer = new ib(CollationLookup.currentCollation.Lcid, false);
-                            CollationLookup.currentAlternateComparer = new ib(CollationLookup.currentCollation.Lcid, true);
+                            CollationLookup.currentComparer = new BinCollationComparer(CollationLookup.currentCollation.Lcid, false);
+                            CollationLookup.currentAlternateComparer = new BinCollationComparer(CollationLookup.currentCollation.Lcid, true);
                         }
                         else
                         {
-                            CollationLookup.currentComparer = new ia(CollationLookup.currentCollation.Lcid, false);
-                            CollationLookup.currentAlternateComparer = new ia(CollationLookup.currentCollation.Lcid, true);
+                            CollationLookup.currentComparer = new Bin2CollationComparer(CollationLookup.currentCollation.Lcid, false);
+                            CollationLookup.currentAlternateComparer = new Bin2CollationComparer(CollationLookup.currentCollation.Lcid, true);
                         }
                     }
                     else
@@ -3539,8 +3539,9 @@ internal sealed class CollationLookup
 
     /// <summary>
     /// Builds the table of binary collations. Every entry stores option 0, so only the LCID is
-    /// used; CompareStrings passes it to ib or ia instead of using CompareInfo. Names ending in BIN
-    /// and BIN2 are listed in pairs, and the suffix alone decides which comparer type is built.
+    /// used; CompareStrings passes it to BinCollationComparer or Bin2CollationComparer instead of
+    /// using CompareInfo. Names ending in BIN and BIN2 are listed in pairs, and the suffix alone
+    /// decides which comparer type is built.
     /// Keys are case-sensitive, and a duplicate key throws during type initialization.
     /// </summary>
     private static System.Collections.Generic.Dictionary<string, CollationLookup.CollationInfo> CreateBinaryCollations()

@@ -7,7 +7,7 @@ using System.Text;
 /// UTF-16 code unit and the rest byte by byte as stored (UTF-16 little-endian); non-Unicode text
 /// compares the bytes of the collation's ANSI code page.
 /// </summary>
-internal sealed class ib : IComparer<string>
+internal sealed class BinCollationComparer : IComparer<string>
 {
 	private readonly int codePage;
 
@@ -17,7 +17,7 @@ internal sealed class ib : IComparer<string>
 	/// ansi: compare as the code page bytes of the locale (char/varchar data) instead of as
 	/// Unicode (nchar/nvarchar data).
 	/// </summary>
-	internal ib(int lcid, bool ansi)
+	internal BinCollationComparer(int lcid, bool ansi)
 	{
 		codePage = ansi ? new CultureInfo(lcid).TextInfo.ANSICodePage : 0;
 	}
@@ -34,12 +34,12 @@ internal sealed class ib : IComparer<string>
 			{
 				encoding = Encoding.GetEncoding(codePage);
 			}
-			return ia.CompareBytes(encoding.GetBytes(x), encoding.GetBytes(y));
+			return Bin2CollationComparer.CompareBytes(encoding.GetBytes(x), encoding.GetBytes(y));
 		}
 		if (x.Length == 0 || y.Length == 0 || x[0] != y[0])
 		{
 			return x.Length == 0 || y.Length == 0 ? x.Length.CompareTo(y.Length) : x[0].CompareTo(y[0]);
 		}
-		return ia.CompareBytes(Encoding.Unicode.GetBytes(x.Substring(1)), Encoding.Unicode.GetBytes(y.Substring(1)));
+		return Bin2CollationComparer.CompareBytes(Encoding.Unicode.GetBytes(x.Substring(1)), Encoding.Unicode.GetBytes(y.Substring(1)));
 	}
 }

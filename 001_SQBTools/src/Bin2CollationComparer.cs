@@ -6,7 +6,7 @@ using System.Text;
 /// The comparer of a BIN2 collation: Unicode text in code point order, or, for non-Unicode text,
 /// the bytes of the collation's ANSI code page in order.
 /// </summary>
-internal sealed class ia : IComparer<string>
+internal sealed class Bin2CollationComparer : IComparer<string>
 {
 	private static readonly Encoding codePoints = new UTF32Encoding(true, false);
 
@@ -18,7 +18,7 @@ internal sealed class ia : IComparer<string>
 	/// ansi: compare as the code page bytes of the locale (char/varchar data) instead of as
 	/// Unicode (nchar/nvarchar data).
 	/// </summary>
-	internal ia(int lcid, bool ansi)
+	internal Bin2CollationComparer(int lcid, bool ansi)
 	{
 		codePage = ansi ? new CultureInfo(lcid).TextInfo.ANSICodePage : 0;
 	}
