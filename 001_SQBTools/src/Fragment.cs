@@ -9,7 +9,7 @@ internal class InlineFragment : Fragment2
     {
         get
         {
-            return node.ChildPointers;
+            return node.DataLength;
         }
     }
 }
@@ -50,7 +50,7 @@ internal class ExternalFragment : Fragment2
     {
         get
         {
-            return node.ChildPointers;
+            return node.DataLength;
         }
     }
 }

@@ -110,7 +110,7 @@ internal sealed class InlineDataNode : BlobNode
         Buffer.BlockCopy(bytes, start, data, 0, length);
     }
 
-    public new uint ChildPointers
+    public uint DataLength
     {
         get
         {
@@ -138,7 +138,7 @@ internal sealed class ValueNode : BlobNode
         Buffer.BlockCopy(bytes, start, data, 0, (int)size);
     }
 
-    public new uint ChildPointers
+    public uint DataLength
     {
         get
         {
