@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 
 internal static class LineDiff {
-    private static readonly ReadOnlyList2<char> Punctuation = new ReadOnlyList2<char>( "!£$%^&*()_+-=':;@~#/?.>,<{}[]" );
+    private static readonly DictionarySet<char> Punctuation = new DictionarySet<char>( "!£$%^&*()_+-=':;@~#/?.>,<{}[]" );
 
     internal static string Normalize( string text,
                                       bool ignoreWhiteSpace,

@@ -20,7 +20,7 @@ internal class TempFile : IDisposable {
   #region Constructors
 
   static TempFile() {
-    emptyTemporaryFilenames = new ReadOnlyList2<string>();
+    emptyTemporaryFilenames = new DictionarySet<string>();
     FindTemporaryWorkingDirectory();
   }
 

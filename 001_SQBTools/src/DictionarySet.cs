@@ -6,13 +6,13 @@ using System.Collections.Generic;
 /// dropped).
 /// </summary>
 [Serializable]
-internal class ReadOnlyList2<T> : SetBase<T>
+internal class DictionarySet<T> : SetBase<T>
 {
-    public ReadOnlyList2() : base(new Dictionary<T, object>())
+    public DictionarySet() : base(new Dictionary<T, object>())
     {
     }
 
-    public ReadOnlyList2(IEnumerable<T> src) : this()
+    public DictionarySet(IEnumerable<T> src) : this()
     {
         foreach (T item in src)
             Add(item);
