@@ -18,7 +18,7 @@ internal sealed class ComponentPlacement {
 		// The column names are spelled "occurences" in the source rows, unlike the field names.
 		min_occurances = AbstractDataReader.GetInt32(reader, "min_occurences", true, -1);
 		max_occurances = AbstractDataReader.GetInt32(reader, "max_occurences", true, -1);
-		def_value = AbstractDataReader.GetString2(reader, "default_value", false, (string)null);
+		def_value = AbstractDataReader.GetString2(reader, "default_value", false, null);
 	}
 
 	public override int GetHashCode()

@@ -329,7 +329,7 @@ internal class InteractiveHelpAnchor : UserControl
         Assembly entryAssembly = Assembly.GetEntryAssembly();
         if (entryAssembly == null)
             return;
-        string str1 = (string) null;
+        string str1 = null;
         try
         {
             string directoryName = Path.GetDirectoryName(entryAssembly.Location);
@@ -351,12 +351,12 @@ internal class InteractiveHelpAnchor : UserControl
         {
             // Reports the entry assembly location, not the combined path, as the path that is too
             // long.
-            this.SetHelpFileName(string.Format("Path {0} is too long", (object) entryAssembly.Location));
+            this.SetHelpFileName(string.Format("Path {0} is too long", entryAssembly.Location));
             this.SetHelpTitle("Path Too Long Error");
         }
         catch (Exception ex)
         {
-            this.SetHelpFileName(string.Format("No Help File:'{0}', Error {1} ", (object) str1, (object) ex));
+            this.SetHelpFileName(string.Format("No Help File:'{0}', Error {1} ", str1, ex));
             this.SetHelpTitle(ex.Message);
         }
     }
@@ -381,7 +381,7 @@ internal class InteractiveHelpAnchor : UserControl
         }
         // lastError is cleared before each request so it only ever reflects the error handler of
         // the most recent request.
-        this.lastError = (string) null;
+        this.lastError = null;
         HelpRequest request = new HelpRequest(steps, title, (Control) this, this.helpImage, this.helpBackColor);
         request.AddSizeChanged(new EventHandler<ValueEventArgs<Size>>(this.OnRequestSizeChanged));
         request.AddError((EventHandler<ValueEventArgs<Exception>>) ((sender, e) => this.lastError = e.GetValue().Message));
@@ -417,7 +417,7 @@ internal class InteractiveHelpAnchor : UserControl
         EventHandler eventHandler = this.helpSizeChanged;
         if (eventHandler == null)
             return;
-        eventHandler((object) this, new EventArgs());
+        eventHandler(this, new EventArgs());
     }
 
     private void OnRequestSizeChanged(object sender, ValueEventArgs<Size> e)
@@ -431,7 +431,7 @@ internal class InteractiveHelpAnchor : UserControl
         EventHandler eventHandler = this.helpShowing;
         if (eventHandler == null)
             return;
-        eventHandler((object) this, EventArgs.Empty);
+        eventHandler(this, EventArgs.Empty);
     }
 
     /// <summary>

@@ -88,7 +88,7 @@ internal sealed class MetadataQueryer : ObjectSource {
 		command.CommandText = "select * from " + view2.FullName() + " where schema_id=" + num;
 		reader = DataReaderWrapper.Create(command, command.ExecuteReader());
 		reader.Read();
-		name = AbstractDataReader.GetString2(reader, "name", true, (string)null);
+		name = AbstractDataReader.GetString2(reader, "name", true, null);
 		reader.Close();
 		if (num2 == -1)
 		{
@@ -102,7 +102,7 @@ internal sealed class MetadataQueryer : ObjectSource {
 		owner = null;
 		if (reader.Read())
 		{
-			string text = AbstractDataReader.GetString2(reader, "name", false, (string)null);
+			string text = AbstractDataReader.GetString2(reader, "name", false, null);
 			if (text != "")
 			{
 				owner = text;
@@ -136,7 +136,7 @@ internal sealed class MetadataQueryer : ObjectSource {
 		var result = "";
 		while (reader.Read())
 		{
-			var text = AbstractDataReader.GetString2(reader, "name", true, (string)null);
+			var text = AbstractDataReader.GetString2(reader, "name", true, null);
 			if (!((text == null) || text.Length == 0))
 			{
 				result = text;
@@ -373,7 +373,7 @@ internal sealed class MetadataQueryer : ObjectSource {
 		while (reader.Read())
 		{
 			int num = AbstractDataReader.GetInt32(reader, "xml_collection_id", true, -1);
-			string text = AbstractDataReader.GetString2(reader, "name", true, (string)null);
+			string text = AbstractDataReader.GetString2(reader, "name", true, null);
 			// Rows without an id or with an empty name are skipped.
 			if (num == -1 || !(text != ""))
 			{

@@ -23,7 +23,7 @@ internal static class NetworkServerEnum
     do
     {
       IntPtr bufptr;
-      int result = NetworkServerEnum.NetServerEnum((string) null, 101, out bufptr, -1, ref entriesread, ref totalentries, serverType, (string) null, 0);
+      int result = NetworkServerEnum.NetServerEnum(null, 101, out bufptr, -1, ref entriesread, ref totalentries, serverType, null, 0);
       string hostName = Dns.GetHostName().ToUpper();
       // 234 is ERROR_MORE_DATA; the entries already returned are still read.
       if (result == 0 || result == 234 || entriesread > 0)

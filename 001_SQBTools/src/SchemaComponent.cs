@@ -61,12 +61,12 @@ internal class SchemaComponent
         ComponentKey = AbstractDataReader.GetInt32(reader, "xml_component_id", true, -1);
         BaseComponentKey = AbstractDataReader.GetInt32(reader, "base_xml_component_id", false, 0);
         ScopeKey = AbstractDataReader.GetInt32(reader, "scoping_xml_component_id", false, 0);
-        NameValue = AbstractDataReader.GetString2(reader, "name", false, (string)null);
+        NameValue = AbstractDataReader.GetString2(reader, "name", false, null);
         QualifiedFlag = AbstractDataReader.GetInt32(reader, "is_qualified", false, 0) == 1;
         StatusBits = AbstractDataReader.GetInt32(reader, "status", false, 0);
         NamespaceKey = AbstractDataReader.GetInt32(reader, "xml_namespace_id", false, 1);
         CollectionKey = AbstractDataReader.GetInt32(reader, "xml_collection_id", false, 1);
-        DefaultText = XmlEscaper.EscapeXmlText(AbstractDataReader.GetString2(reader, "defval", false, (string)null));
+        DefaultText = XmlEscaper.EscapeXmlText(AbstractDataReader.GetString2(reader, "defval", false, null));
     }
 
     protected SchemaComponent(SchemaComponent comp)

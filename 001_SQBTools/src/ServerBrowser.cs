@@ -120,7 +120,7 @@ internal static class ServerBrowser
       }
       // Receive is posted again so replies from further servers are read. It stops when the socket
       // closes and the call throws into the empty catch.
-      ServerBrowser.socket.BeginReceiveFrom(ServerBrowser.receiveBuffer, 0, ServerBrowser.receiveBuffer.Length, SocketFlags.None, ref ServerBrowser.receiveEndPoint, new AsyncCallback(ServerBrowser.OnReceive), (object) null);
+      ServerBrowser.socket.BeginReceiveFrom(ServerBrowser.receiveBuffer, 0, ServerBrowser.receiveBuffer.Length, SocketFlags.None, ref ServerBrowser.receiveEndPoint, new AsyncCallback(ServerBrowser.OnReceive), null);
     }
     catch
     {
@@ -151,7 +151,7 @@ internal static class ServerBrowser
     // network.
     IPEndPoint remoteEP = new IPEndPoint(IPAddress.Parse(System.Configuration.ConfigurationManager.AppSettings["ServerBrowserAddress"] ?? "255.255.255.255"), 1434);
     // Receive is posted before the send so that early replies are not lost.
-    ServerBrowser.socket.BeginReceiveFrom(ServerBrowser.receiveBuffer, 0, ServerBrowser.receiveBuffer.Length, SocketFlags.None, ref ServerBrowser.receiveEndPoint, new AsyncCallback(ServerBrowser.OnReceive), (object) null);
+    ServerBrowser.socket.BeginReceiveFrom(ServerBrowser.receiveBuffer, 0, ServerBrowser.receiveBuffer.Length, SocketFlags.None, ref ServerBrowser.receiveEndPoint, new AsyncCallback(ServerBrowser.OnReceive), null);
     try
     {
       ServerBrowser.socket.SendTo(request, (EndPoint) remoteEP);
@@ -216,7 +216,7 @@ internal static class ServerBrowser
     string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
     string str = Path.Combine(path, "Microsoft\\Microsoft SQL Server\\90\\Tools\\Shell");
     if (!Directory.Exists(str))
-      str = (string) null;
+      str = null;
     return str;
   }
 
@@ -235,7 +235,7 @@ internal static class ServerBrowser
     string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
     string str = Path.Combine(path, "Microsoft\\Microsoft SQL Server\\100\\Tools\\Shell");
     if (!Directory.Exists(str))
-      str = (string) null;
+      str = null;
     return str;
   }
 
@@ -311,7 +311,7 @@ internal static class ServerBrowser
         byte[] data = new byte[dataSize];
         byte[] current = new byte[dataSize];
         List<string> found = new List<string>();
-        GCHandle gcHandle = GCHandle.Alloc((object) data, GCHandleType.Pinned);
+        GCHandle gcHandle = GCHandle.Alloc(data, GCHandleType.Pinned);
         try
         {
           ServerBrowser.RegQueryValueEx(keyHandle, "InstalledInstances", 0, out valueType, gcHandle.AddrOfPinnedObject(), ref dataSize);

@@ -44,12 +44,12 @@ internal class ServerConnection : ConnectionBase
   public void IntegratedSecurity(bool value)
   {
     this.integratedSecurity = value;
-    this.Username((string) null);
-    this.Password((string) null);
+    this.Username(null);
+    this.Password(null);
   }
 
   public ServerConnection()
-    : this(true, "", (string) null, (string) null)
+    : this(true, "", null, null)
   {
   }
 
@@ -144,13 +144,13 @@ internal class ServerConnection : ConnectionBase
       // Building or assigning the string throws ArgumentException for malformed keywords; that is
       // reported as a bad server name.
       if (this.connection == null)
-        this.connection = new SqlConnection(ServerConnection.BuildConnectionString(this.server, (string) null, this.integratedSecurity ? (string) null : this.username, this.password));
+        this.connection = new SqlConnection(ServerConnection.BuildConnectionString(this.server, null, this.integratedSecurity ? null : this.username, this.password));
       else
-        this.connection.ConnectionString = ServerConnection.BuildConnectionString(this.server, (string) null, this.integratedSecurity ? (string) null : this.username, this.password);
+        this.connection.ConnectionString = ServerConnection.BuildConnectionString(this.server, null, this.integratedSecurity ? null : this.username, this.password);
     }
     catch (ArgumentException ex)
     {
-      throw new ServerConnectionException2(string.Format("Invalid server name: '{0}'.", (object) this.server), (Exception) ex, this.server, (string) null);
+      throw new ServerConnectionException2(string.Format("Invalid server name: '{0}'.", this.server), ex, this.server, null);
     }
     try
     {
@@ -161,7 +161,7 @@ internal class ServerConnection : ConnectionBase
       }
       catch (ArgumentException ex)
       {
-        throw new ServerConnectionException2(string.Format("Invalid server name: '{0}'.", (object) this.server), (Exception) ex, this.server, (string) null);
+        throw new ServerConnectionException2(string.Format("Invalid server name: '{0}'.", this.server), ex, this.server, null);
       }
     }
     finally
@@ -295,12 +295,12 @@ internal class ServerConnection : ConnectionBase
     if (this.username != null)
       str = str + "_-$-_" + this.username;
     if (this.password != null)
-      str = str + "_-$-_" + (object) this.password.GetHashCode();
+      str = str + "_-$-_" + this.password.GetHashCode();
     if (ServerConnection.databaseCache.ContainsKey(str) && !bypassCache)
       return ServerConnection.databaseCache[str];
     // Queries master so that sysdatabases lists every database; with integrated security the
     // username is dropped.
-    string connectionString = ServerConnection.BuildConnectionString(this.server, "master", this.integratedSecurity ? (string) null : this.username, this.password);
+    string connectionString = ServerConnection.BuildConnectionString(this.server, "master", this.integratedSecurity ? null : this.username, this.password);
     try
     {
       if (this.connection == null)
@@ -310,7 +310,7 @@ internal class ServerConnection : ConnectionBase
     }
     catch (ArgumentException ex)
     {
-      throw new ServerConnectionException2(string.Format("Invalid server name: '{0}'.", (object) this.server), (Exception) ex, this.server, (string) null);
+      throw new ServerConnectionException2(string.Format("Invalid server name: '{0}'.", this.server), ex, this.server, null);
     }
     try
     {
@@ -322,8 +322,8 @@ internal class ServerConnection : ConnectionBase
     catch (ArgumentException ex)
     {
       if (this.integratedSecurity)
-        throw new ServerConnectionException2(string.Format("Invalid server name: '{0}'.", (object) this.server), (Exception) ex, this.server, (string) null);
-      throw new ServerConnectionException2(string.Format("Invalid server name, '{0}', or invalid username/password.", (object) this.server), (Exception) ex, this.server, (string) null);
+        throw new ServerConnectionException2(string.Format("Invalid server name: '{0}'.", this.server), ex, this.server, null);
+      throw new ServerConnectionException2(string.Format("Invalid server name, '{0}', or invalid username/password.", this.server), ex, this.server, null);
     }
     ColumnList databases;
     try

@@ -63,8 +63,8 @@ internal class ServerConnectionException2 : Exception, ISerializable
   public override void GetObjectData(SerializationInfo info, StreamingContext context)
   {
     base.GetObjectData(info, context);
-    info.AddValue("Server", (object) this.serverName);
-    info.AddValue("Database", (object) this.databaseName);
+    info.AddValue("Server", this.serverName);
+    info.AddValue("Database", this.databaseName);
   }
 
   [System.Runtime.CompilerServices.SpecialName]

@@ -16,14 +16,14 @@ internal class TempFileRegistry : IDisposable {
   /// <summary>
   /// Constructs a TempFileRegistry
   /// </summary>
-  public TempFileRegistry() : this((string) null, (string) null) {
+  public TempFileRegistry() : this(null, null) {
   }
 
   /// <summary>
   /// Constructs a TempFileRegistry with a prefix defined on files created with this manager.
   /// </summary>
   /// <param name="preFix"></param>
-  public TempFileRegistry(string preFix) : this(preFix, (string) null) {
+  public TempFileRegistry(string preFix) : this(preFix, null) {
   }
 
   /// <summary>
