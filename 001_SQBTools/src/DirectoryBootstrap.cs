@@ -24,7 +24,7 @@ internal class AllocUnitsSchema : RowsetSchemaBase
             {
                 AllocationUnitId allocUnitId;
                 DataPageHeader header = PageReaderBase.ReadHeader(buffer, out allocUnitId);
-                if (allocUnitId.RawValue == SelfAllocUnitId.RawValue && header.PageType == 10)
+                if (allocUnitId.RawValue == SelfAllocUnitId.RawValue && header.GetPageType() == PageType.Iam)
                 {
                     return pageId;
                 }
@@ -296,7 +296,7 @@ internal sealed class IndexesSchema : RowsetSchemaBase
             {
                 AllocationUnitId allocUnitId;
                 DataPageHeader header = PageReaderBase.ReadHeader(buffer, out allocUnitId);
-                if (allocUnitId.RawValue == 281474976841728UL && header.PageType == 10)
+                if (allocUnitId.RawValue == 281474976841728UL && header.GetPageType() == PageType.Iam)
                 {
                     return pageId;
                 }

@@ -26,7 +26,7 @@ internal sealed class IndexPage : IndexBase {
     public IndexPage(byte[] bytes, RowsetSchemaBase schema, IEnumerable<IColumn> columns, IPageProvider pageProvider) {
         base.ParseHeader(bytes);
         this.pageProvider = pageProvider;
-        if (header.PageType == 1) {
+        if (header.GetPageType() == PageType.Data) {
             pageData = bytes;
             this.schema = schema;
             ReadSlotArray();

@@ -104,9 +104,9 @@ internal class IndexPage2 : IndexBase
             PageId childPageId = currentEntry.IndexValue;
             pageProvider.GetPage(childPageId, pageBuffer);
             DataPageHeader pageHeader = ReadHeader(pageBuffer);
-            switch (pageHeader.PageType)
+            switch (pageHeader.GetPageType())
             {
-                case 2:
+                case PageType.Index:
                     IndexPage2 childIndex = new IndexPage2(layout, pageBuffer, this.leafSchema, this.intSchema, pageProvider);
                     if (childIndex.Level >= this.Level)
                     {
@@ -118,7 +118,7 @@ internal class IndexPage2 : IndexBase
                         yield return childLeaf;
                     }
                     break;
-                case 1:
+                case PageType.Data:
                     //Data pageRows
                     yield return childPageId;
                     break;
@@ -176,12 +176,12 @@ internal class IndexPage2 : IndexBase
             byte[] checkBytes = new byte[8192];
             bool success = pageProvider.GetPage(keyPFID, checkBytes);
             DataPageHeader checkHeader = ReadHeader(checkBytes);
-            switch (checkHeader.PageType)
+            switch (checkHeader.GetPageType())
             {
-                case 2:
+                case PageType.Index:
                     checkPage = new IndexPage2(layout, checkBytes, this.leafSchema, this.intSchema, pageProvider);
                     break;
-                case 1:
+                case PageType.Data:
                     checkPage = new IndexPage(checkBytes, hobtSchema, pageProvider);
                     break;
                 default:
@@ -262,11 +262,11 @@ internal class IndexPage2 : IndexBase
                     byte[] checkBytes = new byte[8192];
                     bool success = pageProvider.GetPage(childPageId, checkBytes);
                     DataPageHeader childHeader = ReadHeader(checkBytes);
-                    if (childHeader.PageType == 1) // Data
+                    if (childHeader.GetPageType() == PageType.Data)
                     {
                         this.m_childrenAreLeaves = 1;
                     }
-                    else if (childHeader.PageType == 2) // Index
+                    else if (childHeader.GetPageType() == PageType.Index)
                     {
                         this.m_childrenAreLeaves = 0;
                     }

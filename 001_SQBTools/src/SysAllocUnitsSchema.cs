@@ -15,7 +15,7 @@ internal class SysAllocUnitsSchema : RowsetSchemaBase {
             {
                 AllocationUnitId objectID;
                 DataPageHeader header = PageReaderBase.ReadHeader(array, out objectID);
-                if (AllocationUnitId.IsEqual(objectID, SysAllocUnitsRowsetId) && header.PageType == 10)
+                if (AllocationUnitId.IsEqual(objectID, SysAllocUnitsRowsetId) && header.GetPageType() == PageType.Iam)
                 {
                     return pageId;
                 }
