@@ -108,12 +108,12 @@ internal sealed class Decompressor
 		this.state.InputStream = inputStream;
 		this.state.InputStart = inputStream.Position;
 		this.state.InputPosition = 0;
-		byte[] array = new byte[Decompressor.Header.HeaderSize];
-		if (inputStream.Read(array, 0, Decompressor.Header.HeaderSize) != Decompressor.Header.HeaderSize)
+		byte[] headerBytes = new byte[Decompressor.Header.HeaderSize];
+		if (inputStream.Read(headerBytes, 0, Decompressor.Header.HeaderSize) != Decompressor.Header.HeaderSize)
 		{
 			throw new InvalidDataException("Header cannot be read from input stream");
 		}
-		this.header = new Decompressor.Header(array);
+		this.header = new Decompressor.Header(headerBytes);
 		if (!this.header.IsValid)
 		{
 			throw new ArgumentException("The buffer doesn't appear to be compressed");
@@ -137,7 +137,7 @@ internal sealed class Decompressor
 
 	private ushort ReadUInt16()
 	{
-		byte[] array = new byte[2];
+		byte[] buffer = new byte[2];
 		// Reads past CompressedSize return zero bits, which pads the final code. An odd final byte
 		// is returned alone.
 		if (this.state.InputPosition + 1 > (int)this.header.CompressedSize)
@@ -149,118 +149,118 @@ internal sealed class Decompressor
 			this.state.InputPosition++;
 			return (ushort)this.state.InputStream.ReadByte();
 		}
-		this.state.InputStream.Read(array, 0, 2);
+		this.state.InputStream.Read(buffer, 0, 2);
 		this.state.InputPosition += 2;
-		return (ushort)BitConverter.ToInt16(array, 0);
+		return (ushort)BitConverter.ToInt16(buffer, 0);
 	}
 
 	private byte ReadByte()
 	{
-		byte[] array = new byte[1];
+		byte[] buffer = new byte[1];
 		if (this.state.InputPosition + 1 > (int)this.header.CompressedSize)
 		{
 			return 0;
 		}
-		this.state.InputStream.Read(array, 0, 1);
+		this.state.InputStream.Read(buffer, 0, 1);
 		this.state.InputPosition++;
-		return array[0];
+		return buffer[0];
 	}
 
 	private void BuildLookupTable()
 	{
-		uint[] array = new uint[16];
-		uint[] array2 = new uint[16];
-		byte[] array3 = new byte[256];
-		if (this.state.InputStream.Read(array3, 0, 256) != 256)
+		uint[] counts = new uint[16];
+		uint[] rawCounts = new uint[16];
+		byte[] codeLengths = new byte[256];
+		if (this.state.InputStream.Read(codeLengths, 0, 256) != 256)
 		{
 			throw new InvalidDataException("LookupTable cannot be read from input stream");
 		}
 		for (int i = 255; i >= 0; i--)
 		{
-			array[(int)(array3[i] & 15)] += 1u;
-			array[array3[i] >> 4] += 1u;
+			counts[(int)(codeLengths[i] & 15)] += 1u;
+			counts[codeLengths[i] >> 4] += 1u;
 		}
 		// Keeps the raw per-length counts (16 uints = 64 bytes) before they become running totals.
-		Buffer.BlockCopy(array, 0, array2, 0, 64);
-		uint num = 0u;
+		Buffer.BlockCopy(counts, 0, rawCounts, 0, 64);
+		uint total = 0u;
 		for (int j = 1; j < 16; j++)
 		{
-			num = (array[j] += num);
+			total = (counts[j] += total);
 		}
 		this.state.LookupTable = new ushort[2048];
-		ushort num2 = 8192;
+		ushort shiftedSymbol = 8192;
 		for (int k = 255; k >= 0; k--)
 		{
-			num2 -= 16;
+			shiftedSymbol -= 16;
 			byte b;
-			if ((b = (byte)(array3[k] >> 4)) != 0)
+			if ((b = (byte)(codeLengths[k] >> 4)) != 0)
 			{
-				// Entry is (symbol << 4) | length. num2 starts at 8192 and drops by 16 per nibble,
+				// Entry is (symbol << 4) | length. shiftedSymbol starts at 8192 and drops by 16 per nibble,
 				// so the high nibble of byte k is symbol 2k+1 and the low nibble is symbol 2k.
 				// Length 0 means the symbol is unused.
-				this.state.LookupTable[--array[(int)b]] = (ushort)((uint)num2 | (uint)b);
+				this.state.LookupTable[--counts[(int)b]] = (ushort)((uint)shiftedSymbol | (uint)b);
 			}
-			num2 -= 16;
-			if ((b = (byte)(array3[k] & 15)) != 0)
+			shiftedSymbol -= 16;
+			if ((b = (byte)(codeLengths[k] & 15)) != 0)
 			{
-				this.state.LookupTable[--array[(int)b]] = (ushort)((uint)num2 | (uint)b);
+				this.state.LookupTable[--counts[(int)b]] = (ushort)((uint)shiftedSymbol | (uint)b);
 			}
 		}
-		uint num3 = num;
-		int num4 = 1024;
-		int num5 = 2048;
-		int num6 = 2048;
-		for (uint num7 = 15u; num7 > 10u; num7 -= 1u)
+		uint sortedIndex = total;
+		int directIndex = 1024;
+		int treeIndex = 2048;
+		int childIndex = 2048;
+		for (uint length = 15u; length > 10u; length -= 1u)
 		{
-			int num8 = num5;
-			while (num6 > num8)
+			int levelStart = treeIndex;
+			while (childIndex > levelStart)
 			{
-				num6 -= 2;
-				int num9 = num6;
-				if (num5 == 0)
+				childIndex -= 2;
+				int node = childIndex;
+				if (treeIndex == 0)
 				{
 					throw new InvalidDataException("LookupTable in input stream has invalid code lengths");
 				}
-				num5--;
-				num9 |= 32768;
-				this.state.LookupTable[num5] = (ushort)num9;
+				treeIndex--;
+				node |= 32768;
+				this.state.LookupTable[treeIndex] = (ushort)node;
 			}
-			int num10 = (int)array2[num7];
-			num10--;
-			while (num10 >= 0)
+			int remaining = (int)rawCounts[length];
+			remaining--;
+			while (remaining >= 0)
 			{
-				if (num3 == 0u || num5 == 0)
+				if (sortedIndex == 0u || treeIndex == 0)
 				{
 					throw new InvalidDataException("LookupTable in input stream has invalid code lengths");
 				}
-				num3--;
-				int num11 = (int)this.state.LookupTable[num3];
-				num5--;
-				num10--;
-				this.state.LookupTable[num5] = (ushort)num11;
+				sortedIndex--;
+				int entry = (int)this.state.LookupTable[sortedIndex];
+				treeIndex--;
+				remaining--;
+				this.state.LookupTable[treeIndex] = (ushort)entry;
 			}
 		}
-		while (num6 > num5)
+		while (childIndex > treeIndex)
 		{
-			num6 -= 2;
-			int num12 = num6;
-			if (num4 == 0)
+			childIndex -= 2;
+			int node = childIndex;
+			if (directIndex == 0)
 			{
 				throw new InvalidDataException("LookupTable in input stream has invalid code lengths");
 			}
-			num4--;
-			num12 |= 32768;
-			this.state.LookupTable[num4] = (ushort)num12;
+			directIndex--;
+			node |= 32768;
+			this.state.LookupTable[directIndex] = (ushort)node;
 		}
-		while (num > 0u)
+		while (total > 0u)
 		{
-			ushort num13 = this.state.LookupTable[--num];
+			ushort entry = this.state.LookupTable[--total];
 			// Each entry fills 1024 >> length direct slots; a 3-bit code fills 128 slots, so any
 			// 10-bit prefix starting with that code resolves in one lookup.
-			int num14 = num4 - (1024 >> (int)(num13 & 15));
-			while (num4 != num14 && num4 > 0)
+			int end = directIndex - (1024 >> (int)(entry & 15));
+			while (directIndex != end && directIndex > 0)
 			{
-				this.state.LookupTable[--num4] = num13;
+				this.state.LookupTable[--directIndex] = entry;
 			}
 		}
 	}
@@ -317,26 +317,26 @@ internal sealed class Decompressor
 
 	private void RefillBits()
 	{
-		uint num = (uint)this.ReadUInt16();
+		uint word = (uint)this.ReadUInt16();
 		// A negative BitCount is the number of bits already consumed past the buffered word. The
 		// new word is shifted left by that amount so it sits directly under the remaining bits.
 		this.state.ShiftCount = (sbyte)(-(sbyte)this.state.BitCount);
-		num <<= (int)this.state.ShiftCount;
+		word <<= (int)this.state.ShiftCount;
 		this.state.BitCount += 16;
-		this.state.BitBuffer += num;
+		this.state.BitBuffer += word;
 	}
 
 	private static uint RotateRight(uint code, int b)
 	{
 		while (b-- > 0)
 		{
-			bool flag = false;
+			bool carry = false;
 			if ((code & 1u) > 0u)
 			{
-				flag = true;
+				carry = true;
 			}
 			code >>= 1;
-			if (flag)
+			if (carry)
 			{
 				code |= 2147483648u;
 			}
@@ -349,50 +349,50 @@ internal sealed class Decompressor
 		// The high nibble of a match symbol is the number of offset bits. The low nibble is the
 		// length code.
 		this.state.ShiftCount = (sbyte)((this.state.Symbol & 255) >> 4);
-		uint num = this.state.BitBuffer;
-		num |= 1u;
+		uint offset = this.state.BitBuffer;
+		offset |= 1u;
 		this.state.BitBuffer <<= (int)this.state.ShiftCount;
 		this.state.BitCount -= this.state.ShiftCount;
 		// Setting bit 0 and rotating it to bit 31 adds a leading 1 above the offset bits. With 3
 		// bits 101, the offset is 1101 = 13 bytes back.
-		num = Decompressor.RotateRight(num, 1);
+		offset = Decompressor.RotateRight(offset, 1);
 		// For counts 0..15, XOR with 31 equals 31 minus the count, which moves the extracted bits
 		// down to the low end.
 		this.state.ShiftCount ^= 31;
 		this.state.Symbol &= 15;
-		num >>= (int)this.state.ShiftCount;
-		uint num2;
-		int num3;
+		offset >>= (int)this.state.ShiftCount;
+		uint length;
+		int distance;
 		// Length code 15 means an extra byte follows. A byte of 10 gives 10 + 15 + 3 = 28. A byte
 		// of 255 means a 16-bit length follows instead.
 		if (this.state.Symbol == 15)
 		{
-			num2 = (uint)this.ReadByte();
-			if (num2 == 255u)
+			length = (uint)this.ReadByte();
+			if (length == 255u)
 			{
-				num2 = (uint)this.ReadUInt16();
+				length = (uint)this.ReadUInt16();
 			}
 			else
 			{
-				num2 += 15u;
+				length += 15u;
 			}
-			num3 = -(int)num;
-			num2 += 3u;
+			distance = -(int)offset;
+			length += 3u;
 		}
 		else
 		{
-			num2 = (uint)(this.state.Symbol + 3);
-			num3 = -(int)num;
+			length = (uint)(this.state.Symbol + 3);
+			distance = -(int)offset;
 		}
-		ulong num4 = (ulong)num2;
-		ulong num5 = 0uL;
+		ulong count = (ulong)length;
+		ulong copied = 0uL;
 		// Matches are copied one byte at a time, so an offset smaller than the length repeats
 		// bytes written earlier in the same match. Output stops at UncompressedSize because the
 		// fixed array cannot grow.
-		while (num5 < num4 && this.state.OutputStream.Position < (long)((ulong)this.header.UncompressedSize))
+		while (copied < count && this.state.OutputStream.Position < (long)((ulong)this.header.UncompressedSize))
 		{
-			this.state.OutputStream.WriteByte(this.ReadBackByte(num3));
-			num5 += 1uL;
+			this.state.OutputStream.WriteByte(this.ReadBackByte(distance));
+			copied += 1uL;
 		}
 		if (this.state.BitCount < 0)
 		{
@@ -408,10 +408,10 @@ internal sealed class Decompressor
 			throw new InvalidDataException("Match offset points before the start of the output");
 		}
 		this.state.OutputStream.Seek((long)c, SeekOrigin.Current);
-		byte[] array = new byte[1];
-		this.state.OutputStream.Read(array, 0, 1);
+		byte[] buffer = new byte[1];
+		this.state.OutputStream.Read(buffer, 0, 1);
 		this.state.OutputStream.Seek(position, SeekOrigin.Begin);
-		return array[0];
+		return buffer[0];
 	}
 
 	private void WriteLiteral()
@@ -443,12 +443,12 @@ internal sealed class Decompressor
 		this.state.InputStream.Seek(this.state.InputStart + (long)Decompressor.Header.HeaderSize, SeekOrigin.Begin);
 		this.BuildLookupTable();
 		this.InitializeBitReader();
-		byte[] array = new byte[checked((int)this.UncompressedLength)];
-		this.state.OutputStream = new MemoryStream(array);
+		byte[] output = new byte[checked((int)this.UncompressedLength)];
+		this.state.OutputStream = new MemoryStream(output);
 		this.DecodeAll();
 		this.state.OutputStream = null;
 		this.state.LookupTable = null;
-		return array;
+		return output;
 	}
 
 	private void DecodeAll()
