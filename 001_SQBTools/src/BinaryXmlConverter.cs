@@ -398,10 +398,10 @@ internal static class BinaryXmlConverter
 					Logger2.Instance.Log(streamReader.ReadToEnd(), new object[0]);
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception dumpError)
 			{
 				Logger2.Instance.Log("Stream dump failed", new object[0]);
-				Logger2.Instance.LogError(ex2);
+				Logger2.Instance.LogError(dumpError);
 			}
 			throw;
 		}
@@ -413,28 +413,28 @@ internal static class BinaryXmlConverter
 	/// </summary>
 	public static int ReadVarInt(Stream source)
 	{
-		int num = source.ReadByte();
-		int num2 = 0;
-		bool flag = true;
-		int num3 = 0;
-		while (flag)
+		int current = source.ReadByte();
+		int result = 0;
+		bool more = true;
+		int byteIndex = 0;
+		while (more)
 		{
-			if (num < 0)
+			if (current < 0)
 			{
 				ThrowAssertion("Unexpected end of stream");
 			}
-			num2 += (num & 127) << num3 * 7;
-			if ((num & 128) > 0)
+			result += (current & 127) << byteIndex * 7;
+			if ((current & 128) > 0)
 			{
-				num = source.ReadByte();
+				current = source.ReadByte();
 			}
 			else
 			{
-				flag = false;
+				more = false;
 			}
-			num3++;
+			byteIndex++;
 		}
-		return num2;
+		return result;
 	}
 
 	/// <summary>
@@ -444,14 +444,14 @@ internal static class BinaryXmlConverter
 	public static string ReadString(Stream source, int length)
 	{
 		EnsureAvailable(source, (long)length * 2);
-		byte[] array = new byte[length * 2];
-		int num = 0;
-		int num2;
-		while ((num2 = source.Read(array, num, array.Length - num)) > 0)
+		byte[] buffer = new byte[length * 2];
+		int offset = 0;
+		int read;
+		while ((read = source.Read(buffer, offset, buffer.Length - offset)) > 0)
 		{
-			num += num2;
+			offset += read;
 		}
-		return Encoding.Unicode.GetString(array);
+		return Encoding.Unicode.GetString(buffer);
 	}
 
 	public static string ReadPrefixedString(Stream source)
@@ -570,15 +570,15 @@ internal sealed class SelectList
 	public SelectList(string statement, ref int pos)
 	{
 		WhitespaceSkipper.SkipWhitespace(statement, ref pos);
-		bool flag = true;
+		bool more = true;
 		Columns = new List<EntityPath>();
-		while (flag)
+		while (more)
 		{
 			Columns.Add(new EntityPath(statement, ref pos));
 			WhitespaceSkipper.SkipWhitespace(statement, ref pos);
 			if (!KeywordMatcher.TryConsumeKeyword(statement, ref pos, ","))
 			{
-				flag = false;
+				more = false;
 			}
 		}
 	}
@@ -591,11 +591,11 @@ internal sealed class EntityPath
 	public EntityPath(string statement, ref int pos)
 	{
 		WhitespaceSkipper.SkipWhitespace(statement, ref pos);
-		List<PathSegment> list = new List<PathSegment>();
-		bool flag = true;
-		while (flag)
+		List<PathSegment> segments = new List<PathSegment>();
+		bool more = true;
+		while (more)
 		{
-			list.Add(new PathSegment(statement, ref pos));
+			segments.Add(new PathSegment(statement, ref pos));
 			WhitespaceSkipper.SkipWhitespace(statement, ref pos);
 			// A dot is only taken as a separator when it is not the last character, so a trailing
 			// dot ends the path.
@@ -605,10 +605,10 @@ internal sealed class EntityPath
 			}
 			else
 			{
-				flag = false;
+				more = false;
 			}
 		}
-		Segments = list.ToArray();
+		Segments = segments.ToArray();
 	}
 }
 internal class PathSegment
@@ -684,14 +684,14 @@ internal sealed class OrderByClause
 		if (KeywordMatcher.TryConsumeKeyword(statement, ref pos, "order by"))
 		{
 			WhitespaceSkipper.SkipWhitespace(statement, ref pos);
-			bool flag = true;
-			while (flag)
+			bool more = true;
+			while (more)
 			{
 				OrderItems.Add(new OrderByItem(statement, ref pos));
 				WhitespaceSkipper.SkipWhitespace(statement, ref pos);
 				if (!KeywordMatcher.TryConsumeKeyword(statement, ref pos, ","))
 				{
-					flag = false;
+					more = false;
 				}
 			}
 		}
@@ -741,40 +741,40 @@ internal sealed class SelectStatement
 
 	public SelectStatement(string statement)
 	{
-		int num = 0;
-		WhitespaceSkipper.SkipWhitespace(statement, ref num);
-		if (!KeywordMatcher.TryConsumeKeyword(statement, ref num, "select"))
+		int pos = 0;
+		WhitespaceSkipper.SkipWhitespace(statement, ref pos);
+		if (!KeywordMatcher.TryConsumeKeyword(statement, ref pos, "select"))
 		{
 			throw new StatementParseException("Expected 'SELECT' not found at {0}", new object[]
 			{
-				num
+				pos
 			});
 		}
-		WhitespaceSkipper.SkipWhitespace(statement, ref num);
-		SelectList selectList = new SelectList(statement, ref num);
+		WhitespaceSkipper.SkipWhitespace(statement, ref pos);
+		SelectList selectList = new SelectList(statement, ref pos);
 		ColumnNames = new List<string>();
 		foreach (EntityPath column in selectList.Columns)
 		{
 			// Only the last segment of each column path is kept, so any qualifier is dropped.
 			ColumnNames.Add(column.Segments[column.Segments.Length - 1].Name);
 		}
-		WhitespaceSkipper.SkipWhitespace(statement, ref num);
-		if (!KeywordMatcher.TryConsumeKeyword(statement, ref num, "from"))
+		WhitespaceSkipper.SkipWhitespace(statement, ref pos);
+		if (!KeywordMatcher.TryConsumeKeyword(statement, ref pos, "from"))
 		{
 			throw new StatementParseException("Expected 'FROM' not found at {0}", new object[]
 			{
-				num
+				pos
 			});
 		}
-		WhitespaceSkipper.SkipWhitespace(statement, ref num);
-		EntityPath tablePath = new EntityPath(statement, ref num);
-		PathSegment[] array = tablePath.Segments;
+		WhitespaceSkipper.SkipWhitespace(statement, ref pos);
+		EntityPath tablePath = new EntityPath(statement, ref pos);
+		PathSegment[] segments = tablePath.Segments;
 		// The last path segment is the table name. The one before it is the schema, or empty when
 		// the path has a single segment.
-		this.TableName = array[array.Length - 1].Name;
-		this.SchemaName = ((array.Length > 1) ? array[array.Length - 2].Name : string.Empty);
-		WhitespaceSkipper.SkipWhitespace(statement, ref num);
-		OrderByClause orderByClause = new OrderByClause(statement, ref num);
+		this.TableName = segments[segments.Length - 1].Name;
+		this.SchemaName = ((segments.Length > 1) ? segments[segments.Length - 2].Name : string.Empty);
+		WhitespaceSkipper.SkipWhitespace(statement, ref pos);
+		OrderByClause orderByClause = new OrderByClause(statement, ref pos);
 		OrderBy = new List<KeyColumn>();
 		foreach (OrderByItem item in orderByClause.OrderItems)
 		{
@@ -901,18 +901,18 @@ internal sealed class ProgressReporter : IProgressTracker
 	/// </summary>
 	private void Report(ProgressEventArgs args)
 	{
-		int num = args.Percentage;
-		if (num > 100)
+		int percentage = args.Percentage;
+		if (percentage > 100)
 		{
-			num = 100;
+			percentage = 100;
 		}
-		if (num >= 0)
+		if (percentage >= 0)
 		{
-			num = lowerBound + num * (upperBound - lowerBound) / 100;
+			percentage = lowerBound + percentage * (upperBound - lowerBound) / 100;
 		}
 		if (statusHandler != null)
 		{
-			statusHandler(this, new ProgressEventArgs(args.Message, num));
+			statusHandler(this, new ProgressEventArgs(args.Message, percentage));
 		}
 		// Cancellation is checked after the handler runs, so the last status is still delivered
 		// before OperationCancelledException is thrown.
@@ -1032,21 +1032,21 @@ internal sealed class ResilientFileStream : Stream
 		{
 			throw new ObjectDisposedException("ResilientFileStream:" + filePath);
 		}
-		Exception ex = null;
+		Exception lastError = null;
 		for (int i = 0; i < maxAttempts; i++)
 		{
 			try
 			{
-				int num = stream.Read(buffer, offset, count);
-				position += (long)num;
-				return num;
+				int bytesRead = stream.Read(buffer, offset, count);
+				position += (long)bytesRead;
+				return bytesRead;
 			}
-			catch (Exception ex2)
+			catch (Exception error)
 			{
 				// Only IOException and ObjectDisposedException trigger a retry: wait 5 seconds,
 				// reopen, seek to the tracked position, and try again, up to 5 attempts. Any other
 				// exception is swallowed and the loop goes on to the next attempt.
-				if (ex2 is IOException || ex2 is ObjectDisposedException)
+				if (error is IOException || error is ObjectDisposedException)
 				{
 					Thread.Sleep(retryDelay);
 					stream.Dispose();
@@ -1054,23 +1054,23 @@ internal sealed class ResilientFileStream : Stream
 					{
 						stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
 						stream.Seek(position, SeekOrigin.Begin);
-						if (ex2 is IOException)
+						if (error is IOException)
 						{
-							ex = ex2;
+							lastError = error;
 						}
 					}
-					catch (IOException ex3)
+					catch (IOException reopenError)
 					{
-						ex = ex3;
+						lastError = reopenError;
 					}
 				}
 			}
 		}
 		// After all attempts fail, the last remembered IOException is rethrown. Otherwise a
 		// generic IOException is thrown.
-		if (ex != null)
+		if (lastError != null)
 		{
-			throw ex;
+			throw lastError;
 		}
 		throw new IOException("Read failed - unknown error");
 	}
@@ -1081,19 +1081,19 @@ internal sealed class ResilientFileStream : Stream
 		{
 			throw new ObjectDisposedException("ResilientFileStream:" + filePath);
 		}
-		Exception ex = null;
+		Exception lastError = null;
 		for (int i = 0; i < maxAttempts; i++)
 		{
 			try
 			{
-				long num;
+				long newPosition;
 				// The tracked position is updated only when the seek succeeds.
-				position = num = stream.Seek(offset, origin);
-				return num;
+				position = newPosition = stream.Seek(offset, origin);
+				return newPosition;
 			}
-			catch (Exception ex2)
+			catch (Exception error)
 			{
-				if (ex2 is IOException || ex2 is ObjectDisposedException)
+				if (error is IOException || error is ObjectDisposedException)
 				{
 					Thread.Sleep(retryDelay);
 					stream.Dispose();
@@ -1101,18 +1101,18 @@ internal sealed class ResilientFileStream : Stream
 					{
 						stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
 						stream.Seek(position, SeekOrigin.Begin);
-						ex = ex2;
+						lastError = error;
 					}
-					catch (IOException ex3)
+					catch (IOException reopenError)
 					{
-						ex = ex3;
+						lastError = reopenError;
 					}
 				}
 			}
 		}
-		if (ex != null)
+		if (lastError != null)
 		{
-			throw ex;
+			throw lastError;
 		}
 		throw new IOException("Seek failed - unknown error");
 	}

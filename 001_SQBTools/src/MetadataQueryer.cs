@@ -33,14 +33,14 @@ internal sealed class MetadataQueryer : ObjectSource {
 		}
 		context.CreateIndex(14, new[] { "depid", "class" });
 		context.CreateIndex(1, new[] { "nid" });
-		string name = context.GetTable(14).Name;
-		string name2 = context.GetTable(1).Name;
+		string dependencyTable = context.GetTable(14).Name;
+		string objectTable = context.GetTable(1).Name;
 		IDbCommand command = context.CreateCommand();
-		command.CommandText = "SELECT \r\n                                        q.name AS name \r\n                                    FROM  " + name + " mor \r\n                                    LEFT JOIN " + name2 + " AS q on q.nid = mor.indepid \r\n                                    WHERE mor.class = 83 AND mor.depid = " + depid + " ORDER BY mor.indepid ASC";
+		command.CommandText = "SELECT \r\n                                        q.name AS name \r\n                                    FROM  " + dependencyTable + " mor \r\n                                    LEFT JOIN " + objectTable + " AS q on q.nid = mor.indepid \r\n                                    WHERE mor.class = 83 AND mor.depid = " + depid + " ORDER BY mor.indepid ASC";
 		command.CommandTimeout = ObjectSource.DefaultTimeoutMs;
 		AbstractDataReader reader = DataReaderWrapper.Create(command, command.ExecuteReader());
 		var stringBuilder = new StringBuilder(100);
-		bool flag = false;
+		bool found = false;
 		while (reader.Read())
 		{
 			string dependency = AbstractDataReader.GetString2(reader, "name", false, "");
@@ -50,10 +50,10 @@ internal sealed class MetadataQueryer : ObjectSource {
 			}
 			stringBuilder.Append(dependency);
 			stringBuilder.Append(" ");
-			flag = true;
+			found = true;
 		}
 		reader.Close();
-		if (!flag)
+		if (!found)
 		{
 			return null;
 		}
@@ -80,32 +80,32 @@ internal sealed class MetadataQueryer : ObjectSource {
 		// The result of Read is not checked, so a missing row leaves the defaults from the reader
 		// helpers.
 		reader.Read();
-		int num = AbstractDataReader.GetInt32(reader, "schema_id", true, -1);
-		int num2 = AbstractDataReader.GetInt32(reader, "principal_id", false, -1);
+		int collectionSchemaId = AbstractDataReader.GetInt32(reader, "schema_id", true, -1);
+		int principalId = AbstractDataReader.GetInt32(reader, "principal_id", false, -1);
 		reader.Close();
 		command = context.CreateCommand();
-		var view2 = context.GetView(7);
-		command.CommandText = "select * from " + view2.FullName() + " where schema_id=" + num;
+		var schemaView = context.GetView(7);
+		command.CommandText = "select * from " + schemaView.FullName() + " where schema_id=" + collectionSchemaId;
 		reader = DataReaderWrapper.Create(command, command.ExecuteReader());
 		reader.Read();
 		name = AbstractDataReader.GetString2(reader, "name", true, null);
 		reader.Close();
-		if (num2 == -1)
+		if (principalId == -1)
 		{
 			owner = null;
 			return;
 		}
 		command = context.CreateCommand();
-		var view3 = context.GetView(8);
-		command.CommandText = "select * from " + view3.FullName() + " where principal_id=" + num2;
+		var principalView = context.GetView(8);
+		command.CommandText = "select * from " + principalView.FullName() + " where principal_id=" + principalId;
 		reader = DataReaderWrapper.Create(command, command.ExecuteReader());
 		owner = null;
 		if (reader.Read())
 		{
-			string text = AbstractDataReader.GetString2(reader, "name", false, null);
-			if (text != "")
+			string principalName = AbstractDataReader.GetString2(reader, "name", false, null);
+			if (principalName != "")
 			{
-				owner = text;
+				owner = principalName;
 			}
 		}
 		reader.Close();
@@ -136,10 +136,10 @@ internal sealed class MetadataQueryer : ObjectSource {
 		var result = "";
 		while (reader.Read())
 		{
-			var text = AbstractDataReader.GetString2(reader, "name", true, null);
-			if (!((text == null) || text.Length == 0))
+			var name = AbstractDataReader.GetString2(reader, "name", true, null);
+			if (!((name == null) || name.Length == 0))
 			{
-				result = text;
+				result = name;
 			}
 		}
 		reader.Close();
@@ -271,11 +271,11 @@ internal sealed class MetadataQueryer : ObjectSource {
 			return EmptyDataReader.Create();
 		}
 		ViewInfo view = context.GetView(6);
-		ViewInfo view2 = context.GetView(4);
+		ViewInfo placementView = context.GetView(4);
 		IDbCommand command = context.CreateCommand();
 		// Picks the built-in components (below 65536) placed by the given components, narrowed by
 		// collection and namespace unless those are -1.
-		command.CommandText = "SELECT * FROM " + view.FullName() + " \r\n                                    WHERE xml_component_id IN (SELECT placed_xml_component_id AS id FROM " + view2.FullName() + "\r\n                                    WHERE xml_component_id IN " + BuildIdList(schemaids) + " AND\r\n                                    placed_xml_component_id < 65536)";
+		command.CommandText = "SELECT * FROM " + view.FullName() + " \r\n                                    WHERE xml_component_id IN (SELECT placed_xml_component_id AS id FROM " + placementView.FullName() + "\r\n                                    WHERE xml_component_id IN " + BuildIdList(schemaids) + " AND\r\n                                    placed_xml_component_id < 65536)";
 		if (schcollid != -1)
 		{
 			command.CommandText = command.CommandText + " AND xml_collection_id = " + schcollid;
@@ -324,27 +324,27 @@ internal sealed class MetadataQueryer : ObjectSource {
 		AbstractDataReader reader = DataReaderWrapper.Create(command, command.ExecuteReader());
 		while (reader.Read())
 		{
-			int num = AbstractDataReader.GetInt32(reader, "xml_component_id", true, -1);
-			if (num != -1)
+			int componentId = AbstractDataReader.GetInt32(reader, "xml_component_id", true, -1);
+			if (componentId != -1)
 			{
-				schemaComponentRowIdList.Add(num);
+				schemaComponentRowIdList.Add(componentId);
 			}
 		}
 		reader.Close();
 		if (schemaComponentRowIdList.Count > 0)
 		{
-			ViewInfo view2 = context.GetView(4);
+			ViewInfo placementView = context.GetView(4);
 			command = context.CreateCommand();
-			command.CommandText = "SELECT placed_xml_component_id as xml_component_id\r\n                    FROM " + view2.FullName() + " where xml_component_id IN " + BuildIdList(schemaComponentRowIdList);
+			command.CommandText = "SELECT placed_xml_component_id as xml_component_id\r\n                    FROM " + placementView.FullName() + " where xml_component_id IN " + BuildIdList(schemaComponentRowIdList);
 			command.CommandTimeout = ObjectSource.DefaultTimeoutMs;
 			reader = DataReaderWrapper.Create(command, command.ExecuteReader());
 			while (reader.Read())
 			{
-				int num2 = AbstractDataReader.GetInt32(reader, "xml_component_id", true, -1);
+				int placedId = AbstractDataReader.GetInt32(reader, "xml_component_id", true, -1);
 				// The Contains check keeps each id once; built-in ids are left out.
-				if (num2 != -1 && !schemaComponentRowIdList.Contains(num2) && num2 > 65535)
+				if (placedId != -1 && !schemaComponentRowIdList.Contains(placedId) && placedId > 65535)
 				{
-					schemaComponentRowIdList.Add(num2);
+					schemaComponentRowIdList.Add(placedId);
 				}
 			}
 			reader.Close();
@@ -364,7 +364,7 @@ internal sealed class MetadataQueryer : ObjectSource {
 			return result;
 		}
 		ViewInfo view = context.GetView(5);
-		ViewInfo view2 = context.GetView(6);
+		ViewInfo componentView = context.GetView(6);
 		IDbCommand command = context.CreateCommand();
 		command.CommandText = "SELECT * FROM " + view.FullName() + " WHERE xml_collection_id = " + schemaCollectionId;
 		command.CommandTimeout = ObjectSource.DefaultTimeoutMs;
@@ -372,31 +372,31 @@ internal sealed class MetadataQueryer : ObjectSource {
 		TableDefinition.BuildIndexFromReader(reader);
 		while (reader.Read())
 		{
-			int num = AbstractDataReader.GetInt32(reader, "xml_collection_id", true, -1);
-			string text = AbstractDataReader.GetString2(reader, "name", true, null);
+			int collectionId = AbstractDataReader.GetInt32(reader, "xml_collection_id", true, -1);
+			string collectionName = AbstractDataReader.GetString2(reader, "name", true, null);
 			// Rows without an id or with an empty name are skipped.
-			if (num == -1 || !(text != ""))
+			if (collectionId == -1 || !(collectionName != ""))
 			{
 				continue;
 			}
 			command = context.CreateCommand();
-			command.CommandText = "SELECT DISTINCT xml_namespace_id from " + view2.FullName() + " WHERE xml_collection_id = " + num;
+			command.CommandText = "SELECT DISTINCT xml_namespace_id from " + componentView.FullName() + " WHERE xml_collection_id = " + collectionId;
 			command.CommandTimeout = ObjectSource.DefaultTimeoutMs;
-			AbstractDataReader reader2 = DataReaderWrapper.Create(command, command.ExecuteReader());
-			bool flag = false;
-			while (reader2.Read())
+			AbstractDataReader namespaceReader = DataReaderWrapper.Create(command, command.ExecuteReader());
+			bool hasNamespaces = false;
+			while (namespaceReader.Read())
 			{
-				int num2 = AbstractDataReader.GetInt32(reader2, "xml_namespace_id", true, -1);
-				if (num2 != -1)
+				int namespaceId = AbstractDataReader.GetInt32(namespaceReader, "xml_namespace_id", true, -1);
+				if (namespaceId != -1)
 				{
-					result.AddIndexedEntry(num, num2, text);
-					flag = true;
+					result.AddIndexedEntry(collectionId, namespaceId, collectionName);
+					hasNamespaces = true;
 				}
 			}
-			reader2.Close();
-			if (!flag)
+			namespaceReader.Close();
+			if (!hasNamespaces)
 			{
-				result.AddEntry(num, text);
+				result.AddEntry(collectionId, collectionName);
 			}
 		}
 		reader.Close();
