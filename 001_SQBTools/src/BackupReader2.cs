@@ -76,16 +76,15 @@ internal sealed partial class BackupReader2
 	{
 		setId = null;
 		connectionString = text;
-		int num = connectionString.IndexOf("[");
-		if (num > 0)
+		int openIndex = connectionString.IndexOf("[");
+		if (openIndex > 0)
 		{
-			int num2 = connectionString.IndexOf("]");
-			int num3 = num2;
-			if (num2 > 0 && num3 > num)
+			int closeIndex = connectionString.IndexOf("]");
+			if (closeIndex > 0 && closeIndex > openIndex)
 			{
-				setId = connectionString.Substring(num, num3 - num + 1);
+				setId = connectionString.Substring(openIndex, closeIndex - openIndex + 1);
 				setId = setId.Substring(1, setId.Length - 2);
-				connectionString = connectionString.Remove(num, num3 - num + 1);
+				connectionString = connectionString.Remove(openIndex, closeIndex - openIndex + 1);
 			}
 		}
 	}

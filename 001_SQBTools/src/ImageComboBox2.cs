@@ -52,7 +52,7 @@ internal class ImageComboBox2 : ComboBox {
 	{
 		// The width is measured from the raw values before they are wrapped.
 		this.UpdateDropDownWidth(values, image);
-		int num = -1;
+		int previousIndex = -1;
 		object selectedItem = this.SelectedItem;
 		if (selectedItem != null)
 		{
@@ -63,29 +63,29 @@ internal class ImageComboBox2 : ComboBox {
 			{
 				if (values[i] == selectedItem)
 				{
-					num = i;
+					previousIndex = i;
 					break;
 				}
 			}
 		}
 
 		this.Items.Clear();
-		foreach (object obj in values)
+		foreach (object value in values)
 		{
-			if (obj is ImageItem)
+			if (value is ImageItem)
 			{
-				this.Items.Add(obj);
+				this.Items.Add(value);
 			}
 			else
 			{
-				this.Items.Add(new ImageItem(obj, image));
+				this.Items.Add(new ImageItem(value, image));
 			}
 		}
 		// Falls back to the first item when the old selection is gone; an empty list leaves no
 		// selection.
-		if (num != -1)
+		if (previousIndex != -1)
 		{
-			this.SelectedIndex = num;
+			this.SelectedIndex = previousIndex;
 		}
 		else if (values.Length != 0)
 		{
@@ -111,12 +111,12 @@ internal class ImageComboBox2 : ComboBox {
 	///A value that is not an ImageItem is shown with the given image</param>
 	public void SetItems<T>(System.Collections.Generic.IList<T> values, Image image)
 	{
-		object[] array = new object[values.Count];
+		object[] objects = new object[values.Count];
 		for (int i = 0; i < values.Count; i++)
 		{
-			array[i] = values[i];
+			objects[i] = values[i];
 		}
-		this.SetItems(array, image);
+		this.SetItems(objects, image);
 	}
 
 	/// <summary>
@@ -124,31 +124,31 @@ internal class ImageComboBox2 : ComboBox {
 	/// </summary>
 	private void UpdateDropDownWidth(object[] values, Image image)
 	{
-		int num = 0;
+		int width = 0;
 		Graphics graphics = this.CreateGraphics();
-		foreach (object obj in values)
+		foreach (object value in values)
 		{
-			SizeF sizeF = graphics.MeasureString(obj.ToString(), this.Font);
-			int num2 = (int)sizeF.Width;
-			if (num2 > num)
+			SizeF sizeF = graphics.MeasureString(value.ToString(), this.Font);
+			int textWidth = (int)sizeF.Width;
+			if (textWidth > width)
 			{
-				num = num2;
+				width = textWidth;
 			}
 		}
 		// Only one image width is added, so entries carrying their own larger icons may be cut
 		// off.
-		num += image.Width + this.TextPadding;
+		width += image.Width + this.TextPadding;
 		if (values.Length > this.MaxDropDownItems)
 		{
 			// Space for the scrollbar is added when the list holds more items than can show at
 			// once.
-			num += SystemInformation.VerticalScrollBarWidth;
+			width += SystemInformation.VerticalScrollBarWidth;
 		}
 		// The width is capped at MaxDropDownWidth but is never narrower than the control itself;
 		// for example, Width 200 with measured 120 gives 200.
-		num = Math.Min(num, this.maxDropDownWidth);
-		num = Math.Max(this.Width, num);
-		this.DropDownWidth = num;
+		width = Math.Min(width, this.maxDropDownWidth);
+		width = Math.Max(this.Width, width);
+		this.DropDownWidth = width;
 	}
 
 	/// <summary>

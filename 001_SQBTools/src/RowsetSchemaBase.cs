@@ -64,14 +64,14 @@ internal abstract class RowsetSchemaBase {
             IColumn[] sparseColumns = this.SparseColumns;
             // A null sparse array counts as empty. The result is ordered fixed, then variable,
             // then sparse.
-            IColumn[] array = new IColumn[fixedColumns.Length + variableColumns.Length + ((sparseColumns == null) ? 0 : sparseColumns.Length)];
-            System.Array.Copy(fixedColumns, array, fixedColumns.Length);
-            Array.Copy(variableColumns, 0, array, fixedColumns.Length, variableColumns.Length);
+            IColumn[] columns = new IColumn[fixedColumns.Length + variableColumns.Length + ((sparseColumns == null) ? 0 : sparseColumns.Length)];
+            System.Array.Copy(fixedColumns, columns, fixedColumns.Length);
+            Array.Copy(variableColumns, 0, columns, fixedColumns.Length, variableColumns.Length);
             if (sparseColumns != null)
             {
-                Array.Copy(sparseColumns, 0, array, fixedColumns.Length + variableColumns.Length, sparseColumns.Length);
+                Array.Copy(sparseColumns, 0, columns, fixedColumns.Length + variableColumns.Length, sparseColumns.Length);
             }
-            return array;
+            return columns;
         }
     }
 
@@ -84,18 +84,18 @@ internal abstract class RowsetSchemaBase {
     {
         get
         {
-            int num = 4;
+            int maxEnd = 4;
             IColumn[] fixedColumns = this.FixedColumns;
             for (int i = 0; i < fixedColumns.Length; i++)
             {
                 IColumn column = fixedColumns[i];
-                int num2 = column.Xoffset + column.Length;
-                if (num2 > num)
+                int end = column.Xoffset + column.Length;
+                if (end > maxEnd)
                 {
-                    num = num2;
+                    maxEnd = end;
                 }
             }
-            return num - 4;
+            return maxEnd - 4;
         }
     }
 
@@ -134,17 +134,17 @@ internal abstract class RowsetSchemaBase {
     {
         get
         {
-            int num = 0;
-            IColumn[] array = this.AllColumns;
-            for (int i = 0; i < array.Length; i++)
+            int maxColNum = 0;
+            IColumn[] columns = this.AllColumns;
+            for (int i = 0; i < columns.Length; i++)
             {
-                IColumn column = array[i];
-                if (column.ColNum > num)
+                IColumn column = columns[i];
+                if (column.ColNum > maxColNum)
                 {
-                    num = column.ColNum;
+                    maxColNum = column.ColNum;
                 }
             }
-            return num;
+            return maxColNum;
         }
     }
 

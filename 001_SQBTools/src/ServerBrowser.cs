@@ -98,24 +98,24 @@ internal static class ServerBrowser
       EndPoint remoteEP = (EndPoint) new IPEndPoint(0L, 1434);
       // The first 3 bytes of a reply are skipped as header. The rest is a ';'-separated list of
       // key;value pairs, with ";;" between instances.
-      string[] strArray = Encoding.ASCII.GetString(ServerBrowser.receiveBuffer, 3, ServerBrowser.socket.EndReceiveFrom(ar, ref remoteEP) - 3).Replace(";;", ";").Split(';');
-      for (int index = 0; index < strArray.Length; ++index)
+      string[] parts = Encoding.ASCII.GetString(ServerBrowser.receiveBuffer, 3, ServerBrowser.socket.EndReceiveFrom(ar, ref remoteEP) - 3).Replace(";;", ";").Split(';');
+      for (int index = 0; index < parts.Length; ++index)
       {
-        if (strArray[index] == "ServerName")
+        if (parts[index] == "ServerName")
         {
-          string str = strArray[index + 1];
+          string serverName = parts[index + 1];
           // A default MSSQLSERVER instance is listed by host name alone; named instances become
           // HOST\NAME.
-          if (strArray[index + 2].ToUpper() == "INSTANCENAME" && strArray[index + 3].ToUpper() != "MSSQLSERVER")
-            str = str + "\\" + strArray[index + 3];
-          if (!ServerBrowser.localServerFound && ServerBrowser.localHostName == str.ToUpper())
+          if (parts[index + 2].ToUpper() == "INSTANCENAME" && parts[index + 3].ToUpper() != "MSSQLSERVER")
+            serverName = serverName + "\\" + parts[index + 3];
+          if (!ServerBrowser.localServerFound && ServerBrowser.localHostName == serverName.ToUpper())
           {
             ServerBrowser.localServerFound = true;
             lock (ServerBrowser.servers)
               ServerBrowser.servers.Add("(local)");
           }
           lock (ServerBrowser.servers)
-            ServerBrowser.servers.Add(str);
+            ServerBrowser.servers.Add(serverName);
         }
       }
       // Receive is posted again so replies from further servers are read. It stops when the socket
@@ -175,10 +175,10 @@ internal static class ServerBrowser
     }
     // Broadcast replies come first in the ordered set and the other sources follow; the set keeps
     // duplicates out.
-    foreach (string str in knownServers)
+    foreach (string server in knownServers)
     {
       lock (ServerBrowser.servers)
-        ServerBrowser.servers.Add(str);
+        ServerBrowser.servers.Add(server);
     }
     ServerBrowser.CloseSocket();
     lock (ServerBrowser.servers)
@@ -214,18 +214,18 @@ internal static class ServerBrowser
   private static string Sql2005ShellFolder()
   {
     string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-    string str = Path.Combine(path, "Microsoft\\Microsoft SQL Server\\90\\Tools\\Shell");
-    if (!Directory.Exists(str))
-      str = null;
-    return str;
+    string folder = Path.Combine(path, "Microsoft\\Microsoft SQL Server\\90\\Tools\\Shell");
+    if (!Directory.Exists(folder))
+      folder = null;
+    return folder;
   }
 
   private static void AddSql2005RegisteredServers(OrderedSet<string> knownServers)
   {
-    string str = ServerBrowser.Sql2005ShellFolder();
-    if (str == null)
+    string folder = ServerBrowser.Sql2005ShellFolder();
+    if (folder == null)
       return;
-    string filename = Path.Combine(str, "RegSrvr.xml");
+    string filename = Path.Combine(folder, "RegSrvr.xml");
     ServerBrowser.AddServersFromFile(filename, knownServers);
   }
 
@@ -233,18 +233,18 @@ internal static class ServerBrowser
   private static string Sql2008ShellFolder()
   {
     string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-    string str = Path.Combine(path, "Microsoft\\Microsoft SQL Server\\100\\Tools\\Shell");
-    if (!Directory.Exists(str))
-      str = null;
-    return str;
+    string folder = Path.Combine(path, "Microsoft\\Microsoft SQL Server\\100\\Tools\\Shell");
+    if (!Directory.Exists(folder))
+      folder = null;
+    return folder;
   }
 
   private static void AddSql2008RegisteredServers(OrderedSet<string> knownServers)
   {
-    string str = ServerBrowser.Sql2008ShellFolder();
-    if (str == null)
+    string folder = ServerBrowser.Sql2008ShellFolder();
+    if (folder == null)
       return;
-    string filename = Path.Combine(str, "RegSrvr.xml");
+    string filename = Path.Combine(folder, "RegSrvr.xml");
     ServerBrowser.AddServersFromFile(filename, knownServers);
   }
 
@@ -344,17 +344,17 @@ internal static class ServerBrowser
     catch (Exception)
     {
     }
-    foreach (string str in instances)
+    foreach (string instance in instances)
     {
-      if (str == "MSSQLSERVER")
+      if (instance == "MSSQLSERVER")
       {
         knownServers.Add("(local)");
         knownServers.Add(Environment.MachineName);
       }
       else
       {
-        knownServers.Add("(local)\\" + str);
-        knownServers.Add(Environment.MachineName + "\\" + str);
+        knownServers.Add("(local)\\" + instance);
+        knownServers.Add(Environment.MachineName + "\\" + instance);
       }
     }
   }
@@ -365,34 +365,34 @@ internal static class ServerBrowser
   /// </summary>
   internal static string[] GetRemoteServerNames()
   {
-    int num = 0;
+    int localCount = 0;
     string[] servers = ServerBrowser.GetServerNames(true);
     if (servers == null)
       servers = new string[0];
-    foreach (string str in servers)
+    foreach (string server in servers)
     {
-      if (str == Environment.MachineName)
-        ++num;
-      else if (str.StartsWith(Environment.MachineName + "\\"))
-        ++num;
-      else if (str == ".")
-        ++num;
-      else if (str == "(local)")
-        ++num;
+      if (server == Environment.MachineName)
+        ++localCount;
+      else if (server.StartsWith(Environment.MachineName + "\\"))
+        ++localCount;
+      else if (server == ".")
+        ++localCount;
+      else if (server == "(local)")
+        ++localCount;
     }
-    if (num > 0)
+    if (localCount > 0)
     {
-      string[] strArray = new string[servers.Length - num];
+      string[] remoteServers = new string[servers.Length - localCount];
       int length = 0;
       for (int index = 0; index < servers.Length; ++index)
       {
-        string str = servers[index];
-        if (str == Environment.MachineName || str.StartsWith(Environment.MachineName + "\\") || (str == "." || str == "(local)"))
+        string server = servers[index];
+        if (server == Environment.MachineName || server.StartsWith(Environment.MachineName + "\\") || (server == "." || server == "(local)"))
           ++length;
         else
-          strArray[index - length] = str;
+          remoteServers[index - length] = server;
       }
-      return strArray;
+      return remoteServers;
     }
     return servers;
   }
@@ -403,30 +403,30 @@ internal static class ServerBrowser
     {
       // If the key is missing, GetValueNames throws on null and an empty array is returned.
       RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\MSSQLServer\\Client\\SuperSocketNetLib\\LastConnect", RegistryKeyPermissionCheck.ReadSubTree);
-      int num = 0;
+      int localCount = 0;
       string[] valueNames = registryKey.GetValueNames();
-      foreach (string str in valueNames)
+      foreach (string name in valueNames)
       {
-        if (str == Environment.MachineName)
-          ++num;
-        else if (str.StartsWith(Environment.MachineName + "\\"))
-          ++num;
-        else if (str == ".")
-          ++num;
-        else if (str == "(local)")
-          ++num;
+        if (name == Environment.MachineName)
+          ++localCount;
+        else if (name.StartsWith(Environment.MachineName + "\\"))
+          ++localCount;
+        else if (name == ".")
+          ++localCount;
+        else if (name == "(local)")
+          ++localCount;
       }
-      if (num > 0)
+      if (localCount > 0)
       {
-        string[] candidateArray = new string[valueNames.Length - num];
+        string[] candidateArray = new string[valueNames.Length - localCount];
         int length = 0;
         for (int index = 0; index < valueNames.Length; ++index)
         {
-          string str = valueNames[index];
-          if (str == Environment.MachineName || str.StartsWith(Environment.MachineName + "\\") || (str == "." || str == "(local)"))
+          string name = valueNames[index];
+          if (name == Environment.MachineName || name.StartsWith(Environment.MachineName + "\\") || (name == "." || name == "(local)"))
             ++length;
           else
-            candidateArray[index - length] = str;
+            candidateArray[index - length] = name;
         }
         return candidateArray;
       }
@@ -444,8 +444,8 @@ internal static class ServerBrowser
     RegistryKey groupKey = (RegistryKey) null;
     try
     {
-      string str = "Software\\Microsoft\\Microsoft SQL Server\\80\\Tools\\SQLEW\\Registered Servers X";
-      serversKey = Registry.CurrentUser.OpenSubKey(str, false);
+      string keyPath = "Software\\Microsoft\\Microsoft SQL Server\\80\\Tools\\SQLEW\\Registered Servers X";
+      serversKey = Registry.CurrentUser.OpenSubKey(keyPath, false);
       if (serversKey == null)
         return;
       string[] subKeyNames = serversKey.GetSubKeyNames();

@@ -44,23 +44,23 @@ internal class SysIndexProvider : IndexReaderBase {
     /// is none.
     /// </summary>
     protected override int GetBaseMaxOrdKey(BiDictionary<int, int> baseOrdKeyToHobtColID, ulong baseRowsetID) {
-        int num = 0;
+        int maxOrdKey = 0;
         using (System.Data.IDataReader dataReader = sqlProvider2008.GetBaseMaxOrdKeyReader(baseRowsetID))
         {
             while (dataReader.Read())
             {
-                int num2 = dataReader.GetInt32(0);
-                if (num2 > 0)
+                int ordKey = dataReader.GetInt32(0);
+                if (ordKey > 0)
                 {
-                    baseOrdKeyToHobtColID.Add(num2, dataReader.GetInt32(1));
+                    baseOrdKeyToHobtColID.Add(ordKey, dataReader.GetInt32(1));
                 }
-                if (num2 > num)
+                if (ordKey > maxOrdKey)
                 {
-                    num = num2;
+                    maxOrdKey = ordKey;
                 }
             }
         }
-        return num;
+        return maxOrdKey;
     }
 
     /// <summary>
@@ -76,11 +76,11 @@ internal class SysIndexProvider : IndexReaderBase {
                 {
                     while (dataReader.Read())
                     {
-                        byte b = dataReader.GetByte(0);
-                        defaultTypeInfos[(int)b] = new DefaultTypeInfo();
-                        defaultTypeInfos[(int)b].Length = dataReader.GetInt16(1);
-                        defaultTypeInfos[(int)b].Precision = dataReader.GetByte(2);
-                        defaultTypeInfos[(int)b].Scale = dataReader.GetByte(3);
+                        byte typeId = dataReader.GetByte(0);
+                        defaultTypeInfos[(int)typeId] = new DefaultTypeInfo();
+                        defaultTypeInfos[(int)typeId].Length = dataReader.GetInt16(1);
+                        defaultTypeInfos[(int)typeId].Precision = dataReader.GetByte(2);
+                        defaultTypeInfos[(int)typeId].Scale = dataReader.GetByte(3);
                     }
                 }
             }
@@ -89,21 +89,21 @@ internal class SysIndexProvider : IndexReaderBase {
     }
 
     protected override IndexRecord[] GetColumnsForIndex(ulong rowsetID, bool clusteredIndex) {
-        List<IndexRecord> list = new List<IndexRecord>(10);
-        DefaultTypeInfo[] array = DefaultTypeInfos;
+        List<IndexRecord> records = new List<IndexRecord>(10);
+        DefaultTypeInfo[] typeInfos = DefaultTypeInfos;
         using (System.Data.IDataReader dataReader = sqlProvider2008.GetColumnsForIndexReader(rowsetID))
         {
             while (dataReader.Read())
             {
-                IndexRecord hobtColumn = sqlProvider2008.GetHobtColumn(dataReader, array);
+                IndexRecord hobtColumn = sqlProvider2008.GetHobtColumn(dataReader, typeInfos);
                 // For a clustered index, records with a zero rootPage are dropped. Every record is
                 // kept otherwise.
                 if (hobtColumn.rootPage != 0 || !clusteredIndex)
                 {
-                    list.Add(hobtColumn);
+                    records.Add(hobtColumn);
                 }
             }
         }
-        return list.ToArray();
+        return records.ToArray();
     }
 }

@@ -302,22 +302,22 @@ internal partial class TaskRunner : ConnectionBase, IDialogOptions, ICancellable
     /// progress bar.</param>
     private void UpdateProgress(object sender, ProgressEventArgs e)
     {
-        int num = e.Percentage;
-        string text = e.Message;
-        bool flag = false;
+        int percentage = e.Percentage;
+        string message = e.Message;
+        bool changed = false;
         // A progress of -1 leaves the progress unchanged and a null message leaves the label
         // unchanged; for example (-1, "Reading") changes only the label.
-        if (num != -1 && num != mProgress)
+        if (percentage != -1 && percentage != mProgress)
         {
-            mProgress = num;
-            flag = true;
+            mProgress = percentage;
+            changed = true;
         }
-        if (text != null && text != mCurrentTaskLabel)
+        if (message != null && message != mCurrentTaskLabel)
         {
-            mCurrentTaskLabel = text;
-            flag = true;
+            mCurrentTaskLabel = message;
+            changed = true;
         }
-        if (flag)
+        if (changed)
         {
             EventHandler<ProgressEventArgs> handler = new EventHandler<ProgressEventArgs>(TaskUpdateProgressBarPrivate);
             // BeginInvoke runs the handler on a thread-pool thread, so the reporting task does not
@@ -422,8 +422,8 @@ internal partial class TaskRunner : ConnectionBase, IDialogOptions, ICancellable
     private void CancelCurrentTask()
     {
         // Returns -1 when the runner is idle or when the recorded index is past the last task.
-        int num = GetCurrentTaskIndex(); // Gets the current task
-        if (num >= 0)
+        int taskIndex = GetCurrentTaskIndex(); // Gets the current task
+        if (taskIndex >= 0)
         {
             Thread thread;
             Monitor.Enter(thread = mThreadWorker);
@@ -435,7 +435,7 @@ internal partial class TaskRunner : ConnectionBase, IDialogOptions, ICancellable
             }
             finally { Monitor.Exit(thread); }
 
-            ((ICancellable)mTasks[num]).CancelOperation();
+            ((ICancellable)mTasks[taskIndex]).CancelOperation();
         }
     }
 

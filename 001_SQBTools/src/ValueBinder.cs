@@ -7,14 +7,14 @@ internal abstract class ValueBinder : IRowBinder
 	bool IRowBinder.Bind(TableDefinition2 tblDefn, IDictionary<string, object> dict)
 	{
 		dict.Clear();
-		List<object> list = new List<object>(10);
+		List<object> partValues = new List<object>(10);
 		foreach (ColumnDefinition2 column in tblDefn)
 		{
 			if (column.IsSingleSource)
 			{
-				bool flag;
-				object value = this.GetValue(column.SourceProperties[0], tblDefn, out flag);
-				if (!flag)
+				bool save;
+				object value = this.GetValue(column.SourceProperties[0], tblDefn, out save);
+				if (!save)
 				{
 					return false;
 				}
@@ -26,28 +26,28 @@ internal abstract class ValueBinder : IRowBinder
 			}
 			else
 			{
-				list.Clear();
+				partValues.Clear();
 				foreach (string propertyName in column.SourceProperties)
 				{
-					bool flag2;
-					object value2 = this.GetValue(propertyName, tblDefn, out flag2);
-					if (!flag2)
+					bool savePart;
+					object partValue = this.GetValue(propertyName, tblDefn, out savePart);
+					if (!savePart)
 					{
 						return false;
 					}
-					if (value2 is string && (string)value2 == "NULL")
+					if (partValue is string && (string)partValue == "NULL")
 					{
-						value2 = null;
+						partValue = null;
 					}
-					list.Add(value2);
+					partValues.Add(partValue);
 				}
-				bool flag3;
-				object value3 = column.Combine(list.ToArray(), out flag3);
-				if (!flag3)
+				bool saveCombined;
+				object combinedValue = column.Combine(partValues.ToArray(), out saveCombined);
+				if (!saveCombined)
 				{
 					return false;
 				}
-				dict.Add(column.Name, value3);
+				dict.Add(column.Name, combinedValue);
 			}
 		}
 		return true;
