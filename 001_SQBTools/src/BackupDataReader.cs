@@ -437,12 +437,12 @@ internal sealed class BackupDataReader : DataReaderBase, IDataReader
     public int GetValues(object[] values)
     {
         // At most as many fields as the array holds are filled. The count copied is returned.
-        int num = System.Math.Min(valueIndexes.Count, values.Length);
-        for (int i = 0; i < num; i++)
+        int count = System.Math.Min(valueIndexes.Count, values.Length);
+        for (int i = 0; i < count; i++)
         {
             values[i] = currentRow.Values[valueIndexes[i]] == null ? null : currentRow.Values[valueIndexes[i]].GetValue();
         }
-        return num;
+        return count;
     }
 
     public Stream GetDataStream(int i)

@@ -16,8 +16,8 @@ internal sealed class CatalogRowsetSchema : RowsetSchemaBase {
 
     public CatalogRowsetSchema(AllocationUnitId rowsetID, ISysTableStore sysTableStore, int defaultCollationID) {
         List<IColumn> list = new List<IColumn>();
-        List<IColumn> list2 = new List<IColumn>();
-        List<IColumn> list3 = new List<IColumn>();
+        List<IColumn> variableList = new List<IColumn>();
+        List<IColumn> sparseList = new List<IColumn>();
 
         using (System.Data.IDbCommand command = sysTableStore.CreateCommand())
         {
@@ -64,11 +64,11 @@ internal sealed class CatalogRowsetSchema : RowsetSchemaBase {
                     }
                     else if (columnInfo.Xoffset < 0)
                     {
-                        list2.Add(columnInfo);
+                        variableList.Add(columnInfo);
                     }
                     else if (columnInfo.Xoffset == 0)
                     {
-                        list3.Add(columnInfo);
+                        sparseList.Add(columnInfo);
                     }
                 }
             }
@@ -88,12 +88,12 @@ internal sealed class CatalogRowsetSchema : RowsetSchemaBase {
         // then cleared so MaxBaseColumn does not count it a second time.
         if (this.hasHiddenColumn)
         {
-            list2.Insert(0, new ColumnInfo(1, -1, 4, ColumnType.Int, null, 10, 0, 0, 1, 0, -1));
+            variableList.Insert(0, new ColumnInfo(1, -1, 4, ColumnType.Int, null, 10, 0, 0, 1, 0, -1));
             this.hasHiddenColumn = false;
         }
         this.fixedColumns = list.ToArray();
-        this.variableColumns = list2.ToArray();
-        this.sparseColumns = list3.ToArray();
+        this.variableColumns = variableList.ToArray();
+        this.sparseColumns = sparseList.ToArray();
 
         using (System.Data.IDbCommand command3 = sysTableStore.CreateCommand())
         {

@@ -93,8 +93,8 @@ internal sealed class ComponentPlacement {
 		{
 			// int.MaxValue stands for an unbounded maximum; without flag 4 it falls through and
 			// may be written as a plain number.
-			var flag = ((flags & 4) == 4) && (GetMaxOccurs() == int.MaxValue);
-			if (flag)
+			var unbounded = ((flags & 4) == 4) && (GetMaxOccurs() == int.MaxValue);
+			if (unbounded)
 			{
 				context.Writer.AppendText(" maxOccurs=\"unbounded\"");
 			}

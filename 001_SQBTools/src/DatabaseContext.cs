@@ -104,9 +104,9 @@ internal sealed partial class DatabaseContext
 				stringBuilder.Append(",");
 			}
 			string text = "CREATE INDEX {1}_{0} ON {1} ({2});";
-			int num = this.indexCounter;
-			this.indexCounter = num + 1;
-			string commandText = string.Format(text, num, tableName.Name, stringBuilder.ToString(0, stringBuilder.Length - 1));
+			int indexNumber = this.indexCounter;
+			this.indexCounter = indexNumber + 1;
+			string commandText = string.Format(text, indexNumber, tableName.Name, stringBuilder.ToString(0, stringBuilder.Length - 1));
 			using (IDbCommand sysTableCommand = this.CreateCommand())
 			{
 				sysTableCommand.CommandText = commandText;

@@ -72,11 +72,11 @@ internal class HelpSystem
 		string arguments = null;
 		// Text after the first '?' is passed as link parameters, for example
 		// "topic?width=400&height=500". A '?' at index 0 is not treated as a separator.
-		int num = resourceId.IndexOf('?');
+		int separatorIndex = resourceId.IndexOf('?');
 		string text;
-		if (num > 0) {
-			text = resourceId.Substring(0, num);
-			arguments = resourceId.Substring(num + 1);
+		if (separatorIndex > 0) {
+			text = resourceId.Substring(0, separatorIndex);
+			arguments = resourceId.Substring(separatorIndex + 1);
 		} else {
 			text = resourceId;
 		}
@@ -299,16 +299,16 @@ internal class HelpSystem
 			// URIs with this prefix are routed internally: a numeric suffix opens a help topic,
 			// and any other suffix is handled as an interactive help resource id.
 			if (text.StartsWith("http://ih.vendor.example/")) {
-				string text2 = text.Substring("http://ih.vendor.example/".Length);
+				string suffix = text.Substring("http://ih.vendor.example/".Length);
 				long id;
-				if (long.TryParse(text2, out id)) {
+				if (long.TryParse(suffix, out id)) {
 					HelpSystem.ShowHelp(null, id);
 					args.Handled = true;
 					return;
 				}
 				Control control = sender as Control;
 				if (control != null) {
-					args.Handled = HelpSystem.HandleLinkClick(control, text2);
+					args.Handled = HelpSystem.HandleLinkClick(control, suffix);
 				}
 			}
 		}

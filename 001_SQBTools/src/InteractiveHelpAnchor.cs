@@ -329,12 +329,12 @@ internal class InteractiveHelpAnchor : UserControl
         Assembly entryAssembly = Assembly.GetEntryAssembly();
         if (entryAssembly == null)
             return;
-        string str1 = null;
+        string filePath = null;
         try
         {
             string directoryName = Path.GetDirectoryName(entryAssembly.Location);
-            str1 = Path.Combine(directoryName, fileName);
-            using (StreamReader streamReader = new StreamReader(str1))
+            filePath = Path.Combine(directoryName, fileName);
+            using (StreamReader streamReader = new StreamReader(filePath))
             {
                 this.SetHelpTitle(string.Empty);
                 // The whole file content, not a path, is stored in helpFileName;
@@ -356,7 +356,7 @@ internal class InteractiveHelpAnchor : UserControl
         }
         catch (Exception ex)
         {
-            this.SetHelpFileName(string.Format("No Help File:'{0}', Error {1} ", str1, ex));
+            this.SetHelpFileName(string.Format("No Help File:'{0}', Error {1} ", filePath, ex));
             this.SetHelpTitle(ex.Message);
         }
     }

@@ -89,11 +89,11 @@ internal abstract class NamespaceContextBase {
 		// other readers.
 		if (reader != null)
 		{
-			var list2 = ReadComponents(reader);
+			var placed = ReadComponents(reader);
 			reader.Close();
-			if (list2.Count > 0)
+			if (placed.Count > 0)
 			{
-				foreach (var item in list2)
+				foreach (var item in placed)
 				{
 					list.Add(item);
 				}

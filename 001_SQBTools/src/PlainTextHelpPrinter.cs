@@ -52,23 +52,23 @@ internal class PlainTextHelpPrinter : HelpPrinter2 {
                 }
             }
             else {
-                string text2 = arg.ValueDisplayName;
-                if ( text2 == null ) {
-                    text2 = arg.Name;
+                string valueName = arg.ValueDisplayName;
+                if ( valueName == null ) {
+                    valueName = arg.Name;
                 }
                 text.Append( "<" );
-                text.Append( text2 );
+                text.Append( valueName );
                 if ( arg.Values == ArgValues.Multi ) {
                     text.Append( "1>" );
                     text.Append( arg.ValueSeparator );
                     text.Append( "<" );
-                    text.Append( text2 );
+                    text.Append( valueName );
                     text.Append( "2>" );
                     text.Append( arg.ValueSeparator );
                     text.Append( "..." );
                     text.Append( arg.ValueSeparator );
                     text.Append( "<" );
-                    text.Append( text2 );
+                    text.Append( valueName );
                     text.Append( "N" );
                 }
 

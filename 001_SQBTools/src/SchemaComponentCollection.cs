@@ -97,7 +97,7 @@ internal sealed class SchemaComponentCollection : ObjectCollectionBase, IEnumera
 	/// </summary>
 	internal void MergeDuplicateEntries()
 	{
-		int num = 0;
+		int mergedCount = 0;
 		foreach (int key in entryIndexes.Keys)
 		{
 			if (!entryIndexes.TryGetValue(key, out var value) || value.Count <= 1)
@@ -109,12 +109,12 @@ internal sealed class SchemaComponentCollection : ObjectCollectionBase, IEnumera
 			{
 				first.AddChild(entries[value[i]]);
 				entries[value[i]] = null;
-				num++;
+				mergedCount++;
 			}
 		}
-		if (num > 0)
+		if (mergedCount > 0)
 		{
-			List<SchemaCollectionInfo> list = new List<SchemaCollectionInfo>(entries.Count - num);
+			List<SchemaCollectionInfo> list = new List<SchemaCollectionInfo>(entries.Count - mergedCount);
 			for (int j = 0; j < entries.Count; j++)
 			{
 				if (entries[j] != null)

@@ -169,11 +169,11 @@ internal sealed class SchemaNamespaceContext : NamespaceContextBase {
 		var dictionary = new Dictionary<string, List<ComponentPlacement>>(100);
 		while (reader.Read())
 		{
-			var num = AbstractDataReader.GetInt32(reader, "xml_component_id", true, -1);
-			var num2 = AbstractDataReader.GetInt32(reader, "placed_xml_component_id", true, -1);
-			if (num != -1 && num2 != -1)
+			var componentId = AbstractDataReader.GetInt32(reader, "xml_component_id", true, -1);
+			var placedId = AbstractDataReader.GetInt32(reader, "placed_xml_component_id", true, -1);
+			if (componentId != -1 && placedId != -1)
 			{
-				var text = num + ":" + num2;
+				var text = componentId + ":" + placedId;
 				if (!dictionary.TryGetValue(text, out var value))
 				{
 					dictionary.Add(text, value = new List<ComponentPlacement>(2));
@@ -251,10 +251,10 @@ internal sealed class SchemaNamespaceContext : NamespaceContextBase {
 		var dictionary = new Dictionary<int, CompositorEntry>(10);
 		while (reader.Read())
 		{
-			var num = AbstractDataReader.GetInt32(reader, "xml_component_id", true, -1);
-			if (num != -1)
+			var componentId = AbstractDataReader.GetInt32(reader, "xml_component_id", true, -1);
+			if (componentId != -1)
 			{
-				dictionary.Add(num, new CompositorEntry(reader));
+				dictionary.Add(componentId, new CompositorEntry(reader));
 			}
 		}
 		return dictionary;

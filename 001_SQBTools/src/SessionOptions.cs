@@ -37,10 +37,10 @@ internal sealed class SessionOptions
 		}
 		if (block != null)
 		{
-			bool flag;
+			bool recorded;
 			// A SET is written when AlwaysEmit is on, when the option has no recorded state yet,
 			// or when the recorded value differs.
-			if (alwaysEmit || !optionStates.TryGetValue(option, out flag) || flag != enabled)
+			if (alwaysEmit || !optionStates.TryGetValue(option, out recorded) || recorded != enabled)
 			{
 				// Batch markers on both sides put the SET in its own batch.
 				block.AddBatchMarker();

@@ -19,10 +19,10 @@ internal sealed class SysSchemaProvider : ISchemaProvider {
     /// class 50 rows. A missing schema or object throws.
     /// </summary>
     public uint GetObjectID(string schema, string name) {
-        int num;
+        int schemaId;
         if (schema == null)
         {
-            num = 4;
+            schemaId = 4;
         }
         else
         {
@@ -41,7 +41,7 @@ internal sealed class SysSchemaProvider : ISchemaProvider {
                     {
                         throw new System.ApplicationException(string.Format("Couldn't locate schema with name '{0}'", schema));
                     }
-                    num = dataReader.GetInt32(0);
+                    schemaId = dataReader.GetInt32(0);
                 }
             }
         }
@@ -50,12 +50,12 @@ internal sealed class SysSchemaProvider : ISchemaProvider {
         {
             dbCommand2.CommandText = "SELECT id FROM sysschobjs WHERE name=@name AND nsid=@schemaID;";
             DataStoreBase.AddParameter(dbCommand2, "@name", name);
-            DataStoreBase.AddParameter(dbCommand2, "@schemaID", num);
+            DataStoreBase.AddParameter(dbCommand2, "@schemaID", schemaId);
             using (System.Data.IDataReader dataReader2 = dbCommand2.ExecuteReader())
             {
                 if (!dataReader2.Read())
                 {
-                    throw new System.ApplicationException(string.Format("Couldn't locate object with name '{0}' in schema '{1}' (ID {2})", name, schema, num));
+                    throw new System.ApplicationException(string.Format("Couldn't locate object with name '{0}' in schema '{1}' (ID {2})", name, schema, schemaId));
                 }
                 result = dataReader2.GetInt32(0);
             }

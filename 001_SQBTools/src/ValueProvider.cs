@@ -9,9 +9,9 @@ internal abstract class ValueProvider : ValueBinder, IValueSource
 		saveMe = true;
 		try
 		{
-			bool flag;
-			object theValue = this.GetTheValue(propertyName, out flag);
-			if (!flag)
+			bool save;
+			object theValue = this.GetTheValue(propertyName, out save);
+			if (!save)
 			{
 				saveMe = false;
 				return null;

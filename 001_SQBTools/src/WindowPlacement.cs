@@ -254,13 +254,13 @@ internal sealed class WindowPlacement
 			if (registryKey.GetValue(name) == null) {
 				WindowPlacement.WriteBool(keyPath, name, defaultValue);
 			}
-			int num;
+			int storedValue;
 			// Values that do not parse fall back to the default; any number other than 1 reads as
 			// false.
-			if (!int.TryParse(registryKey.GetValue(name).ToString(), out num)) {
-				num = (defaultValue ? 1 : 0);
+			if (!int.TryParse(registryKey.GetValue(name).ToString(), out storedValue)) {
+				storedValue = (defaultValue ? 1 : 0);
 			}
-			result = (num == 1);
+			result = (storedValue == 1);
 		}
 		return result;
 	}
