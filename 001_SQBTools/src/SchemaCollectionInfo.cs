@@ -367,13 +367,8 @@ internal sealed class SchemaCollectionInfo : ValueProvider
 			rootNode, 
 			cachedNamespaces);
 
-		// schema is only set when components were loaded, so the form defaults are skipped for an
-		// empty load.
-		if (schema != null)
-		{
-			schema.AttributeFormQualified = cachedNamespaces.AttributeDefaultQualified;
-			schema.ElementFormQualified = cachedNamespaces.ElementDefaultQualified;
-		}
+		schema.AttributeFormQualified = cachedNamespaces.AttributeDefaultQualified;
+		schema.ElementFormQualified = cachedNamespaces.ElementDefaultQualified;
 
 		// SORT THE NODES BY LEVEL (FLATTENED ALPHABETICAL)
 		rootNode.SortChildren(new NodeOrderComparer(), false);
