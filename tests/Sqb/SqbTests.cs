@@ -69,6 +69,8 @@ namespace Tests.Sqb
                 byte[] expected = new byte[second.Length - 4321];
                 Buffer.BlockCopy(second, 4321, expected, 0, expected.Length);
                 Assert.Equal(expected, ReadAll(stream, int.MaxValue));
+                // At its end the stream reads no more bytes, as a stream does.
+                Assert.Equal(0, stream.Read(new byte[1], 0, 1));
                 Assert.Equal(first, ReadAll(reader.DeviceStreams[0], int.MaxValue));
             }
         }

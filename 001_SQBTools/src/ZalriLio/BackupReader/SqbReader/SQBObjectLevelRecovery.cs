@@ -336,7 +336,7 @@ internal sealed class ResilientFileStream2 : Stream {
     }
     public override Int32 Read(Byte[] buffer, Int32 offset, Int32 count) {
         if (this.decryptedBytes == null) {
-            return -1;
+            return 0;
         }
         Int32 remaining = count;
         while (remaining > 0 && this.extent != null && this.decryptedBytes != null) {
