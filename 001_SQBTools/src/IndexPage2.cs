@@ -32,6 +32,7 @@ internal class IndexPage2 : IndexBase
         this.leafSchema = leafSchema;
         this.intSchema = intSchema;
         RootIndex schema = (header.Level > 0) ? intSchema : leafSchema;
+        this.pageProvider = pageProvider;
 
         if ((header.TypeFlagBits & 0x80) > 0) //there is a null bitmap on this page
         {
@@ -39,7 +40,6 @@ internal class IndexPage2 : IndexBase
         }
 
         LoadLeafPages(bytes, GetSchemaWithoutStatus(schema));
-        this.pageProvider = pageProvider;
     }
 
     /// <summary>
