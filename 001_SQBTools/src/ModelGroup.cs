@@ -87,7 +87,7 @@ internal sealed class ModelGroup : SchemaComponent
                     addition = 2;
                     break;
                 case 'B':
-                    break;
+                    return;
                 case 'C':
                     writeInformation.Writer.AppendText("<xsd:choice");
                     addition = 3 + 4;
