@@ -48,11 +48,11 @@ internal struct DblkTapeHeader
 	{
 		return MtfDate.ReadMtfDate( new byte[]
 			{
+				(byte) this.rawTimestamp,
+				(byte) (this.rawTimestamp >> 8), 
+				(byte) (this.rawTimestamp >> 16),
+				(byte) (this.rawTimestamp >> 0x18), 
 				this.timestampByte, 
-				this.timestampByte,
-				(byte) (this.timestampByte >> 8), 
-				(byte) (this.timestampByte >> 16),
-				(byte) (this.timestampByte >> 0x18), 
 
 			}, 0x00 );
 	}
