@@ -14,9 +14,9 @@ internal static class RegexPatterns
     /// <returns>The escaped string</returns>
     private static string EscapeRegex(string escapedString, string excludedSpecialChars)
     {
-        // Backslash, square brackets, dot and angle brackets are always escaped; other characters
-        // pass through unchanged.
-        string text = "(\\\\|\\[|\\]|\\.|\\<|\\>";
+        // Backslash, brackets, braces, dot, angle brackets, plus, dollar, caret and vertical bar
+        // are always escaped; other characters pass through unchanged.
+        string text = "(\\\\|\\[|\\]|\\.|\\<|\\>|\\(|\\)|\\{|\\}|\\+|\\$|\\^|\\|";
         if (excludedSpecialChars != null)
         {
             // ? and * are escaped only when excludedSpecialChars is non-null and does not contain
