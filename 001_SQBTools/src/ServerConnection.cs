@@ -251,11 +251,16 @@ internal class ServerConnection : ConnectionBase
       '8',
       '9'
     }, 0);
-    // Takes the first two digits found, e.g. "...is 80" gives "80" and level 8. With no digits,
-    // level 8 is assumed.
+    // Takes the first two digits found, e.g. "...is 80" gives "80" and level 8, or three where
+    // there are three, e.g. "...is 100" gives level 10. With no digits, level 8 is assumed.
     if (index < 0 || index > message.Length - 2)
     {
       this.compatibilityVersion.SetMajor(8);
+      return;
+    }
+    if (index <= message.Length - 3 && char.IsDigit(message[index + 2]))
+    {
+      this.compatibilityVersion.SetMajor(int.Parse(message.Substring(index, 3)) / 10);
       return;
     }
     switch (message.Substring(index, 2))
