@@ -258,7 +258,7 @@ internal class ServerConnection : ConnectionBase
       this.compatibilityVersion.SetMajor(8);
       return;
     }
-    if (index <= message.Length - 3 && char.IsDigit(message[index + 2]))
+    if (index <= message.Length - 3 && message[index + 2] >= '0' && message[index + 2] <= '9')
     {
       this.compatibilityVersion.SetMajor(int.Parse(message.Substring(index, 3)) / 10);
       return;
